@@ -1,0 +1,5 @@
+using Zennetro;
+
+public class Achievements : Zennetro.Achievements
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[RequireComponent(typeof(UpsightAds))]
+public class UpsightListener : MonoBehaviour {
+
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using RenreTo.GUI;
+
+public class ContentAsyncChallengeVehicleController : IStateController {
+	private ContentContext cContext = null;
+	
+	public ContentAsyncChallengeVehicleController() {
+	}
+
+	public void Bind(StateContext context) {
+		cContext = context as ContentContext;
+
+		if (cContext == null) {
+			return;
+		}
+	}
+
+	public void Unbind(StateContext context) {
+		cContext = context as ContentContext;
+
+		if (cContext == null) {
+			return;
+		}
+	}
+
+	public void OnChangeStateCancelled() {
+	}
+	
+	public bool CanChangeToState() {
+		return true;
+	}
+}

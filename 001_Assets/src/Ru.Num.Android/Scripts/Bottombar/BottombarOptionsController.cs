@@ -1,0 +1,40 @@
+using RenreTo.GUI;
+
+public class BottombarOptionsController : IStateController
+{
+    private BottombarContext context;
+
+    public BottombarOptionsController()
+    {
+
+    }
+
+    public void Bind(StateContext context)
+    {
+        if (context == null)
+        {
+            return;
+        }
+
+        this.context = context as BottombarContext;
+        if (this.context == null)
+        {
+            return;
+        }
+    }
+
+    public void Unbind(StateContext context)
+    {
+
+    }
+
+    public void OnChangeStateCancelled()
+    {
+
+    }
+
+    public bool CanChangeToState()
+    {
+        return true;
+    }
+}

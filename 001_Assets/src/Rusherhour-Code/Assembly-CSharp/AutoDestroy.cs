@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AutoDestroy : MonoBehaviour
+{
+  private void Awake()
+  {
+    DestroyObject(this.gameObject);
+  }
+}

@@ -1,0 +1,50 @@
+using RenreTo.GUI;
+using UnityEngine;
+
+namespace RenreTo.GUI
+{
+	public class ColorAnimation : WidgetAnimation
+	{
+		private SequenceInterpolator interpolator;
+		private Color fromColor;
+		private Color toColor;
+
+		public ColorAnimation(Color fromColor, Color toColor, float duration)
+		{
+			this.fromColor = fromColor;
+			this.toColor = toColor;
+			interpolator = new SequenceInterpolator();
+			interpolator.Add(new LinearInterpolator(0f, 1.0f, duration));
+		}
+		
+		public ColorAnimation(Color fromColor, Color toColor, float duration, float delay)
+		{
+			this.fromColor = fromColor;
+			this.toColor = toColor;
+			interpolator = new SequenceInterpolator();
+			interpolator.Add(new ConstantInterpolator(0f, delay));
+			interpolator.Add(new LinearInterpolator(0f, 1.0f, duration));
+		}
+		
+		public void Execute (Widget target)
+		{
+			if(target == null) {
+				return;
+			}
+			
+			target.SetColor(Color.Lerp(fromColor, toColor, interpolator.Interpolate()));
+		}
+		
+		public void Terminate (Widget target)
+		{
+			if(target != null) {
+				target.SetColor(toColor);
+			}
+		}
+		
+		public bool HasFinished ()
+		{
+			return interpolator.HasFinished();
+		}
+	}
+}

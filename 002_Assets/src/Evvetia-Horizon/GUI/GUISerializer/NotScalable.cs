@@ -1,0 +1,10 @@
+using System;
+
+[System.AttributeUsage(System.AttributeTargets.Parameter, AllowMultiple = false)] 
+public class NotScalable : System.Attribute
+{
+	public NotScalable() 
+	{
+
+	}
+}
