@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using RenreTo.MVC;
 using RenreTo.GUI;
-using RenreTo.Util;
 
 namespace RenreTo.GUI
 {

@@ -2,7 +2,6 @@ using System;
 using RenreTo;
 using RenreTo.GUI;
 using RenreTo.Concurrency;
-using RenreTo.IAP;
 using RenreTo.Gestures;
 using UnityEngine;
 using JsonFx.Json;

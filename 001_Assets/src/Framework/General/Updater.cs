@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Constants = RenreTo.Constants;
 using System.Collections.Generic;
 
 public class Updater : Singleton<Updater>, RenreTo.Persistence.IUpdater

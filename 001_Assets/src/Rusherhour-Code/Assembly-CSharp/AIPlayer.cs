@@ -1,4 +1,3 @@
-using Fusion.TournamentUpdater;
 
 public class AIPlayer : Player {
 

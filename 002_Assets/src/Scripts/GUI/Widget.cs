@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using RenreTo;
 using RenreTo.Gestures;
-using RenreTo.GUI.Animations;
-using RenreTo.Utils;
 
 namespace RenreTo.GUI {
   public class Widget {
 
-    public enum MeasureUnit { Pixels, Percentage };           //!< The measurement unit of the widget coordinate system.
+    public enum MeasureUnit { Pixels, Percentage, PIXEL = Pixels, PIXELS = Pixels, Value = Pixels };           //!< The measurement unit of the widget coordinate system.
 
-    public enum StretchMode { Individual, Horizontal, Vertical };     //!< Widget's mode of stretching.
+    public enum StretchMode { Individual, Horizontal, Vertical,     //!< Widget's mode of stretching.
+      BOTH = Individual, ALL = Individual, WidthAndHeight = Individual, ALWAYS = Individual, StretchBounds = Individual, RightDown = Individual, HORIZONTAL = Horizontal, SideOffsets = Horizontal, WRAP_CONTENT = Vertical };
 
     public class Anchors {
       private bool top;                             //!< Flag that indicates if widget is anchored to the top.
@@ -169,6 +168,8 @@ namespace RenreTo.GUI {
       /// <param name="val">The measurement value.</param>
       /// <param name="type">The measurement unit, can be Pixels or Percentage.</param>
       public Measure (float val, MeasureUnit type) : this (val, type, false) { }
+
+      public Measure (float val) : this (val, MeasureUnit.Pixels) { }
 
       /// <summary>Constructor of the Measure class.</summary>
       /// <param name="val">The measurement value.</param>
@@ -538,7 +539,7 @@ namespace RenreTo.GUI {
       Invalidate ();
     }
 
-    public virtual void SetAllAnchors (bool b) {
+    public virtual void SetAllAnchors (bool b = true) {
       SetAnchors (new Anchors (b, b, b, b));
     }
 

@@ -372,7 +372,7 @@ namespace RenreTo.GUI {
 			for ( int i = roots.Count - 1; i >= 0; i-- ) {
 				Widget root = roots[i];
 				
-				if ( ( root.GetVisibility() == Widget.Visibility.Visible ) && root.IsEnabled() && root.Contains( e.Touch.Position ) ) {
+				if ( ( root.GetVisibility() == Visibility.Visible ) && root.IsEnabled() && root.Contains( e.Touch.Position ) ) {
 					activeWidget = root.GetWidgetAtPosition( e.Touch.Position );
 					while ( ( activeWidget != null ) && !activeWidget.HasHandlers() )
 						activeWidget = activeWidget.GetParent();

@@ -51,7 +51,7 @@ public class DBUpdater : MonoBehaviour
                 gameInfo = new GameInfo();
                 gameInfo.Version = "1.0.1";
                 gameInfo.RemoveAdvertising = false;
-				gameInfo.DeviceID = SystemInfo.deviceUniqueIdentifier;
+				gameInfo.DeviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
                 gameInfo.LastSession = DateTime.Now;
                 gameInfo.Daily = 0;
                 gameInfoDAO.Persist( gameInfo );

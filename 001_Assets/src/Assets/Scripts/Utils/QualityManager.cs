@@ -36,7 +36,7 @@ public class QualityManager : MonoBehaviour
     {
         if(Application.platform == RuntimePlatform.Android)
         {
-            if(SystemInfo.systemMemorySize < 768 || SystemInfo.processorCount < 4)
+            if(UnityEngine.SystemInfo.systemMemorySize < 768 || UnityEngine.SystemInfo.processorCount < 4)
             {
                 QualitySettings.SetQualityLevel(1);
             }
@@ -51,7 +51,7 @@ public class QualityManager : MonoBehaviour
     {
         if(Application.platform == RuntimePlatform.Android)
         {
-            if(SystemInfo.systemMemorySize < 768 || SystemInfo.processorCount < 4)
+            if(UnityEngine.SystemInfo.systemMemorySize < 768 || UnityEngine.SystemInfo.processorCount < 4)
             {
                 QualitySettings.SetQualityLevel(1);
             }

@@ -89,7 +89,7 @@ namespace RenreTo.GUI
 			}
 
 			if (interpolator.HasFinished()) {
-				target.SetVisibility(Widget.Visibility.Gone);
+				target.SetVisibility(Visibility.Gone);
 				if (detachAtEnd) {
 					target.Detach();
 					target.Destroy();

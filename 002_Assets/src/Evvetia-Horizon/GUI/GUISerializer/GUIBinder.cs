@@ -539,7 +539,7 @@ namespace RenreTo.GUI
 				// Obtenemos método
 				MethodInfo addMethod = widgetEvent.GetAddMethod();
 				// Preparamos para invocar a la función addXXXX(), y así añadir el delegado al evento
-				Object[] arguments = new Object[] { eventDelegate };
+				object[] arguments = new object[] { eventDelegate };
 				// Invocamos la función
 				addMethod.Invoke(w, arguments);
 			} catch (Exception e) {

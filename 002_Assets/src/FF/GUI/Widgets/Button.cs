@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using RenreTo.Gestures;
-using RenreTo.Util;
 
 namespace RenreTo.GUI
 {

@@ -1,6 +1,4 @@
-using RenreTo.Events;
 using RenreTo.Gestures;
-using RenreTo.GUI.Events;
 using UnityEngine;
 namespace RenreTo.GUI {
 	/// <summary>

@@ -1,7 +1,5 @@
 using System.Reflection;
-using RenreTo.Events;
 using RenreTo.Gestures;
-using RenreTo.GUI.Events;
 using UnityEngine;
 namespace RenreTo.GUI {
 	/// <summary>
@@ -331,7 +329,7 @@ namespace RenreTo.GUI {
 		/// The position.
 		/// </param>
 		public override Widget GetWidgetAtPosition(Vector2 position) {
-			if (visibility != Widget.Visibility.Visible) {
+			if (visibility != Visibility.Visible) {
 				return null;
 			}
 			if (Contains(position)) {

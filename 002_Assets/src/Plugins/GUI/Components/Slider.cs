@@ -1,4 +1,3 @@
-using RenreTo.Events;
 using UnityEngine;
 namespace RenreTo.GUI {
 	/// <summary>

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using Fusion;
 using Fusion.Gui;
-using Fusion.Commands;
-using Fusion.Widgets;
 
 namespace Fusion.Gui
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Fusion;
 using Fusion.Gui;
-using Fusion.Commands;
-using Fusion.Widgets;
 
 namespace Fusion.Gui
 {

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using Fusion;
 using Fusion.Gui;
-using Fusion.Commands;
-using Fusion.Widgets;
 
 namespace Fusion.Gui
 {

@@ -11,6 +11,11 @@ namespace RenreTo.GUI
 		private String prefix;
 		private String sufix = String.Empty;
 
+		public CountDownAnimation(int startValue, int endValue) :
+			this(startValue, endValue, String.Empty, String.Empty, 2f, 0f)
+		{
+		}
+		
 		public CountDownAnimation(int startValue, int endValue, String prefix, String sufix, float duration, float delay) :
 			this(startValue, endValue, prefix, sufix, duration, delay, null)
 		{

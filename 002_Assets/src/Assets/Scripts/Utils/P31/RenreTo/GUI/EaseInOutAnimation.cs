@@ -16,6 +16,11 @@ namespace RenreTo.GUI
 			interpolator.Loop = this.loop;
 		}
 		
+		public EaseInOutAnimation(float fadeInDuration, float stayDuration, float fadeOutDuration, float maxAlphaValue) :
+			this(fadeInDuration, stayDuration, fadeOutDuration, maxAlphaValue, 0f)
+		{
+		}
+		
 		public EaseInOutAnimation(float fadeInDuration, float stayDuration, float fadeOutDuration, float maxAlphaValue, float delay)
 		{
 			interpolator = new SequenceInterpolator();

@@ -1,0 +1,21 @@
+/// <summary>
+/// Base of the game's plain-class singletons (Updater, AchievementManager, LeaderboardManager, SocialManager):
+/// the one instance is created on first use.
+/// </summary>
+public class Singleton<T> where T : class, new()
+{
+    private static T instance;
+
+    public static T Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = new T();
+            }
+
+            return instance;
+        }
+    }
+}

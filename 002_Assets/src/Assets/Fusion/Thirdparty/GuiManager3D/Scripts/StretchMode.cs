@@ -1,0 +1,7 @@
+namespace Fusion.Gui
+{
+	public enum StretchMode
+	{
+		Inherited
+	}
+}

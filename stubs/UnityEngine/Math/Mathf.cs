@@ -1,0 +1,122 @@
+// Stand-in for UnityEngine.Mathf (Unity 4 API shape), written from its callers in this project.
+using System;
+
+namespace UnityEngine {
+
+    public struct Mathf {
+        public const float PI = 3.14159274f;
+        public const float Infinity = float.PositiveInfinity;
+        public const float NegativeInfinity = float.NegativeInfinity;
+        public const float Deg2Rad = 0.0174532924f;
+        public const float Rad2Deg = 57.29578f;
+        public static readonly float Epsilon = float.Epsilon;
+
+        public static float Sin(float f) { return (float)Math.Sin(f); }
+        public static float Cos(float f) { return (float)Math.Cos(f); }
+        public static float Tan(float f) { return (float)Math.Tan(f); }
+        public static float Atan(float f) { return (float)Math.Atan(f); }
+        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+        public static float Abs(float f) { return Math.Abs(f); }
+        public static int Abs(int value) { return Math.Abs(value); }
+
+        public static float Min(float a, float b) { return a < b ? a : b; }
+        public static int Min(int a, int b) { return a < b ? a : b; }
+        public static float Max(float a, float b) { return a > b ? a : b; }
+        public static int Max(int a, int b) { return a > b ? a : b; }
+
+        // Unity rounds half to even, as System.Math.Round does.
+        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+        public static int RoundToInt(float f) { return (int)Math.Round(f); }
+
+        // Unity's Sign answers 1 for 0.
+        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+
+        public static float Clamp(float value, float min, float max) {
+            if (value < min) value = min; else if (value > max) value = max;
+            return value;
+        }
+        public static int Clamp(int value, int min, int max) {
+            if (value < min) value = min; else if (value > max) value = max;
+            return value;
+        }
+        public static float Clamp01(float value) {
+            if (value < 0f) return 0f;
+            if (value > 1f) return 1f;
+            return value;
+        }
+
+        public static float Lerp(float from, float to, float t) { return from + (to - from) * Clamp01(t); }
+        public static float LerpAngle(float a, float b, float t) {
+            float num = Repeat(b - a, 360f);
+            if (num > 180f) num -= 360f;
+            return a + num * Clamp01(t);
+        }
+        public static float InverseLerp(float from, float to, float value) {
+            if (from < to) {
+                if (value < from) return 0f;
+                if (value > to) return 1f;
+                return (value - from) / (to - from);
+            }
+            if (from <= to) return 0f;
+            if (value < to) return 1f;
+            if (value > from) return 0f;
+            return 1f - (value - to) / (from - to);
+        }
+        public static float MoveTowards(float current, float target, float maxDelta) {
+            if (Abs(target - current) <= maxDelta) return target;
+            return current + Sign(target - current) * maxDelta;
+        }
+
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) {
+            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
+        }
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) {
+            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
+        }
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {
+            smoothTime = Max(0.0001f, smoothTime);
+            float omega = 2f / smoothTime;
+            float x = omega * deltaTime;
+            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            float change = current - target;
+            float originalTo = target;
+            float maxChange = maxSpeed * smoothTime;
+            change = Clamp(change, -maxChange, maxChange);
+            target = current - change;
+            float temp = (currentVelocity + omega * change) * deltaTime;
+            currentVelocity = (currentVelocity - omega * temp) * exp;
+            float output = target + (change + temp) * exp;
+            if (originalTo - current > 0f == output > originalTo) {
+                output = originalTo;
+                currentVelocity = (output - originalTo) / deltaTime;
+            }
+            return output;
+        }
+
+        public static bool Approximately(float a, float b) {
+            return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+        }
+
+        public static float Repeat(float t, float length) { return t - (float)Math.Floor(t / length) * length; }
+        public static float PingPong(float t, float length) {
+            t = Repeat(t, length * 2f);
+            return length - Abs(t - length);
+        }
+        public static float DeltaAngle(float current, float target) {
+            float num = Repeat(target - current, 360f);
+            if (num > 180f) num -= 360f;
+            return num;
+        }
+
+        public static int ClosestPowerOfTwo(int value) {
+            if (value <= 0) return 0;
+            int next = value - 1;
+            next |= next >> 1; next |= next >> 2; next |= next >> 4; next |= next >> 8; next |= next >> 16;
+            next += 1;
+            int prev = next >> 1;
+            return (value - prev < next - value) ? prev : next;
+        }
+    }
+}

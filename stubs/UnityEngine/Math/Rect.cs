@@ -1,0 +1,79 @@
+// Stand-in for UnityEngine.Rect and RectOffset (Unity 4 API shape), written from their callers in this project.
+using System.Globalization;
+
+namespace UnityEngine {
+
+    public struct Rect {
+        float m_XMin, m_YMin, m_Width, m_Height;
+
+        public Rect(float left, float top, float width, float height) {
+            m_XMin = left; m_YMin = top; m_Width = width; m_Height = height;
+        }
+        public Rect(Rect source) {
+            m_XMin = source.m_XMin; m_YMin = source.m_YMin; m_Width = source.m_Width; m_Height = source.m_Height;
+        }
+
+        public static Rect MinMaxRect(float left, float top, float right, float bottom) {
+            return new Rect(left, top, right - left, bottom - top);
+        }
+
+        public float x { get { return m_XMin; } set { m_XMin = value; } }
+        public float y { get { return m_YMin; } set { m_YMin = value; } }
+        public float width { get { return m_Width; } set { m_Width = value; } }
+        public float height { get { return m_Height; } set { m_Height = value; } }
+        public Vector2 center {
+            get { return new Vector2(x + m_Width / 2f, y + m_Height / 2f); }
+            set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
+        }
+        // Setting a side moves only that side, as Unity does.
+        public float xMin { get { return m_XMin; } set { float xMax = this.xMax; m_XMin = value; m_Width = xMax - m_XMin; } }
+        public float yMin { get { return m_YMin; } set { float yMax = this.yMax; m_YMin = value; m_Height = yMax - m_YMin; } }
+        public float xMax { get { return m_Width + m_XMin; } set { m_Width = value - m_XMin; } }
+        public float yMax { get { return m_Height + m_YMin; } set { m_Height = value - m_YMin; } }
+
+        public bool Contains(Vector2 point) {
+            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        }
+        public bool Contains(Vector3 point) {
+            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        }
+
+        public static bool operator ==(Rect lhs, Rect rhs) {
+            return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;
+        }
+        public static bool operator !=(Rect lhs, Rect rhs) { return !(lhs == rhs); }
+
+        public override bool Equals(object other) { return other is Rect && this == (Rect)other; }
+        public override int GetHashCode() {
+            return x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1);
+        }
+        public override string ToString() {
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+        }
+    }
+
+    public class RectOffset {
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) {
+            this.left = left; this.right = right; this.top = top; this.bottom = bottom;
+        }
+
+        public int left { get; set; }
+        public int right { get; set; }
+        public int top { get; set; }
+        public int bottom { get; set; }
+        public int horizontal { get { return left + right; } }
+        public int vertical { get { return top + bottom; } }
+
+        public Rect Add(Rect rect) {
+            return new Rect(rect.x - left, rect.y - top, rect.width + left + right, rect.height + top + bottom);
+        }
+        public Rect Remove(Rect rect) {
+            return new Rect(rect.x + left, rect.y + top, rect.width - left - right, rect.height - top - bottom);
+        }
+
+        public override string ToString() {
+            return string.Format(CultureInfo.InvariantCulture, "RectOffset (l:{0} r:{1} t:{2} b:{3})", left, right, top, bottom);
+        }
+    }
+}
