@@ -18,6 +18,7 @@ public static class Player {
 		}
 		Directory.CreateDirectory(data);
 		Engine.PersistentDataPath = Path.GetFullPath(data);
+		Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		Scenes.Register();
 		Application.LoadLevel(0);
 		Engine.Step();

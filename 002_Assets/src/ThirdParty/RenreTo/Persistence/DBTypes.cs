@@ -32,7 +32,7 @@ namespace RenreTo.Persistence {
 		public static object ConvertFromDB(object value, Type type) {
 			bool isNull = value is int && (int) value == -1;
 			if (type == typeof(string)) {
-				return isNull ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+				return isNull ? string.Empty : Convert.ToString(value, CultureInfo.InvariantCulture);
 			}
 			if (isNull || (value is string && ((string) value).Length == 0)) {
 				return Activator.CreateInstance(type);
