@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using RenreTo.GUI;
-using Daltetia.Assets.Scripts.App;
-using Transmission.Game;
-using Transmission.Online;
-using Transmission.Model;
-using Transmission.Config;
-using Transmission;
 
 public class ContentContext : StateContext
 {

@@ -1,5 +1,4 @@
 using Fusion.Gui;
-using Fusion.VGame.Model;
 using RenreTo;
 using System;
 using UnityEngine;

@@ -60,8 +60,9 @@ public static class Player {
 		case "screen":
 			foreach (GUIRecord r in GUI.Drawn) {
 				if (string.IsNullOrEmpty(r.Text) && string.IsNullOrEmpty(r.Texture)) continue;
-				Console.WriteLine(string.Format(C, "{0,-9} [{1:0},{2:0} {3:0}x{4:0}] {5}{6}", r.Kind, r.Rect.x, r.Rect.y,
-					r.Rect.width, r.Rect.height, r.Text, string.IsNullOrEmpty(r.Texture) ? "" : " <" + r.Texture + ">"));
+				Console.WriteLine(string.Format(C, "{0,-9} [{1:0},{2:0} {3:0}x{4:0}] {5}{6}{7}", r.Kind, r.Rect.x, r.Rect.y,
+					r.Rect.width, r.Rect.height, r.Text, string.IsNullOrEmpty(r.Texture) ? "" : " <" + r.Texture + ">",
+					r.Kind == "Toggle" ? (r.On ? " [on]" : " [off]") : ""));
 			}
 			Console.WriteLine("--");
 			break;

@@ -5,10 +5,7 @@ using UnityEngine;
 
 using RenreTo;
 using RenreTo.GUI;
-using RenreTo.Language;
 using RenreTo.Gestures;
-using RenreTo.ThreadManager;
-using RenreTo.Multiplayer.Lib;
 
 public class ContentMultiplayerRaceSettingsController : IStateController
 {

@@ -11,6 +11,7 @@ namespace UnityEngine {
         public Rect Rect;
         public string Text;
         public string Texture;
+        public bool On;   // a toggle's state as drawn
 
         public override string ToString() {
             return string.Format(CultureInfo.InvariantCulture, "{0} ({1:0.#}, {2:0.#}, {3:0.#}, {4:0.#}){5}{6}", Kind, Rect.x, Rect.y, Rect.width, Rect.height,
@@ -199,7 +200,9 @@ namespace UnityEngine {
         public static bool Toggle(Rect position, bool value, GUIContent content) { return Toggle(position, value, content, skin.Builtin("toggle")); }
         public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) {
             TakeName();
-            return Hit(s_Ended, Record("Toggle", position, content, value ? style.onNormal : style.normal)) ? !value : value;
+            Rect screen = Record("Toggle", position, content, value ? style.onNormal : style.normal);
+            s_Current[s_Current.Count - 1].On = value;
+            return Hit(s_Ended, screen) ? !value : value;
         }
 
         // The text unchanged, drawn masked; a touch beginning inside gives it the keyboard focus.

@@ -47,8 +47,11 @@ namespace UnityEngine {
         // Destroys every object, forgets time, input, GUI records, the loaded scene, the log and QuitRequested.
         public static void Reset() {
             if (inFrame) throw new InvalidOperationException("Engine.Reset during a frame");
-            foreach (GameObject go in gameObjects.ToArray()) {
-                if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
+            // OnDestroy may make new objects (a manager found again): they go too
+            for (int pass = 0; pass < 10 && gameObjects.Count > 0; pass++) {
+                foreach (GameObject go in gameObjects.ToArray()) {
+                    if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
+                }
             }
             gameObjects.Clear();
             behaviours.Clear();
@@ -91,6 +94,7 @@ namespace UnityEngine {
                 Broadcast("Update");
                 RunCoroutines(Phase.Normal);
                 Broadcast("LateUpdate");
+                Broadcast("OnPostRender", mb => { Camera c = mb.GetComponent<Camera>(); return c != null && c.enabled; });
                 GUI.BeginFrame();
                 try { Broadcast("OnGUI"); } finally { GUI.EndFrame(); }
                 RunCoroutines(Phase.EndOfFrame);
@@ -176,9 +180,10 @@ namespace UnityEngine {
             }
         }
 
-        static void Broadcast(string message) {
+        // A message to every live behaviour, or to those "only" keeps (OnPostRender: the scripts of an enabled camera, after its inert render).
+        static void Broadcast(string message, Func<MonoBehaviour, bool> only = null) {
             foreach (MonoBehaviour mb in behaviours.ToArray()) {
-                if (mb.destroyed || !mb.started || !mb.onEnableSent) continue;
+                if (mb.destroyed || !mb.started || !mb.onEnableSent || (only != null && !only(mb))) continue;
                 SendMessageTo(mb, message, null, true);
             }
         }

@@ -7,7 +7,6 @@ using Fusion.Social;
 
 using UnityEngine;
 
-using Common = Fusion.Misc.Common;
 using DBManager = RenreTo.Persistence.DBManager;
 
 class AchievementManager : Singleton< AchievementManager >

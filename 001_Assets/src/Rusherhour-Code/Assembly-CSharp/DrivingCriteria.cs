@@ -1,6 +1,5 @@
 using System;
 
-using Fusion.Misc;
 
 using UnityEngine;
 

@@ -11,7 +11,8 @@ using MiniJSON;
 
 public class AsyncChallengeService : IAsyncChallengeService
 {
-	private const string SERVICE_URL = "https://challenges.example/SocialChallenge/api/Services/{0}";
+	// Address of the challenge server, e.g. https://challenges.example/SocialChallenge/api/Services, from the setting.
+	private readonly string SERVICE_URL = PlayerPrefs.GetString (Constants.ASYNC_CHALLENGE_SERVICE_URL) + "/{0}";
 
 	public AsyncChallengeService ()
 	{

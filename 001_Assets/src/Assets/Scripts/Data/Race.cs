@@ -14,7 +14,7 @@ public class Race : Item {
 
     #region attributes
 
-    private static List<Race> all = new List<Race>();
+    private static List<Race> all;
 
     private int order;
     private int laps;
@@ -69,10 +69,10 @@ public class Race : Item {
     #region static
 
     /// <summary>
-    /// Every race with a route, ordered, with its place and town (RaceDAO.GetRaces), as last loaded.
+    /// Every race with a route, ordered, with its place and town (RaceDAO.GetRaces), as last loaded (loaded now if not yet).
     /// </summary>
     public static List<Race> All {
-        get { return all; }
+        get { return all ?? (all = new RaceDAO().GetRaces()); }
     }
 
     /// <summary>

@@ -333,7 +333,7 @@ public sealed class VehicleInfo : MonoBehaviour {
 
     void OnShoppingCartEvent(object source, ShoppingCartEvent e) {
         if (e.Item != null) {
-            stats = new VehicleImprovementHelper(vehicle, e.Item as VehicleItem);
+            stats = new VehicleImprovementHelper(vehicle, new System.Collections.Generic.List<VehicleItem> { e.Item as VehicleItem });
         } else {
             stats = new VehicleImprovementHelper(vehicle);
         }

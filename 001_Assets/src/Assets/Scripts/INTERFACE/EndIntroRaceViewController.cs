@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using RenreTo.FileManagement;
 using RenreTo.Concurrency;
 using RenreTo.GUI;
 

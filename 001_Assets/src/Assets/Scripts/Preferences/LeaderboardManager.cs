@@ -3,10 +3,12 @@ using System;
 using System.Reflection;
 using Fusion.Social;
 using RenreTo.Persistence;
-using RenreTo.Platform;
 
 internal class LeaderboardManager : Singleton<LeaderboardManager>
 {
+    // Leaderboard ids by what they measure.
+    public static class Metric { public const int EXP = 1; }
+
     private DBManager db;
 
     public LeaderboardManager()

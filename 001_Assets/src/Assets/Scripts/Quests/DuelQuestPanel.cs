@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using PathFinder;
+using static PathFinder;
 
 public class DuelQuestPanel : QuestPanel {
     

@@ -141,7 +141,7 @@ public class RushIntroSpawner : Spawner
         
         VehicleImprovementHelper helper = new VehicleImprovementHelper(player);
         RusherVehicleFacade facade = vehicle.GetComponent<RusherVehicleFacade>();
-        facade.pilotType = isBossIA ? RusherVehicleFacade.PilotType.Boss : RusherVehicleFacade.PilotType.Player;
+        facade.pilotType = isBossIA ? RusherVehicleFacade.PilotType.AI : RusherVehicleFacade.PilotType.Human;
         facade.player = player;
         facade.breakingTime = helper.BreakingTime;
         facade.maneuverability = helper.Maneuverability;

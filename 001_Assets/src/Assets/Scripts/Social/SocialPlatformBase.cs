@@ -15,7 +15,9 @@ namespace Fusion.Social {
 		}
 		
 		AsyncPlayer asyncPlayer = null;
-		IAsyncChallengeService service = new AsyncChallengeService();
+		// The HTTP service when its address is set, the offline double otherwise.
+		IAsyncChallengeService service = String.IsNullOrEmpty(PlayerPrefs.GetString(Constants.ASYNC_CHALLENGE_SERVICE_URL)) ?
+			(IAsyncChallengeService)new AsyncChallengeDummyService() : new AsyncChallengeService();
 		
 		public virtual void Login (Action<bool, string> callback) {
 			ScreenLog.Log("USING TOKEN!");

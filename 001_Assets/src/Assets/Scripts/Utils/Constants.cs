@@ -55,6 +55,7 @@ public class Constants
 	
 	public static readonly string BUNDLES_URL = "http://download.bundles.example/evvetia/rusher/bundles/{0}";
 	
+	public static readonly string ASYNC_CHALLENGE_SERVICE_URL = "AsyncChallengeServiceUrl"; // PlayerPrefs key of the challenge server address
 	public static readonly string ASYNC_CHALLENGE_RUSHER_GAME_CODE = "YOUR_ASYNC_CHALLENGE_GAME_CODE";
 	public static readonly string ASYNC_CHALLENGE_TRACK = "Track";
 	public static readonly string ASYNC_CHALLENGE_PINKSLIPS = "PinkSlips";

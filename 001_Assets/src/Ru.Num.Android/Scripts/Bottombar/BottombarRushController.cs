@@ -68,7 +68,7 @@ public class BottombarRushController : IStateController
     {
         Messagebox.EnableWidthAdaptable(true);
         Messagebox.Show("@{RacePanel.Buy.Question}", Localize.Instance.LocalizeKey("@{Strings.Accept}").ToUpper(), Localize.Instance.LocalizeKey("@{Strings.Cancel}").ToUpper(),
-                        OnMessageBoxBuyAcceptClicked);
+                        OnMessageBoxBuyAcceptClicked, null);
     }
 
     private void OnMessageBoxBuyAcceptClicked()

@@ -17,7 +17,7 @@ public class BottomBarStoreState : IState
         
         if (!gameInfo.RemoveAdvertising)
         {
-            Label removeAdsButton = this.context.GetRemoveAdsButton();
+            Button removeAdsButton = this.context.GetRemoveAdsButton();
             removeAdsButton.SetWidgetAnimation(new FadeInAnimation(0.2f), null);
         }
 
@@ -32,7 +32,7 @@ public class BottomBarStoreState : IState
 
         if (!gameInfo.RemoveAdvertising)
         {
-            Label removeAdsButton = this.context.GetRemoveAdsButton();
+            Button removeAdsButton = this.context.GetRemoveAdsButton();
             removeAdsButton.SetWidgetAnimation(new FadeOutAnimation(0.2f), null);
         }
     }

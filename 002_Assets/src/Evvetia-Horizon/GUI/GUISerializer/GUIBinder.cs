@@ -308,6 +308,7 @@ namespace RenreTo.GUI
 					break;
 				}
 			}
+			if (callback == null && attrName.EndsWith("Handler") && widgetType.GetEvent("On" + attrName.Substring(0, attrName.Length - 7)) != null) callback = widgetType.GetEvent("On" + attrName.Substring(0, attrName.Length - 7)).EventHandlerType;
 			// Comprueba que exista, y que sea una interfaz de estas
 			if (callback != null && callback.GetMethod("Invoke") != null) { 
 				// Intenta bindear el método con una función del propietario
@@ -535,7 +536,7 @@ namespace RenreTo.GUI
 				// Busca el método con el que compatibilice Handler
 				MethodInfo methodHandler = owner.GetType().GetMethod(handlerName, BindingFlags.Instance|BindingFlags.NonPublic);
 				// Binding al método
-				Delegate eventDelegate = Delegate.CreateDelegate(callback, owner, methodHandler);
+				Delegate eventDelegate = Delegate.CreateDelegate(widgetEvent.EventHandlerType, owner, methodHandler);
 				// Obtenemos método
 				MethodInfo addMethod = widgetEvent.GetAddMethod();
 				// Preparamos para invocar a la función addXXXX(), y así añadir el delegado al evento

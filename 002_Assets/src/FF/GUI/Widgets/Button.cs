@@ -4,6 +4,8 @@ using RenreTo.Gestures;
 
 namespace RenreTo.GUI
 {
+	public delegate void ClickHandler(Widget source);
+
 	/// <summary>
 	/// Implementación de Widget de tipo Botón. Este widget responde a eventos de tipo
 	/// click, además puede contener iconos y/o textos, y puede tener asociada una combinación de
@@ -11,7 +13,6 @@ namespace RenreTo.GUI
 	/// </summary>
 	public class Button : Widget
 	{
-		public delegate void ClickHandler(Widget source);
 		
 		protected GUIContent content;
 		private KeyCode shortcut;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
-using Facebook.MiniJSON;
 
 namespace Fusion.Social {
 	public class GameCenterSocialUser : SocialUser {

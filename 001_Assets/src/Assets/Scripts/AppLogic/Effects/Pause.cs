@@ -2,8 +2,6 @@ using JsonFx.Json;
 using RenreTo.GUI;
 using RenreTo.Concurrency;
 using System.Collections.Generic;
-using RenreTo.Structs;
-using RenreTo.Extenders;
 using RenreTo.Gestures;
 using System;
 using UnityEngine;

@@ -4,7 +4,6 @@ using Fusion.Social;
 using RenreTo.GUI;
 using RenreTo.Gestures;
 using UnityEngine;
-using UnityPluginFiles.Scripts;
 
 public class ContentRushController : IStateController
 {

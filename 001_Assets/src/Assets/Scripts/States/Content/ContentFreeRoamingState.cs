@@ -15,7 +15,7 @@ public class ContentFreeRoamingState : IState {
 
 		VehicleInfo.Instance.Hide();
 
-		Group pageIndicator = ctContext.GetFreeRoamingPageIndicator();
+		Widget pageIndicator = ctContext.GetFreeRoamingPageIndicator();
 		pageIndicator.SetWidgetAnimation(new FadeInAnimation(0.50F));
 	}
 
@@ -26,10 +26,10 @@ public class ContentFreeRoamingState : IState {
 			return;
 		}
 		
-		Group pageIndicator = ctContext.GetFreeRoamingPageIndicator();
+		Widget pageIndicator = ctContext.GetFreeRoamingPageIndicator();
 		pageIndicator.SetWidgetAnimation(new FadeOutAnimation(0.3f));
 
-		Group socialPanel = ctContext.GetSocialPanel();
+		Widget socialPanel = ctContext.GetSocialPanel();
 
 		socialPanel.SetWidgetAnimation(new FadeOutAnimation(0.5f));
 	}

@@ -58,7 +58,7 @@ public class ContentGarageState : IState {
 			playerPanel.SetWidgetAnimation (new OffsetsAnimation (originOffset, destinationOffset, 0.25F));
 		}
 
-		Group socialPanel = ctContext.GetSocialPanel();
+		Widget socialPanel = ctContext.GetSocialPanel();
 		socialPanel.SetWidgetAnimation(new FadeOutAnimation(0.5f));
 
 		if (ImprovementsPanel.Instance.IsVisible) {

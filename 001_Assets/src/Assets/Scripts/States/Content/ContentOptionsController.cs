@@ -1,6 +1,4 @@
-using Fusion.Managers.Localize;
 using Fusion.Social;
-using Elbetia.Audio;
 using RenreTo.GUI;
 using UnityEngine;
 using Fusion;

@@ -19,14 +19,14 @@ public class GetAsyncChallengeReward : Work
 	// Runs concurrently (do NOT manipulate UnityObjects!)
 	override protected void DoInternalWork()
 	{
-		challenge.EnsureStringMetadata(
+		challenge.EnsureStringMetadata(new string[] {
 			Constants.ASYNC_CHALLENGE_CHALLENGED_TIME,
 			Constants.ASYNC_CHALLENGE_CHALLENGER_TIME,
 			Constants.ASYNC_CHALLENGE_PINKSLIPS,
 			Constants.ASYNC_CHALLENGE_CHALLENGED_SKIN_ID,
 			Constants.ASYNC_CHALLENGE_CHALLENGER_SKIN_ID,
 			Constants.ASYNC_CHALLENGE_CHALLENGED_VEHICLE,
-			Constants.ASYNC_CHALLENGE_CHALLENGER_VEHICLE,
+			Constants.ASYNC_CHALLENGE_CHALLENGER_VEHICLE },
 			()=>
 			UnityThreading.RunInMainThread( ()=> DoInUnityThread() )
 		);

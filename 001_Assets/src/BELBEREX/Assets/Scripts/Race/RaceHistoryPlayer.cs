@@ -1,7 +1,5 @@
 using Fusion;
 using Fusion.Concurrency;
-using Fusion.Commons;
-using Fusion.Service;
 using System;
 using System.IO;
 using UnityEngine;

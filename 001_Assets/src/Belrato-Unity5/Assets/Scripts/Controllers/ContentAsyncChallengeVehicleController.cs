@@ -1,6 +1,4 @@
 using UnityEngine;
-using HutongGames.PlayMaker;
-using HutongGames.PlayMaker.Actions;
 using RenreTo.GUI;
 
 public class ContentAsyncChallengeVehicleController : IStateController {

@@ -1,8 +1,6 @@
-using Fusion.Commons.Async;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Fusion.Commons;
 
 [InstantiableSingleton]
 public class TrafficController : SingletonBehaviour<TrafficController>
@@ -60,8 +58,8 @@ public class TrafficController : SingletonBehaviour<TrafficController>
                     var ai = go.GetComponent<TrafficAI>();
                     traffic.Add(ai);
                     ai.CurrentRoute = route;
-                    Vector3 forward = route.Forward();
-                    Vector3 right = route.Right();
+                    Vector3 forward = route.Forward(0);
+                    Vector3 right = route.Right(0);
                     go.transform.position = route.First + right * (route.TwoWay ? SingletonBehaviour<TrafficController>.Instance.StreetWidth * 0.25f : 0.0f);
                     go.transform.rotation = Quaternion.LookRotation(forward);
                 }

@@ -8,6 +8,14 @@ namespace Fusion.Social
     public class Achievement
     {
         /// <summary>
+        /// Ids of the game's achievements (DBAchievement.Id) by name.
+        /// </summary>
+        public static class AchievementID
+        {
+            public const int JustPosing = 24, PaintIt = 26, WannaSellIt = 27;
+        }
+
+        /// <summary>
         /// Gets or sets the achievement ID. Achievement ID is the key that identifies achievement on the cloud.
         /// </summary>
         /// <value>The id.</value>

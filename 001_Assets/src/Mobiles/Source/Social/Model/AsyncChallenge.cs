@@ -201,7 +201,7 @@ public class AsyncChallenge
     /// </summary>
     /// <param name="name">Name.</param>
     /// <param name="value">Value.</param>
-    public void SetMetadata( string name, object value )
+    public void SetMetadata<T>( string name, T value )
     {
         ScreenLog.Log( "SetMetadata( \"" + name + "\", \"" + value.ToString() + "\" )" );
 
@@ -274,6 +274,11 @@ public class AsyncChallenge
             return;
 
         ObtainStreamMetadata( names, 0, callback );
+    }
+
+    public void EnsureStreamMetadata( string name, Action callback = null )
+    {
+        EnsureStreamMetadata( new string[] { name }, callback );
     }
 
     private void ObtainStringMetadata( string[] names, int index, Action callback )

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Fusion.Mission;
 using Fusion.Social;
-using Fusion.Mission.Achievements;
-using ExitGames.Client.Photon;
 using RenreTo.GUI;
 using RenreTo.Gestures;
 

@@ -1,7 +1,6 @@
 using RenreTo.GUI;
 using RenreTo.Gestures;
 using UnityEngine;
-using RenreTo.Localization;
 
 public class ContentMultiplayerConnectionModesController : IStateController {
 

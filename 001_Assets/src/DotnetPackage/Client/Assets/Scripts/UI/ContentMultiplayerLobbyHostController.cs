@@ -2,7 +2,6 @@ using RenreTo.GUI;
 using RenreTo.Gestures;
 using System.Collections.Generic;
 using UnityEngine;
-using RenreTo.Localization;
 
 public class ContentMultiplayerLobbyHostController : IStateController {
 

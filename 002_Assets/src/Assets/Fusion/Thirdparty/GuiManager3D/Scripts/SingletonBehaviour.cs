@@ -7,7 +7,7 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : MonoBehaviour
 {
 							//	Statics
 
-	private static T							instance;
+	protected static T							instance;
 
 							//	Properties
 

@@ -3,17 +3,18 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using RenreTo;
 using RenreTo.GUI;
+using RenreTo.Gestures;
 using UnityEngine;
 
 
-public class StoreItemPanel : Group
+public class StoreItemPanel : RenreTo.GUI.Group
 {
 	public static List<string> ALLINAPPIDS = new List<string>();
 	private static float SCALE_FACTOR_Y = ((float)GUIManager.GetScreenHeight() / (float)GUIManager.RelativeHeight);
 	
     private Item storeItem;
 
-    private Group iconContainer;
+    private RenreTo.GUI.Group iconContainer;
     private RenreTo.GUI.Image iconImage;
     private Button buy;
     private Label title;

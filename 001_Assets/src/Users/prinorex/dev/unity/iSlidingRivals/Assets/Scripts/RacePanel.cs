@@ -1,15 +1,11 @@
 using UnityEngine;
 using System;
-using RenreTo.Animation;
-using Matrix = RenreTo.Gestures.Matrix;
-using BoundingBox = RenreTo.Gestures.BoundingBox;
 using RenreTo.GUI;
 using RenreTo;
 using RenreTo.Concurrency;
 using RenreTo.Persistence;
 using RenreTo.Gestures;
 using Vectors = RenreTo.Vectors;
-using Effect = RenreTo.Animation.Effect;
 
 public class RacePanel : RenreTo.GUI.Group, IRacePanel
 {

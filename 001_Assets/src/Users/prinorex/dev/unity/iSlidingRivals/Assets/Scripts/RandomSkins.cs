@@ -1,13 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
-using RenreTo.Animation;
 using RenreTo.GUI;
 using RenreTo.Concurrency;
 using RenreTo.Gestures;
 using RenreTo.Persistence;
-using Enums = RenreTo.Enums;
-using Effect = RenreTo.Animation.Effect;
 
 public class RandomSkins : MonoBehaviour
 {

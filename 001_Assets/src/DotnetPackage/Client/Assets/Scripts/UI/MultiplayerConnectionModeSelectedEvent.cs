@@ -1,0 +1,13 @@
+public class MultiplayerConnectionModeSelectedEvent {
+
+	public enum ConnectionMode {
+		CreateNetworkGame,
+		JoinNetworkGame
+	}
+
+	public MultiplayerConnectionModeSelectedEvent(ConnectionMode mode) {
+		Mode = mode;
+	}
+
+	public ConnectionMode Mode { get; private set; }
+}

@@ -1,0 +1,4 @@
+public interface IStateListener
+{
+    bool VerifyStateChange(StateContext context, IState state);
+}

@@ -1,0 +1,9 @@
+public class VehicleSelectedEvent
+{
+    public VehicleSelectedEvent(Vehicle vehicle)
+    {
+        Vehicle = vehicle;
+    }
+
+    public Vehicle Vehicle { get; private set; }
+}

@@ -1,0 +1,470 @@
+extern alias host;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Rusher.Tests
+{
+    // The race runtime on a track built as its scene would be: waypoints, the -Logic scene's RaceInfo and race modes with
+    // their spawners, vehicle prefabs with their parts. Physics is inert here, so the tests move the cars along the route.
+    public class GameplayTests
+    {
+        static readonly Vector3[] Corners = { new Vector3(0, 0, 0), new Vector3(0, 0, 300), new Vector3(300, 0, 300) };
+
+        // Fresh engine and database, a player with the first car and a skin (as RandomSkins leaves them); the race (a loop of three paths) in the session.
+        static Race NewRace(Race.RaceType type)
+        {
+            // the database checks that earlier tests queued on the worker threads (ChecksumTask) are let to start first
+            for (int i = 0; i < 1000 && System.Threading.ThreadPool.PendingWorkItemCount > 0; i++)
+            {
+                System.Threading.Thread.Sleep(10);
+            }
+            TestWorld.Start(TestWorld.GameAssets);
+            ForgetZombies();
+            Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "rusher-gameplay-" + Environment.ProcessId);
+            Directory.CreateDirectory(Engine.PersistentDataPath);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Rusher.db"), Constants.RUSHER_DB, true);
+            Player player = new Player();
+            PlayerDAO playerDAO = new PlayerDAO();
+            playerDAO.Persist(player);
+            new SystemInfoDAO().Persist(new SystemInfo { Player = player });
+            player.Name = "Tester";
+            player.Vehicle = new VehicleDAO().GetFirstVehicle();
+            playerDAO.Persist(player);
+            playerDAO.Persist(new PlayerItem(player, player.Vehicle));
+            Skin skin = new VehicleDAO().GetVehicleSkins(player.Vehicle)[0];
+            playerDAO.Persist(new PlayerItem(player, skin));
+            playerDAO.Persist(new AppliedItem(player, skin, player.Vehicle), true);
+
+            Race race = new RaceDAO().GetRaces()[0];
+            race.Type = type;
+            race.Route = "A(0),B,C";
+            SessionManager.Instance.Set(Constants.RACE, race);
+            return race;
+        }
+
+        // The track scene: the PathFinder's paths A, B, C (ten waypoints each, round a triangle) and one culling area.
+        static void BuildTrack()
+        {
+            GameObject pathFinder = new GameObject("PathFinder");
+            for (int p = 0; p < 3; p++)
+            {
+                GameObject path = Child(pathFinder, "ABC".Substring(p, 1));
+                for (int i = 0; i < 10; i++)
+                {
+                    Child(path, "Waypoint" + i).transform.position = Vector3.Lerp(Corners[p], Corners[(p + 1) % 3], i / 10f);
+                }
+            }
+            pathFinder.AddComponent<PathFinder>();
+            CullingArea area = new GameObject("Area").AddComponent<CullingArea>();
+            area.size = new Vector3(1000, 100, 1000);
+            area.content = Child(area.gameObject, "Content");
+        }
+
+        // The -Logic scene: RaceInfo and one object per race mode, each with its _RushSpawner.
+        static void BuildLogic()
+        {
+            GameObject camera = Prefab("Test/Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            camera.AddComponent<CameraSwitch>();
+            new GameObject("GuiManager3D", typeof(Camera), typeof(Fusion.Gui.GuiManager3D));
+            BuildHud();
+            new GameObject("RaceInfo").AddComponent<RaceInfo>();
+            foreach (Type mode in new[] { typeof(SimpleRaceMode), typeof(EliminationRaceMode), typeof(ChallengeRaceMode) })
+            {
+                GameObject modeObject = new GameObject(mode.Name);
+                Child(modeObject, "_RushSpawner").AddComponent<RushSpawner>().camera = camera;
+                modeObject.AddComponent(mode);
+            }
+        }
+
+        // The race's Hud with the 3D widgets and text meshes its scene object holds.
+        static void BuildHud()
+        {
+            GameObject go = new GameObject("Hud");
+            go.SetActive(false);
+            Hud hud = go.AddComponent<Hud>();
+            foreach (string name in new[] { "Hud3D", "Nitro/Object01", "Nitro/nitroalpha" })
+            {
+                Child(name.Contains("/") ? (go.transform.Find("Nitro") ?? Child(go, "Nitro").transform).gameObject : go, name.Substring(name.IndexOf('/') + 1))
+                    .AddComponent<MeshRenderer>();
+            }
+            foreach (string name in new[] { "speed", "speedUnits", "Laps", "Position" })
+            {
+                Child(go, name).AddComponent<TextMesh>();
+            }
+            hud.hud = Child(go, "HudObject");
+            hud.hudData = Child(go, "HudData");
+            hud.pauseButton = Child(go, "Pause").AddComponent<Fusion.Gui.Button>();
+            hud.timeLabel = Child(go, "Time").AddComponent<Fusion.Gui.Label>();
+            hud.notificationLabel = Child(go, "Notification").AddComponent<Fusion.Gui.Label>();
+            hud.positionLabel = Child(go, "PositionLabel").AddComponent<Fusion.Gui.Label>();
+            hud.lapsLabel = Child(go, "LapsLabel").AddComponent<Fusion.Gui.Label>();
+            hud.speedValueLabel = Child(go, "Speed").AddComponent<Fusion.Gui.Label>();
+            hud.nitroBarFull = Child(go, "NitroBar").AddComponent<Fusion.Gui.Label>();
+            go.SetActive(true);
+        }
+
+        // A vehicle prefab (Resources/<ItemPath>Race) as the art would hold it: body, facade, wheels and named children.
+        static void BuildVehiclePrefabs()
+        {
+            foreach (Vehicle vehicle in new VehicleDAO().GetVehicles())
+            {
+                GameObject prefab = Prefab(vehicle.ItemPath + "Race");
+                RusherVehicleFacade facade = prefab.AddComponent<RusherVehicleFacade>();
+                facade.speedByGear = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 80), new Keyframe(2, 160), new Keyframe(3, 240));
+                prefab.AddComponent<PlayerCar>();
+                Child(prefab, "Shadow").AddComponent<Projector>();
+                Child(prefab, "EngineSound").AddComponent<EngineSound>().chunks = new EngineSound.SoundChunk[0];
+                Child(prefab, "Body").AddComponent<MeshRenderer>();
+                Child(prefab, "Lights");
+                Child(prefab, "Target");
+                facade.frontLeftWheel = Wheel(prefab, "FL");
+                facade.frontRightWheel = Wheel(prefab, "FR");
+                facade.rearLeftWheel = Wheel(prefab, "RL");
+                facade.rearRightWheel = Wheel(prefab, "RR");
+            }
+        }
+
+        static WheelInfo Wheel(GameObject prefab, string name)
+        {
+            GameObject wheel = Child(prefab, name);
+            Child(Child(wheel, "Model"), "Wheel");
+            return new WheelInfo(wheel.transform, wheel.AddComponent<WheelCollider>());
+        }
+
+        static GameObject Prefab(string path)
+        {
+            return (GameObject)Resources.Load(path, typeof(GameObject));
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.parent = parent.transform;
+            return child;
+        }
+
+        // A race of the given type, spawned and started as RaceStart starts it when its intro ends.
+        static Race StartedRace(Race.RaceType type)
+        {
+            Race race = NewRace(type);
+            BuildVehiclePrefabs();
+            BuildTrack();
+            BuildLogic();
+            Engine.Run(0.2f);
+            RaceInfo.Instance.StartRace();
+            return race;
+        }
+
+        static List<RusherVehicle> Vehicles()
+        {
+            return ((RusherVehicle[])UnityEngine.Object.FindObjectsOfType(typeof(RusherVehicle))).ToList();
+        }
+
+        // Puts the car on the waypoint that is `step` waypoints along the route from the start, and runs one frame.
+        static void Drive(RusherVehicle vehicle, int step)
+        {
+            PathFinder.Waypoint w = PathFinder.Instance.GetWaypoint("ABC".Substring(step / 10 % 3, 1), step % 10);
+            vehicle.transform.position = w.position;
+        }
+
+        class Listener
+        {
+            public List<object> Heard = new List<object>();
+            void OnIndividualRaceFinishEvent(object source, IndividualRaceFinishEvent e) { Heard.Add(e); }
+            void OnLapEvent(object source, LapEvent e) { Heard.Add(e); }
+            void OnRaceFinishEvent(object source, RaceFinishEvent e) { Heard.Add(e); }
+        }
+
+        static Listener Listen()
+        {
+            Listener listener = new Listener();
+            EventBus.Instance.Subscribe<IndividualRaceFinishEvent>(listener);
+            EventBus.Instance.Subscribe<LapEvent>(listener);
+            EventBus.Instance.Subscribe<RaceFinishEvent>(listener);
+            return listener;
+        }
+
+        // A returning player past the tutorial (stories 3, 4, 6, 7, 13, 14 and 17 seen) in the garage's main menu.
+        static void Garage(float money)
+        {
+            NewRace(Race.RaceType.Simple);
+            SessionManager.Instance.Remove(Constants.RACE);
+            Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+            RenreTo.GUI.GUIManager.RelativeWidth = 1024;
+            RenreTo.GUI.GUIManager.RelativeHeight = 768;
+            Player player = new SystemInfoDAO().GetPlayer();
+            player.Money = money;
+            new PlayerDAO().Persist(player);
+            foreach (int id in new[] { 3, 4, 6, 7, 13, 14, 17 }) new StoryDAO().Persist(new Story(id));
+            GameInfoDAO gameInfoDAO = new GameInfoDAO();
+            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
+            gameInfo.DeviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+            gameInfo.LastSession = DateTime.Now;
+            gameInfoDAO.Persist(gameInfo);
+            // the splash's background load of the races, waited for as the splash's time would
+            List<Race> before = Race.All;
+            Race.LoadAllAsync();
+            for (int i = 0; i < 500 && ReferenceEquals(Race.All, before); i++) System.Threading.Thread.Sleep(10);
+            host::Scenes.Register();
+            Application.LoadLevel("_Garage");
+            Engine.Run(3);
+        }
+
+        // The last test's GUI manager, gestures and timers, let go when the engine reset.
+        static void ForgetZombies()
+        {
+            foreach (var f in new[] { typeof(RenreTo.GUI.GUIManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static),
+                typeof(GestureSystem).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static),
+                typeof(Scheduler).GetField("sharedScheduler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static) })
+                f.SetValue(null, null);
+        }
+
+        static void TapOn(string textOrTexture)
+        {
+            GUIRecord r = GUI.Drawn.FirstOrDefault(d => d.Text == textOrTexture || d.Texture == textOrTexture);
+            Assert.True(r != null, textOrTexture + " is not drawn: " + string.Join(" | ", GUI.Drawn.Select(d => d.Kind + ":" + d.Text + ":" + d.Texture)));
+            Tap(r);
+        }
+
+        static void Tap(GUIRecord r)
+        {
+            TestWorld.Touch(0, r.Rect.center.x, r.Rect.center.y, TouchPhase.Began);
+            Engine.Step();
+            TestWorld.Touch(0, r.Rect.center.x, r.Rect.center.y, TouchPhase.Ended);
+            Engine.Run(1);
+        }
+
+        [Fact]
+        public void TheRushScreenListsTheRacesOfATownAndBuysALockedOne()
+        {
+            Garage(5000);
+            TapOn("STORY");
+            Race locked = new RaceDAO().GetRaceByOrder(2);
+            Assert.Equal(new[] { "DOWNTOWN", "Main Street", locked.Name, "Central Park" }, GUI.Drawn.Where(d => d.Kind == "Label").Skip(1).Take(4).Select(d => d.Text));
+            Assert.Equal(0, locked.SimpleRaceModeState);
+
+            TapOn(locked.Name);
+            TapOn("# " + locked.Price);
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Accept}").ToUpper());
+
+            Assert.Equal(5000 - locked.Price, new SystemInfoDAO().GetPlayer().Money);
+            Assert.Equal(1, new RaceDAO().GetRaceByOrder(2).SimpleRaceModeState);
+        }
+
+        [Fact]
+        public void StartingARaceShowsItsLoadingScreenThenAsksForTheTrack()
+        {
+            Garage(5000);
+            TapOn("STORY");
+            Race race = new RaceDAO().GetRaceByOrder(1);
+            Tap(GUI.Drawn.SkipWhile(d => d.Text != race.Name).First(d => d.Kind == "Toggle"));
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Race}"));
+
+            // the loading screen with the race's data, then EmptyScene and the interstitial (closed at once), then the track
+            Assert.NotNull(GUI.Drawn.FirstOrDefault(d => d.Texture == "GuiFinal/Loading/Background"));
+            Assert.Subset(GUI.Drawn.Select(d => d.Text).ToHashSet(), new HashSet<string> { "DOWNTOWN", race.Name, "# " + race.HistoryReward,
+                Localize.Instance.LocalizeKey("@{RacePanel.RaceType.SingleRace}").ToUpper() });
+            Engine.Run(5);
+            Assert.Equal("EmptyScene", Application.loadedLevelName);
+            Assert.Equal(Race.RaceType.Simple, SessionManager.Instance.Get<Race>(Constants.RACE).Type);
+            Assert.NotNull(GUI.Drawn.FirstOrDefault(d => d.Text == Localize.Instance.LocalizeKey("@{SceneUtils.CannotDownloadScene_Message}")));
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Ok}"));
+            Engine.Run(5);
+            Assert.Equal("_Garage", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void TheFreeRoamingScreenListsTheTownsAndTheirQuests()
+        {
+            Garage(5000);
+            TapOn("FREE ROAMING");
+
+            Town town = new TownDAO().GetTowns()[0];
+            List<string> texts = GUI.Drawn.Select(d => d.Text).ToList();
+            Assert.Contains(town.Name, texts);
+            foreach (Quest quest in new QuestDAO().GetQuestsByTown(town.Id))
+            {
+                Assert.Contains(Localize.Instance.LocalizeKey("@{FreeRoaming.TownPanel.Quest." + quest.Type + "}"), texts);
+                Assert.Contains("Rewards   # " + quest.Reward + " + " + quest.Xp + "XP", texts);
+            }
+            Assert.False(town.Enabled);
+            Assert.DoesNotContain(Localize.Instance.LocalizeKey("@{Strings.Race}"), texts);
+        }
+
+        [Fact]
+        public void TheFieldSpawnsAndEachCarIsAssembledFromItsParts()
+        {
+            StartedRace(Race.RaceType.Simple);
+
+            List<RusherVehicle> field = Vehicles();
+            Assert.Equal(6, field.Count);
+            Assert.Equal(6, RaceInfo.Instance.VehiclesRunning);
+            RusherVehicle player = field.Single(v => v.name == Constants.PLAYER_GO_NAME);
+            Assert.True(player.IsHuman);
+            Assert.NotNull(player.Get<IRusherVehiclePilot>(TiltToSteerPilot.NAME));
+            Assert.All(field.Where(v => v != player), v => Assert.NotNull(v.Get<RusherVehicleAIPilot>(RusherVehicleAIPilot.NAME)));
+            Assert.All(field, v => Assert.NotNull(v.Get<IRusherVehicleEngine>(RusherVehicleEngine.NAME)));
+            Assert.All(field, v => Assert.Equal("A", v.Get<IRusherVehicleGPS>(RusherVehicleGPS.NAME).GetCurrentWaypoint().path));
+            Assert.Null(GameObject.Find("EliminationRaceMode"));
+        }
+
+        [Fact]
+        public void LapsAndPositionsCountAndTheLastLapFinishesEachCarInTurn()
+        {
+            Race race = StartedRace(Race.RaceType.Simple);
+            Listener listener = Listen();
+            List<RusherVehicle> field = Vehicles();
+            RusherVehicle player = field.Single(v => v.IsHuman);
+            RusherVehicle rival = field.First(v => v.IsIA);
+
+            for (int step = 1; step <= 30; step++)
+            {
+                Drive(player, step);
+                Engine.Step();
+            }
+            LapEvent lap = listener.Heard.OfType<LapEvent>().Single();
+            Assert.Equal(player.gameObject, lap.Vehicle);
+            Assert.Equal(1, lap.Lap);
+            Assert.Equal(1, RaceInfo.Instance.GetPositionRace(player.gameObject));
+            Assert.True(RaceInfo.Instance.IsBehindPlayer(rival));
+
+            for (int step = 1; step <= 30 * race.Laps; step++)
+            {
+                Drive(rival, step);
+                Engine.Step();
+            }
+            Assert.Equal(1, RaceInfo.Instance.GetPositionRace(rival.gameObject));
+            IndividualRaceFinishEvent first = listener.Heard.OfType<IndividualRaceFinishEvent>().Single();
+            Assert.Same(rival, first.Vehicle);
+            Assert.Equal(1, first.Position);
+            Assert.Equal(5, RaceInfo.Instance.VehiclesRunning);
+            Assert.Equal(2, RaceInfo.Instance.GetPositionRace(player.gameObject));
+
+            for (int step = 31; step <= 30 * race.Laps; step++)
+            {
+                Drive(player, step);
+                Engine.Step();
+            }
+            IndividualRaceFinishEvent second = listener.Heard.OfType<IndividualRaceFinishEvent>().Last();
+            Assert.Same(player, second.Vehicle);
+            Assert.Equal(2, second.Position);
+            Assert.True(second.Time > 0);
+        }
+
+        [Fact]
+        public void AFirstPlacePaysTheRewardAndUnlocksTheNextRace()
+        {
+            Race race = StartedRace(Race.RaceType.Simple);
+            EndRaceViewController end = new GameObject("EndRaceViewController").AddComponent<EndRaceViewController>();
+            RusherVehicle player = Vehicles().Single(v => v.IsHuman);
+            float money = new SystemInfoDAO().GetPlayer().Money;
+            List<Race> before = Race.All;
+
+            // as RaceStart hands the player's finish over when its fade ends
+            end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 75f));
+            // the unlock reloads the race list in the background: it lands in this test, not the next one
+            for (int i = 0; i < 500 && ReferenceEquals(Race.All, before); i++) System.Threading.Thread.Sleep(10);
+
+            Assert.Equal(money + race.HistoryReward, new SystemInfoDAO().GetPlayer().Money);
+            Assert.Equal(2, new RaceDAO().GetRace(race.ID).SimpleRaceModeState);
+            Assert.Equal(1, new RaceDAO().GetRaceByOrder(race.Order + 1).SimpleRaceModeState);
+        }
+
+        // The free-roaming town Town01 as its scene holds it: the player's car (as TownSpawner leaves it), the Hud and the
+        // sprint quest's panel (its Quest as serialized there) with its end point; the quest offered to the player is accepted.
+        static RusherVehicle TownWithAcceptedSprint()
+        {
+            NewRace(Race.RaceType.Simple);
+            SessionManager.Instance.Remove(Constants.RACE);
+            BuildVehiclePrefabs();
+            Engine.AddScene("Town01", () =>
+            {
+                new GameObject("GuiManager3D", typeof(Camera), typeof(Fusion.Gui.GuiManager3D));
+                BuildHud();
+                new GameObject("MinimapCamera", typeof(Camera), typeof(MinimapCamera));
+                GameObject camera = new GameObject("Camera", typeof(Camera));
+                camera.tag = "MainCamera";
+                GameObject car = (GameObject)UnityEngine.Object.Instantiate(Prefab(new SystemInfoDAO().GetPlayer().Vehicle.ItemPath + "Race"));
+                car.name = Constants.PLAYER_GO_NAME;
+                car.layer = LayerMask.NameToLayer("Vehicles");
+                car.AddComponent<BoxCollider>();
+                GameObject panel = new GameObject("SprintQuest");
+                panel.SetActive(false);
+                SprintQuestPanel sprint = panel.AddComponent<SprintQuestPanel>();
+                sprint.quest = new QuestDAO().GetQuestByPath("Town01_SprintQuest");
+                Child(panel, "Title").AddComponent<TextMesh>();
+                Child(panel, "Description").AddComponent<TextMesh>();
+                sprint.endPoint = Child(panel, "EndPoint");
+                panel.SetActive(true);
+            });
+            Application.LoadLevel("Town01");
+            Engine.Run(0.2f);
+            RusherVehicle player = GameObject.Find(Constants.PLAYER_GO_NAME).GetComponent<RusherVehicle>();
+            player.Rigidbody.velocity = new Vector3(0, 0, 20);
+            Engine.Step();
+
+            GameObject.Find("SprintQuest").SendMessage("OnTriggerEnter", player.collider);
+            Engine.Run(1f);
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Accept}"));
+            return player;
+        }
+
+        [Fact]
+        public void ASprintQuestIsWonAtTheCheckpointAndPays()
+        {
+            RusherVehicle player = TownWithAcceptedSprint();
+            float money = new SystemInfoDAO().GetPlayer().Money;
+            GameObject checkpoint = new GameObject("Checkpoint", typeof(BoxCollider));
+            checkpoint.layer = LayerMask.NameToLayer("Checkpoint");
+
+            player.SendMessage("OnTriggerEnter", checkpoint.collider);
+
+            Quest quest = new QuestDAO().GetQuestByPath("Town01_SprintQuest");
+            Assert.Equal(2, quest.State);
+            Assert.Equal(money + quest.Reward, new SystemInfoDAO().GetPlayer().Money);
+        }
+
+        [Fact]
+        public void ASprintQuestIsLostWhenItsTimeRunsOut()
+        {
+            TownWithAcceptedSprint();
+            float money = new SystemInfoDAO().GetPlayer().Money;
+            Assert.Equal("SprintQuest", QuestPanel.ActiveQuest.name);
+
+            Engine.Run(new QuestDAO().GetQuestByPath("Town01_SprintQuest").Time);
+
+            Assert.Null(QuestPanel.ActiveQuest);
+            Assert.Equal(0, new QuestDAO().GetQuestByPath("Town01_SprintQuest").State);
+            Assert.Equal(money, new SystemInfoDAO().GetPlayer().Money);
+        }
+
+        [Fact]
+        public void EliminationRemovesTheLastCarEveryTwentyOneSeconds()
+        {
+            StartedRace(Race.RaceType.Elimination);
+            Listener listener = Listen();
+            RusherVehicle player = Vehicles().Single(v => v.IsHuman);
+            for (int step = 1; step <= 15; step++)
+            {
+                Drive(player, step);
+                Engine.Step();
+            }
+            RusherVehicle last = RaceInfo.Instance.GetLastVehicle();
+            Assert.True(last.IsIA);
+
+            Engine.Run(21f);
+
+            Assert.True(last == null);
+            Assert.Equal(5, RaceInfo.Instance.VehiclesRunning);
+            Assert.Equal(5, Vehicles().Count);
+            Assert.Empty(listener.Heard.OfType<IndividualRaceFinishEvent>());
+        }
+    }
+}

@@ -1,0 +1,231 @@
+extern alias host;
+
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using RenreTo.GUI;
+using UnityEngine;
+using Xunit;
+using Scenes = host::Scenes;
+
+namespace Rusher.Tests
+{
+    // The garage's menus as a returning player starts them: the Player's _Garage scene on a prepared data folder.
+    public class MenuTests : IDisposable
+    {
+        string data = Path.Combine(Path.GetTempPath(), "rusher-menu-" + Environment.ProcessId + "-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            Messagebox.Close();
+            NewStoryDialog.Close();
+            EventBus.Instance.UnsubscribeAll();
+            ImprovementsPanel.Destroy();
+            VehicleInfo.instance = null;
+            typeof(Singleton<Fusion.Social.SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++) Thread.Sleep(10);
+        }
+
+        // A player past the tutorial (stories 3, 4, 6, 13 and 14 seen) with the starter car and its first skin applied.
+        Player Prepare(float money)
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            ForgetZombies();
+            Engine.PersistentDataPath = data;
+            Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+            Directory.CreateDirectory(data);
+            GUIManager.RelativeWidth = 1024;
+            GUIManager.RelativeHeight = 768;
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Rusher.db"), Constants.RUSHER_DB, true);
+            PlayerDAO playerDAO = new PlayerDAO();
+            Player player = new Player();
+            playerDAO.Persist(player);
+            new SystemInfoDAO().Persist(new SystemInfo { Player = player });
+            player.Name = "Ana";
+            player.Money = money;
+            player.Xp = 10;
+            player.Vehicle = new VehicleDAO().GetFirstVehicle();
+            playerDAO.Persist(player);
+            playerDAO.Persist(new PlayerItem(player, player.Vehicle));
+            Skin skin = new VehicleDAO().GetVehicleSkins(player.Vehicle)[0];
+            playerDAO.Persist(new PlayerItem(player, skin));
+            playerDAO.Persist(new AppliedItem(player, skin, player.Vehicle), true);
+            foreach (int id in new[] { 3, 4, 6, 13, 14 }) new StoryDAO().Persist(new Story(id));
+            GameInfoDAO gameInfoDAO = new GameInfoDAO();
+            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
+            gameInfo.DeviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+            gameInfo.LastSession = DateTime.Now;
+            gameInfoDAO.Persist(gameInfo);
+            return player;
+        }
+
+        // The last test's widgets and timers, let go while the engine reset, made managers outside the new engine.
+        static void ForgetZombies()
+        {
+            foreach (var f in new[] { typeof(GUIManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
+                typeof(GestureSystem).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
+                typeof(Scheduler).GetField("sharedScheduler", BindingFlags.NonPublic | BindingFlags.Static) })
+                f.SetValue(null, null);
+        }
+
+        // The garage scene, as the splash loads it, and the menu's first seconds.
+        static void StartGarage()
+        {
+            Scenes.Register();
+            Application.LoadLevel("_Garage");
+            Engine.Run(3);
+        }
+
+        static void Tap(float x, float y)
+        {
+            TestWorld.Touch(0, x, y, TouchPhase.Began);
+            Engine.Step();
+            TestWorld.Touch(0, x, y, TouchPhase.Ended);
+            Engine.Step();
+            Engine.Run(1);
+        }
+
+        static GUIRecord Drawn(string textOrTexture)
+        {
+            return GUI.Drawn.FirstOrDefault(r => r.Text == textOrTexture || r.Texture == textOrTexture);
+        }
+
+        static void TapOn(string textOrTexture)
+        {
+            GUIRecord r = Drawn(textOrTexture);
+            Assert.True(r != null, textOrTexture + " is not drawn: " + string.Join(" | ", GUI.Drawn.Select(d => d.Kind + ":" + d.Text + ":" + d.Texture)));
+            Tap(r.Rect.center.x, r.Rect.center.y);
+        }
+
+        static InterfaceManager Menus { get { return (InterfaceManager)UnityEngine.Object.FindObjectOfType(typeof(InterfaceManager)); } }
+
+        // The controllers the three contexts run, topbar, content and bottombar.
+        static string Controllers()
+        {
+            InterfaceManager im = Menus;
+            return string.Join(",", new[] { im.TopbarContext, im.ContentContext, im.BottombarContext }.Select(c => c.GetCurrentController() == null ? "-" : c.GetCurrentController().GetType().Name));
+        }
+
+        [Fact]
+        public void MainMenuIsDrawnAndItsButtonsMoveTheThreeContextsTogether()
+        {
+            Prepare(15000);
+            StartGarage();
+            Assert.NotNull(Drawn("Ana"));
+            Assert.NotNull(Drawn("15000"));
+            Assert.NotNull(Drawn("BULLDOG RT"));
+            Assert.Equal("TopbarController,ContentMainController,BottombarMainController", Controllers());
+
+            TapOn("GARAGE");
+            Assert.Equal("TopbarController,ContentGarageController,BottombarGarageController", Controllers());
+            TapOn("GuiFinal/MainMenu/Back");
+            Engine.Run(1);
+            Assert.Equal("TopbarController,ContentMainController,BottombarMainController", Controllers());
+
+            TapOn("GuiFinal/MainMenu/Options");
+            Assert.Equal("TopBarOptionsController,ContentOptionsController,BottombarOptionsController", Controllers());
+            TapOn("GuiFinal/MainMenu/Back");
+            Engine.Run(1);
+            Assert.Equal("TopbarController,ContentMainController,BottombarMainController", Controllers());
+        }
+
+        [Fact]
+        public void ANewNameIsPersisted()
+        {
+            Prepare(15000);
+            StartGarage();
+            TapOn("Ana");
+            // the name dialog: SKIP the sign-in, type the name, NEXT
+            Tap(904, 405);
+            Tap(500, 340);
+            HostInput.Type("Bea");
+            Engine.Run(0.5f);
+            Tap(904, 405);
+            Engine.Run(1);
+            Assert.Equal("Bea", new SystemInfoDAO().GetPlayer().Name);
+            Assert.NotNull(Drawn("Bea"));
+        }
+
+        [Fact]
+        public void GarageShowsTheNextVehicleWithItsPriceAndBuysItWithEnoughMoney()
+        {
+            Player player = Prepare(30000);
+            StartGarage();
+            TapOn("GARAGE");
+            TapOn("GuiFinal/MainMenu/ArrowRight");
+            Vehicle next = new VehicleDAO().GetVehicleByName("Bulldog RT Turbo");
+            TapOn("# " + next.Price);
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Accept}").ToUpper());
+            Player read = new SystemInfoDAO().GetPlayer();
+            Assert.Equal(30000 - next.Price, read.Money);
+            Assert.True(new PlayerDAO().IsMyOwn(read, next));
+            Assert.Equal(next.Name, read.Vehicle.Name);
+        }
+
+        [Fact]
+        public void GarageRefusesAVehicleThePlayerCannotPay()
+        {
+            Prepare(1000);
+            StartGarage();
+            TapOn("GARAGE");
+            TapOn("GuiFinal/MainMenu/ArrowRight");
+            Vehicle next = new VehicleDAO().GetVehicleByName("Bulldog RT Turbo");
+            TapOn("# " + next.Price);
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Accept}").ToUpper());
+            Player read = new SystemInfoDAO().GetPlayer();
+            Assert.Equal(1000f, read.Money);
+            Assert.False(new PlayerDAO().IsMyOwn(read, next));
+            Assert.NotNull(Drawn(Localize.Instance.LocalizeKey("@{Garage.Buy.VehicleTitle}")));
+        }
+
+        [Fact]
+        public void AnImprovementBoughtIsAppliedAndPaid()
+        {
+            Player player = Prepare(15000);
+            StartGarage();
+            TapOn("GARAGE");
+            TapOn(Localize.Instance.LocalizeKey("@{Garage.Improvements}"));
+            Item nitro = new VehicleDAO().GetItemsByVehicleAndCategory(player.Vehicle, new CategoryDAO().GetNitroCategory())[0];
+            Assert.NotNull(Drawn("# " + nitro.Price));
+            GUIRecord buy = GUI.Drawn.First(r => r.Text == Localize.Instance.LocalizeKey("@{ImprovementsPanel.Buy}"));
+            Tap(buy.Rect.center.x, buy.Rect.center.y);
+            Player read = new SystemInfoDAO().GetPlayer();
+            Assert.Equal(15000 - nitro.Price, read.Money);
+            Assert.True(new PlayerDAO().IsMyOwn(read, nitro));
+            Assert.Contains(new PlayerDAO().GetAppliedVehicleItems(read, read.Vehicle), i => i.ID == nitro.ID);
+        }
+
+        [Fact]
+        public void AChangedSettingIsInTheDatabaseAfterARestart()
+        {
+            Prepare(15000);
+            StartGarage();
+            TapOn("GuiFinal/MainMenu/Options");
+            TapOn("MPH");
+            Assert.Equal(SystemInfo.MeasureUnits.Imperial, new SystemInfoDAO().GetSystemInfo().MeasureUnit);
+            TestWorld.Start(TestWorld.GameAssets);
+            ForgetZombies();
+            Engine.PersistentDataPath = data;
+            StartGarage();
+            Assert.Equal(SystemInfo.MeasureUnits.Imperial, new SystemInfoDAO().GetSystemInfo().MeasureUnit);
+        }
+
+        [Fact]
+        public void TheFirstStartOfADayPaysTheDailyRewardAndSaysSo()
+        {
+            Prepare(15000);
+            GameInfoDAO gameInfoDAO = new GameInfoDAO();
+            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
+            gameInfo.LastSession = DateTime.Now.AddDays(-1);
+            gameInfo.Daily = 1;
+            gameInfoDAO.Persist(gameInfo);
+            StartGarage();
+            Engine.Run(4);
+            Assert.Equal(2, gameInfoDAO.GetGameInfo().Daily);
+            Assert.Equal(15000f + 4000, new SystemInfoDAO().GetPlayer().Money);
+            Assert.NotNull(Drawn(Localize.Instance.LocalizeKey("@{DailyReward.Title}")));
+        }
+    }
+}

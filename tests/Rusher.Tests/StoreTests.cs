@@ -1,0 +1,283 @@
+extern alias host;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using RenreTo.GUI;
+using UnityEngine;
+using Xunit;
+using Scenes = host::Scenes;
+
+namespace Rusher.Tests
+{
+    // The store and the paintshop of the garage, as a returning player reaches them (the _Garage scene, as MenuTests starts it).
+    public class StoreTests : IDisposable
+    {
+        string data = Path.Combine(Path.GetTempPath(), "rusher-store-" + Environment.ProcessId + "-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            GoogleIAB.AnswerPaid(false);
+            LayersPanel.Destroy();
+            ColorPicker.Destroy();
+            SkinsPanel.Destroy();
+            VinylsPanel.Destroy();
+            Messagebox.Close();
+            NewStoryDialog.Close();
+            EventBus.Instance.UnsubscribeAll();
+            ImprovementsPanel.Destroy();
+            VehicleInfo.instance = null;
+            typeof(Singleton<Fusion.Social.SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++) Thread.Sleep(10);
+        }
+
+        // A player past the tutorial (stories 3, 4, 6, 13 and 14 seen) with the starter car and its first skin applied.
+        Player Prepare(float money)
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            ForgetZombies();
+            Engine.PersistentDataPath = data;
+            Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+            Directory.CreateDirectory(data);
+            GUIManager.RelativeWidth = 1024;
+            GUIManager.RelativeHeight = 768;
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Rusher.db"), Constants.RUSHER_DB, true);
+            PlayerDAO playerDAO = new PlayerDAO();
+            Player player = new Player();
+            playerDAO.Persist(player);
+            new SystemInfoDAO().Persist(new SystemInfo { Player = player });
+            player.Name = "Ana";
+            player.Money = money;
+            player.Xp = 10;
+            player.Vehicle = new VehicleDAO().GetFirstVehicle();
+            playerDAO.Persist(player);
+            playerDAO.Persist(new PlayerItem(player, player.Vehicle));
+            Skin skin = new VehicleDAO().GetVehicleSkins(player.Vehicle)[0];
+            playerDAO.Persist(new PlayerItem(player, skin));
+            playerDAO.Persist(new AppliedItem(player, skin, player.Vehicle), true);
+            foreach (int id in new[] { 3, 4, 6, 13, 14 }) new StoryDAO().Persist(new Story(id));
+            GameInfoDAO gameInfoDAO = new GameInfoDAO();
+            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
+            gameInfo.DeviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+            gameInfo.LastSession = DateTime.Now;
+            gameInfoDAO.Persist(gameInfo);
+            // the vehicle's skins, as the first start imports them into the data folder
+            foreach (Item s in new List<Item>(new VehicleDAO().GetVehicleSkins(player.Vehicle)) { new VehicleDAO().GetDefaultSkin(player.Vehicle) })
+            {
+                string png = Path.Combine(data, s.ItemPath);
+                Directory.CreateDirectory(Path.GetDirectoryName(png));
+                File.WriteAllBytes(png, new Texture2D(8, 8).EncodeToPNG());
+            }
+            return player;
+        }
+
+        // The last test's widgets and timers, let go while the engine reset, made managers outside the new engine.
+        static void ForgetZombies()
+        {
+            foreach (var f in new[] { typeof(GUIManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
+                typeof(GestureSystem).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
+                typeof(Scheduler).GetField("sharedScheduler", BindingFlags.NonPublic | BindingFlags.Static) })
+                f.SetValue(null, null);
+        }
+
+        // The garage scene, as the splash loads it, and the menu's first seconds.
+        static void StartGarage()
+        {
+            Scenes.Register();
+            Application.LoadLevel("_Garage");
+            Engine.Run(3);
+        }
+
+        static void Tap(float x, float y)
+        {
+            TestWorld.Touch(0, x, y, TouchPhase.Began);
+            Engine.Step();
+            TestWorld.Touch(0, x, y, TouchPhase.Ended);
+            Engine.Step();
+            Engine.Run(1);
+        }
+
+        static GUIRecord Drawn(string textOrTexture)
+        {
+            return GUI.Drawn.FirstOrDefault(r => r.Text == textOrTexture || r.Texture == textOrTexture);
+        }
+
+        static void TapOn(string textOrTexture)
+        {
+            GUIRecord r = Drawn(textOrTexture);
+            Assert.True(r != null, textOrTexture + " is not drawn: " + string.Join(" | ", GUI.Drawn.Select(d => d.Kind + ":" + d.Text + ":" + d.Texture)));
+            Tap(r.Rect.center.x, r.Rect.center.y);
+        }
+
+        static InterfaceManager Menus { get { return (InterfaceManager)UnityEngine.Object.FindObjectOfType(typeof(InterfaceManager)); } }
+
+        // The controllers the three contexts run, topbar, content and bottombar.
+        static string Controllers()
+        {
+            InterfaceManager im = Menus;
+            return string.Join(",", new[] { im.TopbarContext, im.ContentContext, im.BottombarContext }.Select(c => c.GetCurrentController() == null ? "-" : c.GetCurrentController().GetType().Name));
+        }
+
+
+        static void OpenStore()
+        {
+            StartGarage();
+            TapOn("GuiFinal/MainMenu/Store");
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Ok}").ToUpper());
+        }
+
+        // The pack's BUY button, on the first page of the store.
+        static void TapBuy(string pack)
+        {
+            GUIRecord title = Drawn(pack);
+            GUIRecord buy = GUI.Drawn.First(r => r.Kind == "Button" && r.Text == "BUY" && r.Rect.x > title.Rect.x && r.Rect.x < title.Rect.xMax);
+            Tap(buy.Rect.center.x, buy.Rect.center.y);
+            Engine.Run(1.5f);
+        }
+
+        static void Drag(float fromX, float toX, float y)
+        {
+            TestWorld.Touch(0, fromX, y, TouchPhase.Began);
+            Engine.Step();
+            for (int i = 1; i <= 10; i++)
+            {
+                TestWorld.Touch(0, fromX + (toX - fromX) * i / 10, y, TouchPhase.Moved);
+                Engine.Step();
+            }
+            TestWorld.Touch(0, toX, y, TouchPhase.Ended);
+            Engine.Step();
+            Engine.Run(1);
+        }
+
+        static void OpenPaintshop()
+        {
+            StartGarage();
+            TapOn("GARAGE");
+            TapOn(Localize.Instance.LocalizeKey("@{Garage.Paintshop}"));
+        }
+
+        static Customizer Customizer
+        {
+            get { return (Customizer)typeof(ContentPaintshopController).GetField("customizer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Menus.ContentContext.GetCurrentController()); }
+        }
+
+        static string Accept { get { return Localize.Instance.LocalizeKey("@{Strings.Accept}").ToUpper(); } }
+
+        [Fact]
+        public void StoreListsThePacksAndAnUnpaidPurchaseChangesNothing()
+        {
+            Player player = Prepare(15000);
+            OpenStore();
+            foreach (Item pack in new StoreDAO().GetAllPacks().Take(3))
+            {
+                Assert.NotNull(Drawn(pack.Name));
+                Assert.NotNull(Drawn("$" + pack.Price));
+            }
+
+            TapBuy("GOLD Experience");
+            Assert.Equal(15000f, new SystemInfoDAO().GetPlayer().Money);
+            Assert.False(new StoreDAO().IsGold());
+            Assert.Contains(Engine.Logged, l => l.StartsWith("In-app purchase failed"));
+
+            TapOn(Localize.Instance.LocalizeKey("@{Store.RemoveAdsButton}"));
+            Assert.NotNull(Drawn(Localize.Instance.LocalizeKey("@{Store.RemoveAds}")));
+            Assert.False(new GameInfoDAO().GetGameInfo().RemoveAdvertising);
+        }
+
+        [Fact]
+        public void APaidPackGrantsItsMoneyAndItemsAndRemovesAds()
+        {
+            Prepare(15000);
+            GoogleIAB.AnswerPaid(true);
+            OpenStore();
+            TapBuy("GOLD Experience");
+            Assert.True(new StoreDAO().IsGold());
+            Assert.True(new GameInfoDAO().GetGameInfo().RemoveAdvertising);
+
+            Drag(900, 100, 300);
+            TapBuy("Money Pack S");
+            Assert.Equal(15000f + 50000, new SystemInfoDAO().GetPlayer().Money);
+        }
+
+        [Fact]
+        public void AColourPickedIsAppliedToTheSelectedLayer()
+        {
+            Player player = Prepare(15000);
+            OpenPaintshop();
+            TapOn("GuiFinal/MainMenu/LayersButton");
+            TapOn("GuiFinal/Paint/CarLayer");
+            GUIRecord first = GUI.Drawn.First(r => r.Texture == "GuiFinal/Paint/ColorSlotReflect");
+            Tap(first.Rect.center.x, first.Rect.center.y);
+            Assert.Equal(new ColorDAO().GetColors(player.Vehicle)[0].Color, Customizer.BaseColor);
+        }
+
+        // The skins list's first BUY (the vehicle's second skin, the first is owned), then ACCEPT.
+        static Skin BuySecondSkin(Player player)
+        {
+            Skin second = new VehicleDAO().GetVehicleSkins(player.Vehicle)[1];
+            OpenPaintshop();
+            TapOn("GuiFinal/MainMenu/SkinsButton");
+            Assert.NotNull(Drawn("# " + second.Price));
+            GUIRecord buy = GUI.Drawn.First(r => r.Kind == "Button" && r.Text == "BUY");
+            Tap(buy.Rect.center.x, buy.Rect.center.y);
+            TapOn(Accept);
+            return second;
+        }
+
+        [Fact]
+        public void ASkinBoughtIsPaidAndOwned()
+        {
+            Player player = Prepare(15000);
+            Skin second = BuySecondSkin(player);
+            Player read = new SystemInfoDAO().GetPlayer();
+            Assert.Equal(15000 - second.Price, read.Money);
+            Assert.True(new PlayerDAO().IsMyOwn(read, second));
+        }
+
+        [Fact]
+        public void ASkinThePlayerCannotPayIsRefused()
+        {
+            Player player = Prepare(1000);
+            Skin second = BuySecondSkin(player);
+            Player read = new SystemInfoDAO().GetPlayer();
+            Assert.Equal(1000f, read.Money);
+            Assert.False(new PlayerDAO().IsMyOwn(read, second));
+            Assert.NotNull(Drawn(Localize.Instance.LocalizeKey("@{SkinsPanel.Buy.SkinTitle}")));
+        }
+
+        [Fact]
+        public void ACustomSkinSavedIsWrittenAndListedAndDeletingItRemovesBoth()
+        {
+            Player player = Prepare(15000);
+            int before = new VehicleDAO().GetVehicleSkins(player.Vehicle).Count;
+            OpenPaintshop();
+            TapOn("GuiFinal/MainMenu/LayersButton");
+            TapOn("GuiFinal/Paint/CarLayer");
+            GUIRecord first = GUI.Drawn.First(r => r.Texture == "GuiFinal/Paint/ColorSlotReflect");
+            Tap(first.Rect.center.x, first.Rect.center.y);
+            TapOn("GuiFinal/MainMenu/SkinsButton");
+            TapOn(Accept);
+            Engine.Run(1);
+
+            List<Skin> skins = new VehicleDAO().GetVehicleSkins(player.Vehicle);
+            Assert.Equal(before + 1, skins.Count);
+            Skin custom = skins.Last();
+            Assert.EndsWith("Custom", custom.Name);
+            string png = Path.Combine(data, custom.ItemPath);
+            Assert.True(File.Exists(png), png);
+            // saved, the paintshop goes back to the garage; the skins list, opened again, shows it with its delete button
+            TapOn(Localize.Instance.LocalizeKey("@{Garage.Paintshop}"));
+            TapOn("GuiFinal/MainMenu/SkinsButton");
+            Assert.NotNull(Drawn(Localize.Instance.LocalizeKey("@{SkinsPanel.Delete}")));
+
+            TapOn(Localize.Instance.LocalizeKey("@{SkinsPanel.Delete}"));
+            TapOn(Accept);
+            Assert.False(File.Exists(png));
+            Assert.Equal(before, new VehicleDAO().GetVehicleSkins(player.Vehicle).Count);
+        }
+
+    }
+}
