@@ -3,7 +3,6 @@ using UnityEngine;
 using RenreTo;
 using RenreTo.GUI;
 using RenreTo.Gestures;
-using RenreTo.GUI.TweenUi;
 
 public class ScrolleablePanel : ScrollView
 {
