@@ -329,6 +329,45 @@ namespace Rusher.Tests
             Assert.Equal("TopbarController,ContentMainController,BottombarMainController", Controllers());
         }
 
+        // A challenge race ends for the human player's car (the end-race view, the race's camera, the car as the track holds them).
+        [Fact]
+        public void AChallengeRaceStoresTheGhostAndCreatesTheChallengeAndTheAnswerCompletesAndSettlesIt()
+        {
+            FreshPlayer(15000);
+            ISocialPlatform platform = SignedInPlatform();
+            SessionManager.Instance.Set(Constants.RACE, new RaceDAO().GetRaces()[0]);
+            new GameObject("Camera", typeof(Camera), typeof(ChaseCam), typeof(CameraSwitch)).tag = "MainCamera";
+            RusherVehicle car = new GameObject(Constants.PLAYER_GO_NAME, typeof(Rigidbody), typeof(RusherVehicle)).GetComponent<RusherVehicle>();
+            car.enabled = false;
+            EndRaceViewController end = new GameObject("EndRaceViewController").AddComponent<EndRaceViewController>();
+
+            // The challenger's race, recorded as RaceStart records it.
+            AsyncChallenge sent = new AsyncChallenge(new SocialUser("f1", "Facebook"), Constants.ASYNC_CHALLENGE_RUSHER_GAME_CODE) { Prize = 2000 };
+            SessionManager.Instance.Set(Constants.CHALLENGE_DATA, sent);
+            car.gameObject.AddComponent<RaceHistory>().Start();
+            for (int i = 0; i < 20; i++)
+            {
+                car.transform.position = new Vector3(0, 0, i);
+                Engine.Step();
+                Thread.Sleep(2);
+            }
+            end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(car, 1, 75f));
+            StepUntil(() => sent.Id == 0);
+            byte[] ghost = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"));
+            Assert.NotEmpty(ghost);
+            Assert.Equal(ghost, sent.GetMetadata<byte[]>(Constants.ASYNC_CHALLENGE_GHOST));
+            Assert.Equal("75", sent.GetMetadata<string>(Constants.ASYNC_CHALLENGE_CHALLENGER_TIME));
+            Assert.Equal(AsyncChallengeState.Pending, PendingChallenge(platform).State);
+
+            // A friend's challenge (challenger's time 61.5, bet 2000), accepted and answered in 60 seconds.
+            AsyncChallenge received = FromAFriend(platform);
+            received.Accept(ok => Assert.True(ok));
+            SessionManager.Instance.Set(Constants.CHALLENGE_DATA, received);
+            end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(car, 1, 60f));
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "c_GH01UNK07.bin")));
+            StepUntil(() => new SystemInfoDAO().GetPlayer().Money == 15000 + 2 * 2000);
+        }
+
         [Fact]
         public void TheMultiplayerEntrySaysComingSoonAndItsScreensBindAndDrawThroughTheirStates()
         {

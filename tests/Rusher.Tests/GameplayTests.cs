@@ -151,12 +151,13 @@ namespace Rusher.Tests
         }
 
         // A race of the given type, spawned and started as RaceStart starts it when its intro ends.
-        static Race StartedRace(Race.RaceType type)
+        static Race StartedRace(Race.RaceType type, bool introRaceSeen = false)
         {
             Race race = NewRace(type);
+            if (introRaceSeen) new StoryDAO().Persist(new Story(2));
             BuildVehiclePrefabs();
-            BuildTrack();
-            BuildLogic();
+            Engine.AddScene("Track", () => { BuildTrack(); BuildLogic(); });
+            Application.LoadLevel("Track");
             Engine.Run(0.2f);
             RaceInfo.Instance.StartRace();
             return race;
@@ -465,6 +466,81 @@ namespace Rusher.Tests
             Assert.Equal(5, RaceInfo.Instance.VehiclesRunning);
             Assert.Equal(5, Vehicles().Count);
             Assert.Empty(listener.Heard.OfType<IndividualRaceFinishEvent>());
+        }
+
+        [Fact]
+        public void ThePauseMenuPausesResumesAndGoesBackToTheGarage()
+        {
+            StartedRace(Race.RaceType.Simple, true);
+            // the track's minimap camera and the music player kept since the splash
+            new GameObject("MinimapCamera", typeof(Camera), typeof(MinimapCamera));
+            new GameObject("_Music").AddComponent<MusicManager>();
+            Engine.Step();
+            // as RaceStart shows the Hud when its intro ends
+            Hud.Instance.enabled = true;
+            Hud.Instance.ShowHud();
+            host::Scenes.Register();
+            List<object> pauses = new List<object>();
+            PauseListener listener = new PauseListener { Heard = pauses };
+            EventBus.Instance.Subscribe<PauseEvent>(listener);
+
+            HostInput.Key(KeyCode.Escape);
+            Engine.Run(1);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(((PauseEvent)pauses.Single()).PausedGame);
+            TapOn(Localize.Instance.LocalizeKey("@{Pause.Resume}"));
+            Engine.Run(1);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(((PauseEvent)pauses.Last()).PausedGame);
+
+            HostInput.Key(KeyCode.Escape);
+            Engine.Run(1);
+            TapOn(Localize.Instance.LocalizeKey("@{Pause.Menu}"));
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Accept}").ToUpper());
+            Engine.Run(5);
+            Assert.Null(SessionManager.Instance.Get<Race>(Constants.RACE));
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal("_Garage", Application.loadedLevelName);
+        }
+
+        class PauseListener
+        {
+            public List<object> Heard;
+            void OnPauseEvent(object source, PauseEvent e) { Heard.Add(e); }
+        }
+
+        static float Achievement(int id)
+        {
+            RenreTo.Persistence.DBManager db = new RenreTo.Persistence.DBManager(Constants.RUSHER_DB, false);
+            DBAchievement stored = db.FindOne<DBAchievement>("id = " + id);
+            db.Disconnect();
+            return stored.Progress;
+        }
+
+        [Fact]
+        public void TheIntroRaceEndsWithItsStoryAndGoesToTheGarage()
+        {
+            StartedRace(Race.RaceType.SimpleIntro);
+            host::Scenes.Register();
+            new GameObject("EndIntroRaceViewController").AddComponent<EndIntroRaceViewController>();
+            RusherVehicle player = Vehicles().Single(v => v.IsHuman);
+            float progress24 = Achievement(24);
+
+            // as RaceStart hands the player's finish over when its fade ends, before story 2 is seen
+            EndIntroRaceViewController.Instance.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 75f));
+            Assert.Equal(100f, Achievement(1));
+            Assert.Equal(progress24 + 3.45, Achievement(24), 2);
+            Assert.Null(new StoryDAO().GetStory(2));
+            Engine.Run(3);
+            string next = Localize.Instance.LocalizeKey("@{Strings.Next}"), ok = Localize.Instance.LocalizeKey("@{Strings.Ok}");
+            for (int i = 0; i < 5 && GUI.Drawn.Any(d => d.Text == next || d.Text == ok); i++)
+            {
+                TapOn(GUI.Drawn.Any(d => d.Text == next) ? next : ok);
+            }
+
+            Assert.NotNull(new StoryDAO().GetStory(2));
+            Assert.Null(SessionManager.Instance.Get<Race>(Constants.RACE));
+            Assert.Equal("_Garage", Application.loadedLevelName);
         }
     }
 }

@@ -1,11 +1,16 @@
+extern alias host;
+
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Fusion.Social;
 using GooglePlayGames;
+using RenreTo.GUI;
 using UnityEngine;
 using Xunit;
+using Scenes = host::Scenes;
 
 namespace Rusher.Tests
 {
@@ -13,14 +18,17 @@ namespace Rusher.Tests
     // are the stand-ins in stubs/, which keep what they are told under the data folder.
     public class SocialTests : IDisposable
     {
-        // The platform Startup registers for Android, registered once a process as SocialManager keeps it.
-        static GoogleGamesPlatform google;
-
-        // Sign out of the plugin (its session outlives the engine's reset) and let the row checks the DAOs queued on the
-        // worker threads start before the next test runs.
+        // Sign out of the plugin (its session outlives the engine's reset), close what the menus leave open, forget the
+        // platforms Startup registered (a new run is a new process) and let the DAOs' row checks start.
         public void Dispose()
         {
-            if (google != null && google.IsLoggedIn()) google.Logout();
+            PlayGamesPlatform.Instance.SignOut();
+            Messagebox.Close();
+            NewStoryDialog.Close();
+            EventBus.Instance.UnsubscribeAll();
+            ImprovementsPanel.Destroy();
+            VehicleInfo.instance = null;
+            typeof(Singleton<SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++)
             {
                 Thread.Sleep(10);
@@ -43,12 +51,8 @@ namespace Rusher.Tests
             player.Name = "Ana";
             player.Vehicle = new VehicleDAO().GetFirstVehicle();
             playerDAO.Persist(player);
-            if (google == null)
-            {
-                google = new GoogleGamesPlatform();
-                Singleton<SocialManager>.Instance.Register(google);
-            }
-            if (google.IsLoggedIn()) google.Logout();
+            GoogleGamesPlatform google = new GoogleGamesPlatform();
+            Singleton<SocialManager>.Instance.Register(google);
             if (signedIn) google.Login(null);
             return google;
         }
@@ -60,25 +64,20 @@ namespace Rusher.Tests
             return progress;
         }
 
+        // The achievement's progress as the database keeps it.
+        static float Stored(int id)
+        {
+            RenreTo.Persistence.DBManager db = new RenreTo.Persistence.DBManager(Constants.RUSHER_DB, false);
+            DBAchievement stored = db.FindOne<DBAchievement>("id = " + id);
+            db.Disconnect();
+            return stored.Progress;
+        }
+
         static long Score(string leaderboard)
         {
             long score = 0;
             PlayGamesPlatform.Instance.LoadScores(leaderboard, s => score = s.Length > 0 ? s[0].value : 0);
             return score;
-        }
-
-        [Fact]
-        public void RestartSignsInAgainWhereItWasSignedIn()
-        {
-            FreshGame(true);
-            Assert.Equal(1, PlayerPrefs.GetInt("GooglePlus"));
-            PlayGamesPlatform.Instance.SignOut(); // the new process's plugin has no session yet
-
-            GoogleGamesPlatform afterRestart = new GoogleGamesPlatform();
-            afterRestart.Init();
-
-            Assert.True(afterRestart.IsLoggedIn());
-            Assert.Equal("Local User", afterRestart.GetUser().UserName);
         }
 
         [Fact]
@@ -89,10 +88,7 @@ namespace Rusher.Tests
 
             new StoreDAO().MakeMeWithThepack("GOLD Experience");
 
-            RenreTo.Persistence.DBManager db = new RenreTo.Persistence.DBManager(Constants.RUSHER_DB, false);
-            DBAchievement stored = db.FindOne<DBAchievement>("id = 17");
-            db.Disconnect();
-            Assert.Equal(100f, stored.Progress);
+            Assert.Equal(100f, Stored(17));
             Assert.Equal(100, Reported("rusher_achievement_17"));
             Assert.True(Score("rusher_leaderboard_01") >= before + 2500);
         }
@@ -121,19 +117,6 @@ namespace Rusher.Tests
         }
 
         [Fact]
-        public void SharingAScreenshotPostsAnImage()
-        {
-            GoogleGamesPlatform platform = FreshGame(true);
-
-            Publisher().Publish("Look at my car", platform);
-            Engine.Run(4f);
-
-            string image = Assert.Single(Posted());
-            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4));
-            Assert.Equal("Ana", GameObject.Find("Name").GetComponent<TextMesh>().text);
-        }
-
-        [Fact]
         public void SharingWhileSignedOutPostsNothing()
         {
             GoogleGamesPlatform platform = FreshGame(false);
@@ -144,6 +127,122 @@ namespace Rusher.Tests
 
             Assert.Empty(Posted());
             Assert.True(publisher.mainCamera.enabled);
+        }
+
+        // The garage as the Player starts it for a returning player (the tutorial's stories seen, as it leaves them), on a new data folder, signed in
+        // to Google+ at the last run or not (the platform keeps that in PlayerPrefs).
+        static string ReturningPlayer(bool wasSignedIn)
+        {
+            FreshGame(false);
+            PlayerDAO playerDAO = new PlayerDAO();
+            Player player = new SystemInfoDAO().GetPlayer();
+            playerDAO.Persist(new PlayerItem(player, player.Vehicle));
+            Skin skin = new VehicleDAO().GetVehicleSkins(player.Vehicle)[0];
+            playerDAO.Persist(new PlayerItem(player, skin));
+            playerDAO.Persist(new AppliedItem(player, skin, player.Vehicle), true);
+            foreach (int id in new[] { 3, 4, 5, 6 }) new StoryDAO().Persist(new Story(id));
+            GameInfoDAO gameInfoDAO = new GameInfoDAO();
+            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
+            gameInfo.DeviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+            gameInfo.LastSession = DateTime.Now;
+            gameInfoDAO.Persist(gameInfo);
+            PlayerPrefs.SetInt("GooglePlus", wasSignedIn ? 1 : 0);
+            typeof(Singleton<SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            StartGarage();
+            return Application.persistentDataPath;
+        }
+
+        // A run of the Player up to the garage (the splash registers the platforms): the last run's managers are gone with its process.
+        static void StartGarage()
+        {
+            foreach (var f in new[] { typeof(GUIManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
+                typeof(GestureSystem).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
+                typeof(Scheduler).GetField("sharedScheduler", BindingFlags.NonPublic | BindingFlags.Static) })
+                f.SetValue(null, null);
+            GUIManager.RelativeWidth = 1024;
+            GUIManager.RelativeHeight = 768;
+            Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+            string splashScene = Scenes.SplashScene;
+            Scenes.SplashScene = "_Garage";
+            Scenes.Register();
+            Application.LoadLevel(0);
+            Engine.Run(4);
+            Scenes.SplashScene = splashScene;
+        }
+
+        static void TapOn(string textOrTexture)
+        {
+            GUIRecord r = GUI.Drawn.FirstOrDefault(d => d.Text == textOrTexture || d.Texture == textOrTexture);
+            Assert.True(r != null, textOrTexture + " is not drawn: " + string.Join(" | ", GUI.Drawn.Select(d => d.Kind + ":" + d.Text + ":" + d.Texture)) + string.Join("\n", Engine.Logged.Where(l => l.StartsWith("Error")).Take(3)));
+            TestWorld.Touch(0, r.Rect.center.x, r.Rect.center.y, TouchPhase.Began);
+            Engine.Step();
+            TestWorld.Touch(0, r.Rect.center.x, r.Rect.center.y, TouchPhase.Ended);
+            Engine.Step();
+            Engine.Run(2);
+        }
+
+        // The top bar's Share, then Google+ among the platforms: its share screen.
+        static void OpenGoogleShareScreen()
+        {
+            TapOn("GuiFinal/MainMenu/Share");
+            TapOn("GuiFinal/Social/googleplus");
+            Assert.NotNull(GUI.Drawn.FirstOrDefault(d => d.Text == "GooglePlus"));
+        }
+
+        static bool SignedInShown()
+        {
+            return GUI.Drawn.Single(d => d.Kind == "Toggle" && d.Text == "Signed in").On;
+        }
+
+        [Fact]
+        public void TheShareScreenSignsInAndOutAndARestartSignsInAgain()
+        {
+            string data = ReturningPlayer(false);
+            OpenGoogleShareScreen();
+            Assert.False(SignedInShown());
+
+            TapOn("Signed in");
+            Assert.True(SignedInShown());
+
+            PlayGamesPlatform.Instance.SignOut(); // the plugin of the next run has no session yet
+            TestWorld.Start(TestWorld.GameAssets);
+            Engine.PersistentDataPath = data;
+            typeof(Singleton<SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            StartGarage();
+            OpenGoogleShareScreen();
+            Assert.True(SignedInShown());
+
+            TapOn("Signed in");
+            Assert.False(SignedInShown());
+            Assert.False(PlayGamesPlatform.Instance.IsAuthenticated());
+        }
+
+        [Fact]
+        public void AnAchievementEarnedSignedOutIsReportedAtTheNextSignIn()
+        {
+            ReturningPlayer(false);
+            TapOn("GuiFinal/MainMenu/Store");
+            TapOn("GuiFinal/MainMenu/Back"); // leaving the store without buying: "just looking" +20%
+            Assert.Equal(20f, Stored(20));
+            Assert.Equal(-1, Reported("rusher_achievement_20"));
+
+            OpenGoogleShareScreen();
+            TapOn("Signed in");
+
+            Assert.Equal(20, Reported("rusher_achievement_20"));
+        }
+
+        [Fact]
+        public void AScreenshotFromTheTopBarIsPostedThroughThePickedPlatform()
+        {
+            ReturningPlayer(true);
+            TapOn("GuiFinal/MainMenu/ScreenshotPublisher");
+            TapOn("GuiFinal/Social/googleplus");
+            Engine.Run(3);
+
+            string image = Assert.Single(Posted());
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4));
+            Assert.Equal(100f, Stored(26));
         }
 
         // Taps the button MainSteam drew with that text.

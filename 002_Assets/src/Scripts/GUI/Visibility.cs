@@ -4,7 +4,7 @@ namespace RenreTo.GUI {
   public enum Visibility {
     Visible,                                      //!< The widget is drawn.
     Invisible,                                    //!< The widget is not drawn.
-    Gone,                                         //!< The widget is not drawn (Android's GONE).
+    Gone = Invisible,                             //!< Not drawn; callers test a faded-out (Gone) panel as Hidden to show it again.
     DESTROY,                                      //!< The widget is not drawn and is to be discarded by its owner.
 
     VISIBLE = Visible,

@@ -432,6 +432,8 @@ public class EndRaceViewController : MonoBehaviour
 				restartButtonStyle.normal.background = Resources.Load("GuiFinal/EndRace/ReplayButtonDisabled", typeof(Texture2D)) as Texture2D;
 				restartButtonStyle.active.background = restartButtonStyle.normal.background;
 				this.restartRaceButton.SetStyle(restartButtonStyle);
+
+				SendChallengeResult(asyncChallenge, evt);
 			}
 			
 			if(!SessionManager.Instance.Get<bool>(Constants.QUICKRACE) && asyncChallenge == null)
@@ -462,6 +464,29 @@ public class EndRaceViewController : MonoBehaviour
 			SendTracksFlag();
 
 			ShowFinished(null, asyncChallenge);
+		}
+	}
+
+	// Desafiante: guarda o fantasma e cria o desafio; desafiado: completa o desafio e recebe o premio (ou a aposta de volta)
+	private void SendChallengeResult(AsyncChallenge challenge, IndividualRaceFinishEvent evt)
+	{
+		if (challenge.IsChallenger)
+		{
+			challenge.SetMetadata(Constants.ASYNC_CHALLENGE_CHALLENGER_TIME, evt.Time.ToString());
+			evt.Vehicle.Transform.gameObject.GetComponent<RaceHistory>().Stop(() => {
+				challenge.SetMetadata(Constants.ASYNC_CHALLENGE_GHOST, System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "GH01UNK07.bin")));
+				challenge.Create(created => { if (created) challenge.SendMetadata(); });
+			});
+		}
+		else
+		{
+			challenge.SetMetadata(Constants.ASYNC_CHALLENGE_CHALLENGED_TIME, evt.Time.ToString());
+			challenge.SendMetadata(sent => challenge.Complete(completed => {
+				if (completed)
+					Fusion.Concurrency.UnityThreading.Schedule(new GetAsyncChallengeReward(challenge));
+				else
+					Fusion.Concurrency.UnityThreading.Schedule(new GetBackAsyncChallengeBet(challenge));
+			}));
 		}
 	}
 
