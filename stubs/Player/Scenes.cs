@@ -33,6 +33,14 @@ public static class Scenes {
 		startup.relativeHeight = 768;
 		splash.AddComponent<AudioListener>();
 		splash.SetActive(true);
+
+		// The music player, kept across scenes; Unity's serializer never leaves its musicList null.
+		GameObject music = new GameObject("_Music");
+		music.SetActive(false);
+		MusicManager musicManager = music.AddComponent<MusicManager>();
+		musicManager.musicListFile = (TextAsset)Resources.Load("Music/MusicList", typeof(TextAsset));
+		musicManager.musicList = new MusicManager.MusicList();
+		music.SetActive(true);
 	}
 
 	static void IntroRaceScene () {

@@ -1,17 +1,13 @@
-extern alias host;
-
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Fusion.Concurrency;
 using Fusion.Social;
-using RenreTo.GUI;
 using UnityEngine;
 using Xunit;
-using Scenes = host::Scenes;
+using static Rusher.Tests.Garage;
 
 namespace Rusher.Tests
 {
@@ -19,34 +15,16 @@ namespace Rusher.Tests
     // a ghost; the multiplayer screens.
     public class ChallengeTests : IDisposable
     {
-        // What the garage tests leave behind, let go as MenuTests does.
         public void Dispose()
         {
-            Messagebox.Close();
-            NewStoryDialog.Close();
-            EventBus.Instance.UnsubscribeAll();
-            ImprovementsPanel.Destroy();
-            VehicleInfo.instance = null;
-            typeof(Singleton<SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++) Thread.Sleep(10);
+            CleanUp();
         }
 
-        // A fresh engine, a fresh copy of the seed database and a player with money and the first car.
+        // A fresh engine, a fresh copy of the seed database and a player with money and the first car; no ghost yet.
         static Player FreshPlayer(int money)
         {
-            TestWorld.Start(TestWorld.GameAssets);
-            Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "rusher-challenge-" + Environment.ProcessId);
-            Directory.CreateDirectory(Engine.PersistentDataPath);
+            Player player = NewPlayer(Path.Combine(Path.GetTempPath(), "rusher-challenge-" + Environment.ProcessId), money);
             foreach (string f in Directory.GetFiles(Engine.PersistentDataPath, "*GH01UNK07.bin")) File.Delete(f);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Rusher.db"), Constants.RUSHER_DB, true);
-            Player player = new Player();
-            PlayerDAO playerDAO = new PlayerDAO();
-            playerDAO.Persist(player);
-            new SystemInfoDAO().Persist(new SystemInfo { Player = player });
-            player.Money = money;
-            player.Vehicle = new VehicleDAO().GetFirstVehicle();
-            playerDAO.Persist(player);
-            playerDAO.Persist(new PlayerItem(player, player.Vehicle));
             return player;
         }
 
@@ -200,51 +178,12 @@ namespace Rusher.Tests
         // The garage scene for a returning player past the tutorial (as MenuTests prepares it), signed in to Facebook.
         static ISocialPlatform InGarage(int money)
         {
-            Player player = FreshPlayer(money);
-            foreach (var f in new[] { typeof(GUIManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
-                typeof(GestureSystem).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
-                typeof(Scheduler).GetField("sharedScheduler", BindingFlags.NonPublic | BindingFlags.Static) })
-                f.SetValue(null, null);
-            Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-            GUIManager.RelativeWidth = 1024;
-            GUIManager.RelativeHeight = 768;
-            player.Name = "Ana";
-            new PlayerDAO().Persist(player);
-            Skin skin = new VehicleDAO().GetVehicleSkins(player.Vehicle)[0];
-            new PlayerDAO().Persist(new PlayerItem(player, skin));
-            new PlayerDAO().Persist(new AppliedItem(player, skin, player.Vehicle), true);
-            foreach (int id in new[] { 3, 4, 6, 13, 14 }) new StoryDAO().Persist(new Story(id));
+            Player player = PastTheTutorial(FreshPlayer(money));
             // The races won so far, up to the one the double says the friend has unlocked (order 3).
             foreach (Race race in new RaceDAO().GetRaces().Where(r => r.Order <= 3)) new PlayerDAO().Persist(new PlayerItem(player, race));
-            GameInfoDAO gameInfoDAO = new GameInfoDAO();
-            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
-            gameInfo.DeviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
-            gameInfo.LastSession = DateTime.Now;
-            gameInfoDAO.Persist(gameInfo);
             ISocialPlatform platform = SignedInPlatform();
-            Scenes.Register();
-            Application.LoadLevel("_Garage");
-            Engine.Run(3);
+            StartGarage();
             return platform;
-        }
-
-        static void TapOn(Func<GUIRecord, bool> which)
-        {
-            GUIRecord r = GUI.Drawn.FirstOrDefault(which);
-            Assert.True(r != null, "not drawn: " + string.Join(" | ", GUI.Drawn.Select(d => d.Kind + ":" + d.Text + ":" + d.Texture)));
-            Tap(r.Rect.center.x, r.Rect.center.y);
-        }
-
-        static void TapOn(string textOrTexture)
-        {
-            TapOn(d => d.Text == textOrTexture || d.Texture == textOrTexture);
-        }
-
-        static InterfaceManager Menus { get { return (InterfaceManager)UnityEngine.Object.FindObjectOfType(typeof(InterfaceManager)); } }
-
-        static string Controllers()
-        {
-            return string.Join(",", new[] { Menus.TopbarContext, Menus.ContentContext, Menus.BottombarContext }.Select(c => c.GetCurrentController() == null ? "-" : c.GetCurrentController().GetType().Name));
         }
 
         // A challenge a friend sent, as the challenge server gives it with its metadata.
@@ -408,15 +347,6 @@ namespace Rusher.Tests
             {
                 Mode = e.Mode;
             }
-        }
-
-        static void Tap(float x, float y)
-        {
-            TestWorld.Touch(0, x, y, TouchPhase.Began);
-            Engine.Step();
-            TestWorld.Touch(0, x, y, TouchPhase.Ended);
-            Engine.Step();
-            Engine.Run(1);
         }
     }
 }

@@ -151,15 +151,42 @@ namespace Rusher.Tests
         }
 
         // A race of the given type, spawned and started as RaceStart starts it when its intro ends.
-        static Race StartedRace(Race.RaceType type, bool introRaceSeen = false)
+        static Race StartedRace(Race.RaceType type)
         {
             Race race = NewRace(type);
-            if (introRaceSeen) new StoryDAO().Persist(new Story(2));
             BuildVehiclePrefabs();
             Engine.AddScene("Track", () => { BuildTrack(); BuildLogic(); });
             Application.LoadLevel("Track");
             Engine.Run(0.2f);
             RaceInfo.Instance.StartRace();
+            return race;
+        }
+
+        // A race started as the game starts it: the music player kept since the splash, the track's minimap camera, and on each
+        // car RaceStart (its camera mount and one intro clip), whose intro hands over to RaceInfo.StartRace; the intro race and
+        // the first race's story already seen.
+        static Race RaceStartedByItsIntro(Race.RaceType type)
+        {
+            Race race = NewRace(type);
+            new StoryDAO().Persist(new Story(2));
+            new StoryDAO().Persist(new Story(8));
+            MusicManager music = new GameObject("_Music").AddComponent<MusicManager>();
+            music.musicListFile = (TextAsset)Resources.Load("Music/MusicList", typeof(TextAsset));
+            music.musicList = new MusicManager.MusicList();
+            Engine.Step();
+            BuildVehiclePrefabs();
+            foreach (Vehicle vehicle in new VehicleDAO().GetVehicles())
+            {
+                GameObject intro = Child(Prefab(vehicle.ItemPath + "Race"), "RaceStart");
+                Child(intro, "CameraMount");
+                Animation clips = intro.AddComponent<Animation>();
+                clips.clip = new AnimationClip();
+                clips.AddClip(clips.clip, "Intro");
+                intro.AddComponent<RaceStart>();
+            }
+            Engine.AddScene("Track", () => { BuildTrack(); BuildLogic(); new GameObject("MinimapCamera", typeof(Camera), typeof(MinimapCamera)); });
+            Application.LoadLevel("Track");
+            Engine.Run(2f);
             return race;
         }
 
@@ -378,9 +405,14 @@ namespace Rusher.Tests
             Assert.Equal(1, new RaceDAO().GetRaceByOrder(race.Order + 1).SimpleRaceModeState);
         }
 
-        // The free-roaming town Town01 as its scene holds it: the player's car (as TownSpawner leaves it), the Hud and the
-        // sprint quest's panel (its Quest as serialized there) with its end point; the quest offered to the player is accepted.
+        // The free-roaming town Town01 as its scene holds it: the player's car (as TownSpawner leaves it), the Hud and a
+        // quest's panel (its Quest as serialized there, its parts set up by setUp); the quest offered to the player is accepted.
         static RusherVehicle TownWithAcceptedSprint()
+        {
+            return TownWithAccepted<SprintQuestPanel>("SprintQuest", p => p.endPoint = Child(p.gameObject, "EndPoint"));
+        }
+
+        static RusherVehicle TownWithAccepted<T>(string questName, Action<T> setUp) where T : QuestPanel
         {
             NewRace(Race.RaceType.Simple);
             SessionManager.Instance.Remove(Constants.RACE);
@@ -396,13 +428,13 @@ namespace Rusher.Tests
                 car.name = Constants.PLAYER_GO_NAME;
                 car.layer = LayerMask.NameToLayer("Vehicles");
                 car.AddComponent<BoxCollider>();
-                GameObject panel = new GameObject("SprintQuest");
+                GameObject panel = new GameObject(questName);
                 panel.SetActive(false);
-                SprintQuestPanel sprint = panel.AddComponent<SprintQuestPanel>();
-                sprint.quest = new QuestDAO().GetQuestByPath("Town01_SprintQuest");
+                T quest = panel.AddComponent<T>();
+                quest.quest = new QuestDAO().GetQuestByPath("Town01_" + questName);
                 Child(panel, "Title").AddComponent<TextMesh>();
                 Child(panel, "Description").AddComponent<TextMesh>();
-                sprint.endPoint = Child(panel, "EndPoint");
+                setUp(quest);
                 panel.SetActive(true);
             });
             Application.LoadLevel("Town01");
@@ -411,7 +443,7 @@ namespace Rusher.Tests
             player.Rigidbody.velocity = new Vector3(0, 0, 20);
             Engine.Step();
 
-            GameObject.Find("SprintQuest").SendMessage("OnTriggerEnter", player.collider);
+            GameObject.Find(questName).SendMessage("OnTriggerEnter", player.collider);
             Engine.Run(1f);
             TapOn(Localize.Instance.LocalizeKey("@{Strings.Accept}"));
             return player;
@@ -447,6 +479,26 @@ namespace Rusher.Tests
         }
 
         [Fact]
+        public void ATopSpeedQuestIsWonWhenTheCarGoesFasterThanItsSpeed()
+        {
+            RusherVehicle player = TownWithAccepted<TopSpeedQuestPanel>("TopSpeedQuest", p => { });
+            float money = new SystemInfoDAO().GetPlayer().Money;
+            Quest quest = new QuestDAO().GetQuestByPath("Town01_TopSpeedQuest");
+            Engine.Run(1f);
+            Assert.Equal("TopSpeedQuest", QuestPanel.ActiveQuest.name);
+
+            player.Rigidbody.velocity = new Vector3(0, 0, (quest.Speed + 10) / Constants.MS_TO_KMS);
+            Engine.Step();
+
+            Assert.Null(QuestPanel.ActiveQuest);
+            Assert.Equal(2, new QuestDAO().GetQuestByPath("Town01_TopSpeedQuest").State);
+            Assert.Equal(money + quest.Reward, new SystemInfoDAO().GetPlayer().Money);
+            // the town's only quest done: all of them are
+            Engine.Run(4f);
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Ok}").ToUpper());
+        }
+
+        [Fact]
         public void EliminationRemovesTheLastCarEveryTwentyOneSeconds()
         {
             StartedRace(Race.RaceType.Elimination);
@@ -471,14 +523,10 @@ namespace Rusher.Tests
         [Fact]
         public void ThePauseMenuPausesResumesAndGoesBackToTheGarage()
         {
-            StartedRace(Race.RaceType.Simple, true);
-            // the track's minimap camera and the music player kept since the splash
-            new GameObject("MinimapCamera", typeof(Camera), typeof(MinimapCamera));
-            new GameObject("_Music").AddComponent<MusicManager>();
-            Engine.Step();
-            // as RaceStart shows the Hud when its intro ends
-            Hud.Instance.enabled = true;
-            Hud.Instance.ShowHud();
+            RaceStartedByItsIntro(Race.RaceType.Simple);
+            Assert.True(RaceInfo.Instance.RaceTime > 0);
+            Assert.True(Hud.Instance.enabled);
+            Assert.All(Vehicles().Where(v => v.IsIA), v => Assert.True(v.Get<RusherVehicleAIPilot>(RusherVehicleAIPilot.NAME).Active));
             host::Scenes.Register();
             List<object> pauses = new List<object>();
             PauseListener listener = new PauseListener { Heard = pauses };

@@ -1,14 +1,10 @@
-extern alias host;
-
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using RenreTo.GUI;
 using UnityEngine;
 using Xunit;
-using Scenes = host::Scenes;
+using static Rusher.Tests.Garage;
 
 namespace Rusher.Tests
 {
@@ -19,93 +15,13 @@ namespace Rusher.Tests
 
         public void Dispose()
         {
-            Messagebox.Close();
-            NewStoryDialog.Close();
-            EventBus.Instance.UnsubscribeAll();
-            ImprovementsPanel.Destroy();
-            VehicleInfo.instance = null;
-            typeof(Singleton<Fusion.Social.SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++) Thread.Sleep(10);
+            CleanUp();
         }
 
         // A player past the tutorial (stories 3, 4, 6, 13 and 14 seen) with the starter car and its first skin applied.
         Player Prepare(float money)
         {
-            TestWorld.Start(TestWorld.GameAssets);
-            ForgetZombies();
-            Engine.PersistentDataPath = data;
-            Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-            Directory.CreateDirectory(data);
-            GUIManager.RelativeWidth = 1024;
-            GUIManager.RelativeHeight = 768;
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Rusher.db"), Constants.RUSHER_DB, true);
-            PlayerDAO playerDAO = new PlayerDAO();
-            Player player = new Player();
-            playerDAO.Persist(player);
-            new SystemInfoDAO().Persist(new SystemInfo { Player = player });
-            player.Name = "Ana";
-            player.Money = money;
-            player.Xp = 10;
-            player.Vehicle = new VehicleDAO().GetFirstVehicle();
-            playerDAO.Persist(player);
-            playerDAO.Persist(new PlayerItem(player, player.Vehicle));
-            Skin skin = new VehicleDAO().GetVehicleSkins(player.Vehicle)[0];
-            playerDAO.Persist(new PlayerItem(player, skin));
-            playerDAO.Persist(new AppliedItem(player, skin, player.Vehicle), true);
-            foreach (int id in new[] { 3, 4, 6, 13, 14 }) new StoryDAO().Persist(new Story(id));
-            GameInfoDAO gameInfoDAO = new GameInfoDAO();
-            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
-            gameInfo.DeviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
-            gameInfo.LastSession = DateTime.Now;
-            gameInfoDAO.Persist(gameInfo);
-            return player;
-        }
-
-        // The last test's widgets and timers, let go while the engine reset, made managers outside the new engine.
-        static void ForgetZombies()
-        {
-            foreach (var f in new[] { typeof(GUIManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
-                typeof(GestureSystem).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
-                typeof(Scheduler).GetField("sharedScheduler", BindingFlags.NonPublic | BindingFlags.Static) })
-                f.SetValue(null, null);
-        }
-
-        // The garage scene, as the splash loads it, and the menu's first seconds.
-        static void StartGarage()
-        {
-            Scenes.Register();
-            Application.LoadLevel("_Garage");
-            Engine.Run(3);
-        }
-
-        static void Tap(float x, float y)
-        {
-            TestWorld.Touch(0, x, y, TouchPhase.Began);
-            Engine.Step();
-            TestWorld.Touch(0, x, y, TouchPhase.Ended);
-            Engine.Step();
-            Engine.Run(1);
-        }
-
-        static GUIRecord Drawn(string textOrTexture)
-        {
-            return GUI.Drawn.FirstOrDefault(r => r.Text == textOrTexture || r.Texture == textOrTexture);
-        }
-
-        static void TapOn(string textOrTexture)
-        {
-            GUIRecord r = Drawn(textOrTexture);
-            Assert.True(r != null, textOrTexture + " is not drawn: " + string.Join(" | ", GUI.Drawn.Select(d => d.Kind + ":" + d.Text + ":" + d.Texture)));
-            Tap(r.Rect.center.x, r.Rect.center.y);
-        }
-
-        static InterfaceManager Menus { get { return (InterfaceManager)UnityEngine.Object.FindObjectOfType(typeof(InterfaceManager)); } }
-
-        // The controllers the three contexts run, topbar, content and bottombar.
-        static string Controllers()
-        {
-            InterfaceManager im = Menus;
-            return string.Join(",", new[] { im.TopbarContext, im.ContentContext, im.BottombarContext }.Select(c => c.GetCurrentController() == null ? "-" : c.GetCurrentController().GetType().Name));
+            return PastTheTutorial(NewPlayer(data, money));
         }
 
         [Fact]
@@ -206,7 +122,6 @@ namespace Rusher.Tests
             TapOn("MPH");
             Assert.Equal(SystemInfo.MeasureUnits.Imperial, new SystemInfoDAO().GetSystemInfo().MeasureUnit);
             TestWorld.Start(TestWorld.GameAssets);
-            ForgetZombies();
             Engine.PersistentDataPath = data;
             StartGarage();
             Assert.Equal(SystemInfo.MeasureUnits.Imperial, new SystemInfoDAO().GetSystemInfo().MeasureUnit);

@@ -1,16 +1,11 @@
-extern alias host;
-
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using Fusion.Social;
 using GooglePlayGames;
-using RenreTo.GUI;
 using UnityEngine;
 using Xunit;
-using Scenes = host::Scenes;
+using static Rusher.Tests.Garage;
 
 namespace Rusher.Tests
 {
@@ -23,34 +18,15 @@ namespace Rusher.Tests
         public void Dispose()
         {
             PlayGamesPlatform.Instance.SignOut();
-            Messagebox.Close();
-            NewStoryDialog.Close();
-            EventBus.Instance.UnsubscribeAll();
-            ImprovementsPanel.Destroy();
-            VehicleInfo.instance = null;
-            typeof(Singleton<SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++)
-            {
-                Thread.Sleep(10);
-            }
+            CleanUp();
         }
 
         // A fresh engine, data folder and copy of the seed database, a player with the first car; signed in to Google or not.
         static GoogleGamesPlatform FreshGame(bool signedIn)
         {
-            TestWorld.Start(TestWorld.GameAssets);
             string data = Path.Combine(Path.GetTempPath(), "rusher-social-" + Environment.ProcessId);
             if (Directory.Exists(data)) Directory.Delete(data, true);
-            Directory.CreateDirectory(data);
-            Engine.PersistentDataPath = data;
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Rusher.db"), Constants.RUSHER_DB, true);
-            Player player = new Player();
-            PlayerDAO playerDAO = new PlayerDAO();
-            playerDAO.Persist(player);
-            new SystemInfoDAO().Persist(new SystemInfo { Player = player });
-            player.Name = "Ana";
-            player.Vehicle = new VehicleDAO().GetFirstVehicle();
-            playerDAO.Persist(player);
+            NewPlayer(data, 0);
             GoogleGamesPlatform google = new GoogleGamesPlatform();
             Singleton<SocialManager>.Instance.Register(google);
             if (signedIn) google.Login(null);
@@ -134,51 +110,15 @@ namespace Rusher.Tests
         static string ReturningPlayer(bool wasSignedIn)
         {
             FreshGame(false);
-            PlayerDAO playerDAO = new PlayerDAO();
-            Player player = new SystemInfoDAO().GetPlayer();
-            playerDAO.Persist(new PlayerItem(player, player.Vehicle));
-            Skin skin = new VehicleDAO().GetVehicleSkins(player.Vehicle)[0];
-            playerDAO.Persist(new PlayerItem(player, skin));
-            playerDAO.Persist(new AppliedItem(player, skin, player.Vehicle), true);
-            foreach (int id in new[] { 3, 4, 5, 6 }) new StoryDAO().Persist(new Story(id));
-            GameInfoDAO gameInfoDAO = new GameInfoDAO();
-            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
-            gameInfo.DeviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
-            gameInfo.LastSession = DateTime.Now;
-            gameInfoDAO.Persist(gameInfo);
+            PastTheTutorial(new SystemInfoDAO().GetPlayer(), 3, 4, 5, 6);
             PlayerPrefs.SetInt("GooglePlus", wasSignedIn ? 1 : 0);
-            typeof(Singleton<SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            StartGarage();
+            StartGarage(true);
             return Application.persistentDataPath;
-        }
-
-        // A run of the Player up to the garage (the splash registers the platforms): the last run's managers are gone with its process.
-        static void StartGarage()
-        {
-            foreach (var f in new[] { typeof(GUIManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
-                typeof(GestureSystem).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static),
-                typeof(Scheduler).GetField("sharedScheduler", BindingFlags.NonPublic | BindingFlags.Static) })
-                f.SetValue(null, null);
-            GUIManager.RelativeWidth = 1024;
-            GUIManager.RelativeHeight = 768;
-            Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-            string splashScene = Scenes.SplashScene;
-            Scenes.SplashScene = "_Garage";
-            Scenes.Register();
-            Application.LoadLevel(0);
-            Engine.Run(4);
-            Scenes.SplashScene = splashScene;
         }
 
         static void TapOn(string textOrTexture)
         {
-            GUIRecord r = GUI.Drawn.FirstOrDefault(d => d.Text == textOrTexture || d.Texture == textOrTexture);
-            Assert.True(r != null, textOrTexture + " is not drawn: " + string.Join(" | ", GUI.Drawn.Select(d => d.Kind + ":" + d.Text + ":" + d.Texture)) + string.Join("\n", Engine.Logged.Where(l => l.StartsWith("Error")).Take(3)));
-            TestWorld.Touch(0, r.Rect.center.x, r.Rect.center.y, TouchPhase.Began);
-            Engine.Step();
-            TestWorld.Touch(0, r.Rect.center.x, r.Rect.center.y, TouchPhase.Ended);
-            Engine.Step();
-            Engine.Run(2);
+            Garage.TapOn(textOrTexture, 2);
         }
 
         // The top bar's Share, then Google+ among the platforms: its share screen.
@@ -207,8 +147,7 @@ namespace Rusher.Tests
             PlayGamesPlatform.Instance.SignOut(); // the plugin of the next run has no session yet
             TestWorld.Start(TestWorld.GameAssets);
             Engine.PersistentDataPath = data;
-            typeof(Singleton<SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            StartGarage();
+            StartGarage(true);
             OpenGoogleShareScreen();
             Assert.True(SignedInShown());
 
@@ -249,10 +188,7 @@ namespace Rusher.Tests
         static void TapButton(string text)
         {
             GUIRecord button = GUI.Drawn.First(r => r.Kind == "Button" && r.Text == text);
-            TestWorld.Touch(0, button.Rect.center.x, button.Rect.center.y, TouchPhase.Began);
-            Engine.Step();
-            TestWorld.Touch(0, button.Rect.center.x, button.Rect.center.y, TouchPhase.Ended);
-            Engine.Step();
+            Tap(button.Rect.center.x, button.Rect.center.y, 0);
         }
 
         static void SteamScene()

@@ -36,18 +36,14 @@ namespace Rusher.Tests
 
         public void Dispose()
         {
-            // the dialogs are the game's statics: a dialog left open would outlive this test's engine
-            ChooseNameDialog.Close();
-            NewStoryDialog.Close();
             // Startup sets the GUI's design size for the process
             RenreTo.GUI.GUIManager.RelativeWidth = relativeWidth;
             RenreTo.GUI.GUIManager.RelativeHeight = relativeHeight;
-            // and Startup registers its platforms once a process: the next test's run is a new process
-            typeof(Singleton<Fusion.Social.SocialManager>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            // nor do the import plugin's listeners (Startup's) outlive it
+            // nor do the import plugin's listeners (Startup's) outlive the run
             foreach (FieldInfo f in typeof(StreamingAssetsImportAndroidManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static)) f.SetValue(null, null);
-            // the game's row checks (worker threads, 100 ms a row) still read the database: let them end before the next delete
-            for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++) Thread.Sleep(10);
+            // the dialogs and the platforms (the next test's run is a new process); the game's row checks (worker threads,
+            // 100 ms a row) still read the database: let them end before the next delete
+            Garage.CleanUp();
             Thread.Sleep(500);
             // and connections the game leaves open (VehicleDAO.GetSkin) close with their objects
             GC.Collect();
@@ -68,11 +64,7 @@ namespace Rusher.Tests
 
         static void Tap(float x, float y)
         {
-            TestWorld.Touch(0, x, y, TouchPhase.Began);
-            Engine.Step();
-            TestWorld.Touch(0, x, y, TouchPhase.Ended);
-            Engine.Step();
-            Engine.Step();
+            Garage.Tap(x, y, Engine.FrameStep);
         }
 
         static bool Shows(string text)
@@ -156,13 +148,7 @@ namespace Rusher.Tests
         [Fact]
         public void WithoutASplashSceneTheIntroRaceAsksForItsTrack()
         {
-            Scenes.SplashScene = "_IntroRace_";
-            TestWorld.Start(TestWorld.GameAssets);
-            Engine.PersistentDataPath = data;
-            Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-            Scenes.Register();
-            Application.LoadLevel(0);
-            Engine.Step();
+            Boot("_IntroRace_");
             // the splash's intro movie gives the worker time to load the race list (Splash.Start); here there is none
             for (int i = 0; i < 500 && Race.All.Count == 0; i++) Thread.Sleep(10);
             Engine.Run(1);

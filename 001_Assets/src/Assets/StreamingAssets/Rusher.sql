@@ -535,18 +535,19 @@ INSERT INTO DBItem (id, name, itemPath, icon, publishingDate, price, xp, xpNeede
   (601, 'Flames', 'Vinyls/Flames', 'LookAndFeel/Vinyls/Flames', '2014-03-07', 1500.0, 0, 2, 11),
   (602, 'Stripes', 'Vinyls/Stripes', 'LookAndFeel/Vinyls/Stripes', '2014-03-07', 1000.0, 0, 0, 11);
 
--- Quests in each free-roam town: path is "<town scene>_<quest panel object>"; type 0 top speed, 1 sprint, 2 duel.
+-- Quests in each free-roam town: path is "<town scene>_<quest panel object>"; type 0 top speed, 1 sprint, 2 duel;
+-- time is the countdown (seconds) of the top speed and sprint quests.
 INSERT INTO DBQuest (id, icon, type, time, speed, reward, xp, state, path, townId) VALUES
-  (1, 'GuiFinal/Quests/TopSpeedQuest', 0, 0, 180, 1000.0, 2, 0, 'Town01_TopSpeedQuest', 1),
+  (1, 'GuiFinal/Quests/TopSpeedQuest', 0, 30, 180, 1000.0, 2, 0, 'Town01_TopSpeedQuest', 1),
   (2, 'GuiFinal/Quests/SprintQuest', 1, 60, 0, 1500.0, 2, 0, 'Town01_SprintQuest', 1),
   (3, 'GuiFinal/Quests/DuelQuest', 2, 0, 0, 2000.0, 2, 0, 'Town01_DuelQuest', 1),
-  (4, 'GuiFinal/Quests/TopSpeedQuest', 0, 0, 200, 2000.0, 4, 0, 'Town02_TopSpeedQuest', 2),
+  (4, 'GuiFinal/Quests/TopSpeedQuest', 0, 30, 200, 2000.0, 4, 0, 'Town02_TopSpeedQuest', 2),
   (5, 'GuiFinal/Quests/SprintQuest', 1, 60, 0, 2500.0, 4, 0, 'Town02_SprintQuest', 2),
   (6, 'GuiFinal/Quests/DuelQuest', 2, 0, 0, 3000.0, 4, 0, 'Town02_DuelQuest', 2),
-  (7, 'GuiFinal/Quests/TopSpeedQuest', 0, 0, 220, 3000.0, 6, 0, 'Town03_TopSpeedQuest', 3),
+  (7, 'GuiFinal/Quests/TopSpeedQuest', 0, 30, 220, 3000.0, 6, 0, 'Town03_TopSpeedQuest', 3),
   (8, 'GuiFinal/Quests/SprintQuest', 1, 60, 0, 3500.0, 6, 0, 'Town03_SprintQuest', 3),
   (9, 'GuiFinal/Quests/DuelQuest', 2, 0, 0, 4000.0, 6, 0, 'Town03_DuelQuest', 3),
-  (10, 'GuiFinal/Quests/TopSpeedQuest', 0, 0, 240, 4000.0, 8, 0, 'Town04_TopSpeedQuest', 4),
+  (10, 'GuiFinal/Quests/TopSpeedQuest', 0, 30, 240, 4000.0, 8, 0, 'Town04_TopSpeedQuest', 4),
   (11, 'GuiFinal/Quests/SprintQuest', 1, 60, 0, 4500.0, 8, 0, 'Town04_SprintQuest', 4),
   (12, 'GuiFinal/Quests/DuelQuest', 2, 0, 0, 5000.0, 8, 0, 'Town04_DuelQuest', 4);
 
