@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Rusher.Tests.Garage;
 
 namespace Rusher.Tests
 {
@@ -23,23 +24,8 @@ namespace Rusher.Tests
             {
                 System.Threading.Thread.Sleep(10);
             }
-            TestWorld.Start(TestWorld.GameAssets);
             ForgetZombies();
-            Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "rusher-gameplay-" + Environment.ProcessId);
-            Directory.CreateDirectory(Engine.PersistentDataPath);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Rusher.db"), Constants.RUSHER_DB, true);
-            Player player = new Player();
-            PlayerDAO playerDAO = new PlayerDAO();
-            playerDAO.Persist(player);
-            new SystemInfoDAO().Persist(new SystemInfo { Player = player });
-            player.Name = "Tester";
-            player.Vehicle = new VehicleDAO().GetFirstVehicle();
-            playerDAO.Persist(player);
-            playerDAO.Persist(new PlayerItem(player, player.Vehicle));
-            Skin skin = new VehicleDAO().GetVehicleSkins(player.Vehicle)[0];
-            playerDAO.Persist(new PlayerItem(player, skin));
-            playerDAO.Persist(new AppliedItem(player, skin, player.Vehicle), true);
-
+            NewPlayer(Path.Combine(Path.GetTempPath(), "rusher-gameplay-" + Environment.ProcessId), 0);
             Race race = new RaceDAO().GetRaces()[0];
             race.Type = type;
             race.Route = "A(0),B,C";
@@ -220,59 +206,24 @@ namespace Rusher.Tests
         }
 
         // A returning player past the tutorial (stories 3, 4, 6, 7, 13, 14 and 17 seen) in the garage's main menu.
-        static void Garage(float money)
+        static void InGarage(float money)
         {
             NewRace(Race.RaceType.Simple);
             SessionManager.Instance.Remove(Constants.RACE);
-            Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-            RenreTo.GUI.GUIManager.RelativeWidth = 1024;
-            RenreTo.GUI.GUIManager.RelativeHeight = 768;
             Player player = new SystemInfoDAO().GetPlayer();
             player.Money = money;
-            new PlayerDAO().Persist(player);
-            foreach (int id in new[] { 3, 4, 6, 7, 13, 14, 17 }) new StoryDAO().Persist(new Story(id));
-            GameInfoDAO gameInfoDAO = new GameInfoDAO();
-            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
-            gameInfo.DeviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
-            gameInfo.LastSession = DateTime.Now;
-            gameInfoDAO.Persist(gameInfo);
+            PastTheTutorial(player, 3, 4, 6, 7, 13, 14, 17);
             // the splash's background load of the races, waited for as the splash's time would
             List<Race> before = Race.All;
             Race.LoadAllAsync();
             for (int i = 0; i < 500 && ReferenceEquals(Race.All, before); i++) System.Threading.Thread.Sleep(10);
-            host::Scenes.Register();
-            Application.LoadLevel("_Garage");
-            Engine.Run(3);
-        }
-
-        // The last test's GUI manager, gestures and timers, let go when the engine reset.
-        static void ForgetZombies()
-        {
-            foreach (var f in new[] { typeof(RenreTo.GUI.GUIManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static),
-                typeof(GestureSystem).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static),
-                typeof(Scheduler).GetField("sharedScheduler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static) })
-                f.SetValue(null, null);
-        }
-
-        static void TapOn(string textOrTexture)
-        {
-            GUIRecord r = GUI.Drawn.FirstOrDefault(d => d.Text == textOrTexture || d.Texture == textOrTexture);
-            Assert.True(r != null, textOrTexture + " is not drawn: " + string.Join(" | ", GUI.Drawn.Select(d => d.Kind + ":" + d.Text + ":" + d.Texture)));
-            Tap(r);
-        }
-
-        static void Tap(GUIRecord r)
-        {
-            TestWorld.Touch(0, r.Rect.center.x, r.Rect.center.y, TouchPhase.Began);
-            Engine.Step();
-            TestWorld.Touch(0, r.Rect.center.x, r.Rect.center.y, TouchPhase.Ended);
-            Engine.Run(1);
+            StartGarage();
         }
 
         [Fact]
         public void TheRushScreenListsTheRacesOfATownAndBuysALockedOne()
         {
-            Garage(5000);
+            InGarage(5000);
             TapOn("STORY");
             Race locked = new RaceDAO().GetRaceByOrder(2);
             Assert.Equal(new[] { "DOWNTOWN", "Main Street", locked.Name, "Central Park" }, GUI.Drawn.Where(d => d.Kind == "Label").Skip(1).Take(4).Select(d => d.Text));
@@ -289,10 +240,11 @@ namespace Rusher.Tests
         [Fact]
         public void StartingARaceShowsItsLoadingScreenThenAsksForTheTrack()
         {
-            Garage(5000);
+            InGarage(5000);
             TapOn("STORY");
             Race race = new RaceDAO().GetRaceByOrder(1);
-            Tap(GUI.Drawn.SkipWhile(d => d.Text != race.Name).First(d => d.Kind == "Toggle"));
+            GUIRecord toggle = GUI.Drawn.SkipWhile(d => d.Text != race.Name).First(d => d.Kind == "Toggle");
+            TapOn(d => d == toggle);
             TapOn(Localize.Instance.LocalizeKey("@{Strings.Race}"));
 
             // the loading screen with the race's data, then EmptyScene and the interstitial (closed at once), then the track
@@ -311,7 +263,7 @@ namespace Rusher.Tests
         [Fact]
         public void TheFreeRoamingScreenListsTheTownsAndTheirQuests()
         {
-            Garage(5000);
+            InGarage(5000);
             TapOn("FREE ROAMING");
 
             Town town = new TownDAO().GetTowns()[0];
