@@ -472,6 +472,163 @@ namespace Rusher.Tests
             Assert.Empty(listener.Heard.OfType<IndividualRaceFinishEvent>());
         }
 
+        class BoostListener
+        {
+            public List<object> Heard = new List<object>();
+            void OnNitroStartEvent(object source, NitroStartEvent e) { Heard.Add(e); }
+            void OnNitroStopEvent(object source, NitroStopEvent e) { Heard.Add(e); }
+            void OnAcceleratorStopEvent(object source, AcceleratorStopEvent e) { Heard.Add(e); }
+        }
+
+        // A pad or pickup of the track on the Vehicles layer's trigger, driven over by the player's car.
+        static void DriveOver<T>(RusherVehicle player, Action<T, LayerMask> setUp) where T : MonoBehaviour
+        {
+            T pad = new GameObject(typeof(T).Name).AddComponent<T>();
+            setUp(pad, 1 << LayerMask.NameToLayer("Vehicles"));
+            pad.SendMessage("OnTriggerEnter", player.collider);
+        }
+
+        [Fact]
+        public void NitroBurnsTheTankUntilItIsEmptyAPickupRefillsItAndAnAcceleratorBoostsHalfASecond()
+        {
+            StartedRace(Race.RaceType.Simple);
+            RusherVehicle player = Vehicles().Single(v => v.IsHuman);
+            player.gameObject.AddComponent<BoxCollider>();
+            player.gameObject.layer = LayerMask.NameToLayer("Vehicles");
+            PlayerCar car = player.GetComponent<PlayerCar>();
+            IRusherVehicleEngine engine = player.Get<IRusherVehicleEngine>(RusherVehicleEngine.NAME);
+            BoostListener listener = new BoostListener();
+            EventBus.Instance.Subscribe<NitroStartEvent>(player.gameObject, listener);
+            EventBus.Instance.Subscribe<NitroStopEvent>(player.gameObject, listener);
+            EventBus.Instance.Subscribe<AcceleratorStopEvent>(player.gameObject, listener);
+
+            player.Rigidbody.velocity = player.transform.forward * 40;
+            Engine.Step();
+
+            // as the pilot asks for nitro (a swipe down)
+            EventBus.Instance.Dispacth(player.gameObject, new NitroWillStartEvent());
+            Assert.Equal(1f, ((NitroStartEvent)listener.Heard.Single()).NitroPercentage);
+            Assert.True(engine.SpeedFactorMultiplier > 1);
+            Engine.Run(car.MaxNitroQuantity + 0.5f);
+            Assert.Equal(0f, ((NitroStopEvent)listener.Heard.Last()).Quantity);
+            Assert.Equal(1f, engine.SpeedFactorMultiplier);
+
+            DriveOver<Nitro>(player, (n, mask) => { n.vehicleLayer = mask; n.nitroQuantity = 3; });
+            Assert.Equal(3f, car.CurrentNitroQuantity);
+
+            DriveOver<Accelerator>(player, (a, mask) => a.vehicleLayer = mask);
+            Assert.True(engine.SpeedFactorMultiplier > 1);
+            Engine.Run(car.AccelerationLenght + 0.2f);
+            Assert.IsType<AcceleratorStopEvent>(listener.Heard.Last());
+            Assert.Equal(1f, engine.SpeedFactorMultiplier);
+        }
+
+        [Fact]
+        public void ACarOnItsRoofIsPutBackOnTheRoute()
+        {
+            StartedRace(Race.RaceType.Simple);
+            RusherVehicle player = Vehicles().Single(v => v.IsHuman);
+            Drive(player, 5);
+            Engine.Step();
+            PathFinder.Waypoint waypoint = player.Get<IRusherVehicleGPS>(RusherVehicleGPS.NAME).GetCurrentWaypoint();
+
+            player.transform.position += new Vector3(30, 0, 0);
+            player.transform.rotation = Quaternion.Euler(0, 0, 180);
+            player.Rigidbody.velocity = player.transform.forward;
+            Engine.Step();
+            Engine.Step();
+
+            Assert.True((player.transform.position - waypoint.position).magnitude < 10);
+            Assert.True(Vector3.Dot(player.transform.up, Vector3.up) > 0.9f);
+            Assert.Equal(Vector3.zero, player.Rigidbody.velocity);
+        }
+
+        [Fact]
+        public void ADuelIsLostWhenTheOpponentPassesTheCheckpointsAndTheEndFirst()
+        {
+            GameObject checkpoint = null, end = null;
+            RusherVehicle player = TownWithAccepted<DuelQuestPanel>("DuelQuest", p =>
+            {
+                GameObject path = Child(p.gameObject, "Path");
+                for (int i = 0; i < 5; i++)
+                {
+                    Child(path, "Waypoint" + i).transform.position = new Vector3(0, 0, 50 * i);
+                }
+                p.paths = new[] { path };
+                p.checkpoints = Child(p.gameObject, "Checkpoints");
+                checkpoint = Child(p.checkpoints, "Checkpoint0");
+                p.endPoint = Child(p.gameObject, "EndPoint");
+                end = p.endPoint;
+                foreach (GameObject go in new[] { checkpoint, end })
+                {
+                    go.AddComponent<BoxCollider>().isTrigger = true;
+                    go.layer = LayerMask.NameToLayer("Checkpoint");
+                }
+            });
+            float money = new SystemInfoDAO().GetPlayer().Money;
+            Engine.Run(1f);
+            RusherVehicle opponent = Vehicles().Single(v => v != player);
+            Assert.True(opponent.Get<RusherVehicleAIPilot>(RusherVehicleAIPilot.NAME).Active);
+
+            player.SendMessage("OnTriggerEnter", checkpoint.collider);
+            opponent.SendMessage("OnTriggerEnter", checkpoint.collider);
+            opponent.SendMessage("OnTriggerEnter", end.collider);
+            Engine.Step();
+
+            Assert.Null(QuestPanel.ActiveQuest);
+            Assert.True(opponent == null);
+            Assert.Equal(0, new QuestDAO().GetQuestByPath("Town01_DuelQuest").State);
+            Assert.Equal(money, new SystemInfoDAO().GetPlayer().Money);
+        }
+
+        [Fact]
+        public void AChallengeIsOneLapAgainstOneRivalAndItsSecondPlacePaysNothing()
+        {
+            Race race = StartedRace(Race.RaceType.Challenge);
+            Listener listener = Listen();
+            EndRaceViewController end = new GameObject("EndRaceViewController").AddComponent<EndRaceViewController>();
+            List<RusherVehicle> field = Vehicles();
+            Assert.Equal(2, field.Count);
+            RusherVehicle player = field.Single(v => v.IsHuman), rival = field.Single(v => v.IsIA);
+            float money = new SystemInfoDAO().GetPlayer().Money;
+
+            for (int step = 1; step <= 30; step++)
+            {
+                Drive(rival, step);
+                Engine.Step();
+            }
+            Assert.Same(rival, listener.Heard.OfType<IndividualRaceFinishEvent>().Single().Vehicle);
+            for (int step = 1; step <= 30; step++)
+            {
+                Drive(player, step);
+                Engine.Step();
+            }
+
+            IndividualRaceFinishEvent second = listener.Heard.OfType<IndividualRaceFinishEvent>().Last();
+            Assert.Same(player, second.Vehicle);
+            Assert.Equal(2, second.Position);
+            Assert.Single(listener.Heard.OfType<RaceFinishEvent>());
+            end.OnIndividualRaceFinishEvent(null, second);
+            Assert.Equal(money, new SystemInfoDAO().GetPlayer().Money);
+            Assert.Equal(0, new RaceDAO().GetRace(race.ID).ChallengeModeState);
+        }
+
+        [Fact]
+        public void ATimeTrialWonPaysTheRewardThenHalfOfItOnceBeaten()
+        {
+            Race race = StartedRace(Race.RaceType.TimeTrial);
+            EndRaceViewController end = new GameObject("EndRaceViewController").AddComponent<EndRaceViewController>();
+            RusherVehicle player = Vehicles().Single(v => v.IsHuman);
+            float money = new SystemInfoDAO().GetPlayer().Money;
+
+            end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 75f));
+            Assert.Equal(money + race.HistoryReward, new SystemInfoDAO().GetPlayer().Money);
+            Assert.Equal(2, new RaceDAO().GetRace(race.ID).TimeTrialModeState);
+
+            end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 70f));
+            Assert.Equal(money + race.HistoryReward + Mathf.RoundToInt(race.HistoryReward * 0.5f), new SystemInfoDAO().GetPlayer().Money);
+        }
+
         [Fact]
         public void ThePauseMenuPausesResumesAndGoesBackToTheGarage()
         {

@@ -190,5 +190,61 @@ namespace Rusher.Tests
             Assert.False(File.Exists(png));
             Assert.Equal(before, new VehicleDAO().GetVehicleSkins(player.Vehicle).Count);
         }
+
+        // Layer 1 picked in the layers panel, the vinyls opened with its "+", the first vinyl (Flames) bought and put on it.
+        static Item AddFirstVinyl()
+        {
+            Item vinyl = new ItemDAO().GetItems(new CategoryDAO().GetVinylsCategories()[0])[0];
+            OpenPaintshop();
+            TapOn("GuiFinal/MainMenu/LayersButton");
+            TapOn(r => r.Kind == "Toggle" && r.Rect.x == 0 && r.Rect.y == 160);
+            TapOn(r => r.Kind == "Toggle" && r.Text == "+");
+            Assert.NotNull(Drawn("# " + vinyl.Price));
+            TapOn(r => r.Kind == "Button" && r.Text == "BUY");
+            TapOn(Accept);
+            TapOn(vinyl.Name);
+            return vinyl;
+        }
+
+        [Fact]
+        public void AVinylBoughtIsPaidOwnedAndAddedAsALayer()
+        {
+            Prepare(15000);
+            Item vinyl = AddFirstVinyl();
+            Player read = new SystemInfoDAO().GetPlayer();
+            Assert.Equal(15000 - vinyl.Price, read.Money);
+            Assert.True(new PlayerDAO().IsMyOwn(read, vinyl));
+            Assert.NotNull(Customizer.GetLayer(0).Texture);
+            Assert.NotNull(Drawn(vinyl.Icon));
+        }
+
+        // The tools of the bottom bar: picking the layer chose Move, Rotate is chosen by its toggle, the flips flip the layer.
+        // (A drag on the car would apply the tool, but the engine stand-in's raycasts hit nothing: the drag turns the camera.)
+        [Fact]
+        public void ALayerIsFlippedAndItsToolChosenByTheButtons()
+        {
+            Prepare(15000);
+            AddFirstVinyl();
+            CustomizerController tool = (CustomizerController)UnityEngine.Object.FindObjectOfType(typeof(CustomizerController));
+            Assert.Equal(CustomizerController.CustomizationMode.Move, tool.Mode);
+            TapOn("GuiFinal/MainMenu/RotateLayerButton");
+            Assert.Equal(CustomizerController.CustomizationMode.Rotate, tool.Mode);
+            Vector2 scale = Customizer.GetLayer(0).Scale;
+            TapOn("GuiFinal/MainMenu/FlipHorizontalLayerButton");
+            Assert.Equal(new Vector2(-scale.x, scale.y), Customizer.GetLayer(0).Scale);
+            TapOn("GuiFinal/MainMenu/FlipVerticalLayerButton");
+            Assert.Equal(new Vector2(-scale.x, -scale.y), Customizer.GetLayer(0).Scale);
+        }
+
+        [Fact]
+        public void ALayerDeletedIsGone()
+        {
+            Prepare(15000);
+            Item vinyl = AddFirstVinyl();
+            TapOn(r => r.Kind == "Toggle" && r.Rect.x == 0 && r.Rect.y == 160);
+            TapOn(r => r.Kind == "Toggle" && r.Text == "x");
+            Assert.Null(Customizer.GetLayer(0).Texture);
+            Assert.Null(Drawn(vinyl.Icon));
+        }
     }
 }

@@ -19,6 +19,8 @@ public class VinylsPanel
             private set;
         }
 
+        private static GUIStyle SCROLL_STYLE = GUIBinder.ParseStyle("GUIFinal/Skin:Scroll");
+
         private Button buyButton;
         private Label price;
 
@@ -94,6 +96,16 @@ public class VinylsPanel
 
         protected override void SelectionChange(bool selected)
         {
+        }
+
+        public override void SetParent(Widget widget)
+        {
+            base.SetParent(widget);
+
+            if (widget != null)
+            {
+                this.SetWidth(this.parent.GetWidth().Value - (SCROLL_STYLE.fixedWidth * 1.1f));
+            }
         }
 
         private void BuyItem(Widget source)
