@@ -80,10 +80,19 @@ public static class Scenes {
 		new GameObject("MainSteam").AddComponent<MainSteam>();
 	}
 
+	// The credits: the camera flies past the cars (shown one by one), then the credits list rolls.
 	static void CreditsScene () {
+		GameObject[] cars = { new GameObject("Car1"), new GameObject("Car2") };
+		foreach (GameObject car in cars) car.SetActive(false);
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
+		camera.SetActive(false);
 		camera.AddComponent<Camera>();
-		camera.AddComponent<Animation>();
+		Animation flight = camera.AddComponent<Animation>();
+		flight.AddClip(new AnimationClip(), "Default Take");
+		flight.AddClip(new AnimationClip(), "CameraCreditsIdle");
+		camera.AddComponent<Credits>().cars = cars;
+		camera.AddComponent<CreditsFlight>();
+		camera.SetActive(true);
 	}
 }

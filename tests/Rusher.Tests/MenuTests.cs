@@ -142,5 +142,42 @@ namespace Rusher.Tests
             Assert.Equal(15000f + 4000, new SystemInfoDAO().GetPlayer().Money);
             Assert.NotNull(Drawn(Localize.Instance.LocalizeKey("@{DailyReward.Title}")));
         }
+
+        [Fact]
+        public void TheCreditsRollAfterTheCarsAndGoBackToTheGarageAtTheirEnd()
+        {
+            Prepare(15000);
+            StartGarage();
+            TapOn("GuiFinal/MainMenu/Credits");
+            Engine.Run(35);
+            Assert.Equal("Credits", Application.loadedLevelName);
+            Assert.NotNull(Drawn("Developed by"));
+            Engine.Run(70);
+            Assert.Equal("_Garage", Application.loadedLevelName);
+            Assert.NotNull(Drawn("Ana"));
+        }
+
+        [Fact]
+        public void TheHelpButtonShowsTheScreensHelpUntilATap()
+        {
+            Prepare(15000);
+            StartGarage();
+            TapOn("GuiFinal/MainMenu/Help");
+            Assert.NotNull(Drawn(Localize.Instance.LocalizeKey("@{Help.Main.Store}")));
+            Assert.NotNull(Drawn("GuiFinal/MainMenu/ArrowDown"));
+            Tap(700, 400);
+            Assert.Null(Drawn(Localize.Instance.LocalizeKey("@{Help.Main.Store}")));
+            TapOn("GARAGE");
+            Assert.Equal("TopbarController,ContentGarageController,BottombarGarageController", Controllers());
+
+            // the race's controls help, as RaceStart shows it after the first story: any tap closes it and resumes
+            bool resumed = false;
+            ControlsHelp.Show(() => resumed = true);
+            Engine.Step();
+            Assert.NotNull(Drawn(Localize.Instance.LocalizeKey("@{ControlsHelp.Steer}")));
+            Tap(500, 400);
+            Assert.True(resumed);
+            Assert.Null(Drawn(Localize.Instance.LocalizeKey("@{ControlsHelp.Steer}")));
+        }
     }
 }
