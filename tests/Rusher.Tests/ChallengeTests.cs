@@ -31,7 +31,7 @@ namespace Rusher.Tests
         // Frames until the condition holds (worker threads hand their results to the main thread's Update).
         static void StepUntil(Func<bool> done)
         {
-            for (int i = 0; i < 400 && !done(); i++)
+            for (int i = 0; i < 2000 && !done(); i++)
             {
                 Engine.Step();
                 Thread.Sleep(5);

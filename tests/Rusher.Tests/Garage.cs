@@ -23,7 +23,7 @@ namespace Rusher.Tests
             TestWorld.Start(TestWorld.GameAssets);
             Engine.PersistentDataPath = data;
             Directory.CreateDirectory(data);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Rusher.db"), Constants.RUSHER_DB, true);
+            TestWorld.FreshSave();
             PlayerDAO playerDAO = new PlayerDAO();
             Player player = new Player();
             playerDAO.Persist(player);

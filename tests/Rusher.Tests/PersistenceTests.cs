@@ -28,9 +28,7 @@ namespace Rusher.Tests
         {
             TestWorld.Start(TestWorld.GameAssets);
             Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "rusher-persistence-" + Environment.ProcessId);
-            string seed = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Rusher.db");
-            File.Copy(seed, Constants.RUSHER_DB, true);
-            return Constants.RUSHER_DB;
+            return TestWorld.FreshSave();
         }
 
         // The first start as Splash and StartUpViewController do it: a player, their settings, the first car and race.
@@ -155,6 +153,12 @@ namespace Rusher.Tests
 
             Assert.True(Engine.QuitRequested);
             Assert.False(File.Exists(db));
+            // the other checks of that read (a row a 100 ms) fail too: they land in this test, not in the next one's save
+            for (int frame = 0; frame < 300; frame++)
+            {
+                Thread.Sleep(10);
+                Engine.Step();
+            }
         }
 
         [Fact]

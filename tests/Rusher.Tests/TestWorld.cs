@@ -19,6 +19,16 @@ namespace Rusher.Tests
             Engine.DataPath = dataPath;
         }
 
+        // A fresh copy of the built seed database where the game keeps the player's save (Constants.RUSHER_DB). The old file
+        // is unlinked first: a connection or a background read the last test left open keeps it, not the new copy.
+        public static string FreshSave()
+        {
+            File.Delete(Constants.RUSHER_DB);
+            File.Delete(Constants.RUSHER_DB + "-journal");
+            File.Copy(Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets", "Rusher.db"), Constants.RUSHER_DB);
+            return Constants.RUSHER_DB;
+        }
+
         // A touch in GUI coordinates (origin top-left, y down, as the widgets are laid out).
         public static void Touch(int finger, float x, float y, TouchPhase phase)
         {

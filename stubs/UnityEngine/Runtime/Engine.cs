@@ -44,7 +44,7 @@ namespace UnityEngine {
             else { sceneNames.Add(name); sceneBuilders.Add(build); }
         }
 
-        // Destroys every object, forgets time, input, GUI records, the loaded scene, the log and QuitRequested.
+        // Destroys every object, forgets the scene table, time, input, GUI records, the loaded scene, the log and QuitRequested.
         public static void Reset() {
             if (inFrame) throw new InvalidOperationException("Engine.Reset during a frame");
             // OnDestroy may make new objects (a manager found again): they go too
@@ -59,6 +59,8 @@ namespace UnityEngine {
             coroutines.Clear();
             destroyQueue.Clear();
             loads.Clear();
+            sceneNames.Clear();
+            sceneBuilders.Clear();
             loading = false;
             loadedLevel = -1;
             loadedLevelName = "";
