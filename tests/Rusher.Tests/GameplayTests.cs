@@ -345,12 +345,9 @@ namespace Rusher.Tests
             EndRaceViewController end = new GameObject("EndRaceViewController").AddComponent<EndRaceViewController>();
             RusherVehicle player = Vehicles().Single(v => v.IsHuman);
             float money = new SystemInfoDAO().GetPlayer().Money;
-            List<Race> before = Race.All;
 
             // as RaceStart hands the player's finish over when its fade ends
-            end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 75f));
-            // the unlock reloads the race list in the background: it lands in this test, not the next one
-            for (int i = 0; i < 500 && ReferenceEquals(Race.All, before); i++) System.Threading.Thread.Sleep(10);
+            WithItsRaceListReload(() => end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 75f)));
 
             Assert.Equal(money + race.HistoryReward, new SystemInfoDAO().GetPlayer().Money);
             Assert.Equal(2, new RaceDAO().GetRace(race.ID).SimpleRaceModeState);
@@ -621,11 +618,11 @@ namespace Rusher.Tests
             RusherVehicle player = Vehicles().Single(v => v.IsHuman);
             float money = new SystemInfoDAO().GetPlayer().Money;
 
-            end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 75f));
+            WithItsRaceListReload(() => end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 75f)));
             Assert.Equal(money + race.HistoryReward, new SystemInfoDAO().GetPlayer().Money);
             Assert.Equal(2, new RaceDAO().GetRace(race.ID).TimeTrialModeState);
 
-            end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 70f));
+            WithItsRaceListReload(() => end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 70f)));
             Assert.Equal(money + race.HistoryReward + Mathf.RoundToInt(race.HistoryReward * 0.5f), new SystemInfoDAO().GetPlayer().Money);
         }
 

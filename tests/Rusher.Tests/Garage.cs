@@ -125,6 +125,15 @@ namespace Rusher.Tests
             Tap(r.Rect.center.x, r.Rect.center.y, settle);
         }
 
+        // A race won hands its end over, and the end reloads the race list in the background (Race.LoadAllAsync): the reload
+        // lands in this test, not in the next one's fresh save.
+        public static void WithItsRaceListReload(Action finish)
+        {
+            System.Collections.Generic.List<Race> before = Race.All;
+            finish();
+            for (int i = 0; i < 500 && ReferenceEquals(Race.All, before); i++) Thread.Sleep(10);
+        }
+
         public static InterfaceManager Menus { get { return (InterfaceManager)UnityEngine.Object.FindObjectOfType(typeof(InterfaceManager)); } }
 
         // The controllers the three contexts run, topbar, content and bottombar.
