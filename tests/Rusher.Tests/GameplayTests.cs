@@ -19,11 +19,6 @@ namespace Rusher.Tests
         // Fresh engine and database, a player with the first car and a skin (as RandomSkins leaves them); the race (a loop of three paths) in the session.
         static Race NewRace(Race.RaceType type)
         {
-            // the database checks that earlier tests queued on the worker threads (ChecksumTask) are let to start first
-            for (int i = 0; i < 1000 && System.Threading.ThreadPool.PendingWorkItemCount > 0; i++)
-            {
-                System.Threading.Thread.Sleep(10);
-            }
             ForgetZombies();
             NewPlayer(Path.Combine(Path.GetTempPath(), "rusher-gameplay-" + Environment.ProcessId), 0);
             Race race = new RaceDAO().GetRaces()[0];

@@ -143,8 +143,7 @@ namespace Rusher.Tests
             return string.Join(",", new[] { im.TopbarContext, im.ContentContext, im.BottombarContext }.Select(c => c.GetCurrentController() == null ? "-" : c.GetCurrentController().GetType().Name));
         }
 
-        // What a test leaves behind in the game's statics (dialogs, panels, listeners, the platforms) let go, and the
-        // database checks it queued on the worker threads let start.
+        // What a test leaves behind in the game's statics (dialogs, panels, listeners, the platforms) let go.
         public static void CleanUp()
         {
             GoogleIAB.AnswerPaid(false);
@@ -159,7 +158,6 @@ namespace Rusher.Tests
             ImprovementsPanel.Destroy();
             VehicleInfo.instance = null;
             ForgetPlatforms();
-            for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++) Thread.Sleep(10);
         }
     }
 }

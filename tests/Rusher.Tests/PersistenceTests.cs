@@ -11,18 +11,8 @@ using Xunit;
 namespace Rusher.Tests
 {
     // The player's save through the game's DAOs, on a fresh copy of the seed database that the build makes.
-    public class PersistenceTests : IDisposable
+    public class PersistenceTests
     {
-        // Each read of a secured table queues the game's check of its rows on the worker threads (ChecksumTask, 100 ms a
-        // row): let the checks a test queued start before the next test runs.
-        public void Dispose()
-        {
-            for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++)
-            {
-                Thread.Sleep(10);
-            }
-        }
-
         // A fresh engine and a fresh copy of the seed database where the game keeps the player's (Constants.RUSHER_DB).
         static string FreshDatabase()
         {
