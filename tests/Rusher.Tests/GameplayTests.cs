@@ -15,26 +15,26 @@ namespace Rusher.Tests
     public class GameplayTests
     {
         static readonly Vector3[] Corners = { new Vector3(0, 0, 0), new Vector3(0, 0, 300), new Vector3(300, 0, 300) };
+        static readonly string[] Paths = { "Path01", "Path02", "Path03" };
 
-        // Fresh engine and database, a player with the first car and a skin (as RandomSkins leaves them); the race (a loop of three paths) in the session.
+        // Fresh engine and database, a player with the first car and a skin (as RandomSkins leaves them); the race, on its seed route, in the session.
         static Race NewRace(Race.RaceType type)
         {
             ForgetZombies();
             NewPlayer(Path.Combine(Path.GetTempPath(), "rusher-gameplay-" + Environment.ProcessId), 0);
             Race race = new RaceDAO().GetRaces()[0];
             race.Type = type;
-            race.Route = "A(0),B,C";
             SessionManager.Instance.Set(Constants.RACE, race);
             return race;
         }
 
-        // The track scene: the PathFinder's paths A, B, C (ten waypoints each, round a triangle) and one culling area.
+        // The track scene: the PathFinder's paths Path01-03 (ten waypoints each, round a triangle) and one culling area.
         static void BuildTrack()
         {
             GameObject pathFinder = new GameObject("PathFinder");
             for (int p = 0; p < 3; p++)
             {
-                GameObject path = Child(pathFinder, "ABC".Substring(p, 1));
+                GameObject path = Child(pathFinder, Paths[p]);
                 for (int i = 0; i < 10; i++)
                 {
                     Child(path, "Waypoint" + i).transform.position = Vector3.Lerp(Corners[p], Corners[(p + 1) % 3], i / 10f);
@@ -179,7 +179,7 @@ namespace Rusher.Tests
         // Puts the car on the waypoint that is `step` waypoints along the route from the start, and runs one frame.
         static void Drive(RusherVehicle vehicle, int step)
         {
-            PathFinder.Waypoint w = PathFinder.Instance.GetWaypoint("ABC".Substring(step / 10 % 3, 1), step % 10);
+            PathFinder.Waypoint w = PathFinder.Instance.GetWaypoint(Paths[step / 10 % 3], step % 10);
             vehicle.transform.position = w.position;
         }
 
@@ -286,7 +286,7 @@ namespace Rusher.Tests
             Assert.NotNull(player.Get<IRusherVehiclePilot>(TiltToSteerPilot.NAME));
             Assert.All(field.Where(v => v != player), v => Assert.NotNull(v.Get<RusherVehicleAIPilot>(RusherVehicleAIPilot.NAME)));
             Assert.All(field, v => Assert.NotNull(v.Get<IRusherVehicleEngine>(RusherVehicleEngine.NAME)));
-            Assert.All(field, v => Assert.Equal("A", v.Get<IRusherVehicleGPS>(RusherVehicleGPS.NAME).GetCurrentWaypoint().path));
+            Assert.All(field, v => Assert.Equal(Paths[0], v.Get<IRusherVehicleGPS>(RusherVehicleGPS.NAME).GetCurrentWaypoint().path));
             Assert.Null(GameObject.Find("EliminationRaceMode"));
         }
 
@@ -331,6 +331,7 @@ namespace Rusher.Tests
             Assert.Same(player, second.Vehicle);
             Assert.Equal(2, second.Position);
             Assert.True(second.Time > 0);
+            Assert.Equal(new[] { 1, 2 }, listener.Heard.OfType<LapEvent>().Where(l => l.Vehicle == player.gameObject).Select(l => l.Lap));
         }
 
         [Fact]

@@ -410,6 +410,8 @@ INSERT INTO DBPlace (id, scene, townId) VALUES
 
 -- Races: a DBItem (category Tracks) and a DBRace with the same id, order 1-18. The first (the intro race, Race.All[0])
 -- is on Town01Track01 and is open; each win opens the next. vehicleId is the car the race is made for.
+-- route is the loop of the track scene's PathFinder paths as PathFinder reads it: the start path with its start waypoint,
+-- then each next path in turn (alternatives split by '|' only where the track branches).
 INSERT INTO DBItem (id, name, itemPath, icon, publishingDate, price, xp, xpNeeded, categoryId) VALUES
   (101, 'Main Street', '', 'GuiFinal/Races/Town01Track01', '2014-03-07', 0.0, 1, 0, 2),
   (102, 'Old Bridge', '', 'GuiFinal/Races/Town01Track02', '2014-03-07', 2000.0, 2, 0, 2),
@@ -431,24 +433,24 @@ INSERT INTO DBItem (id, name, itemPath, icon, publishingDate, price, xp, xpNeede
   (118, 'Control Tower', '', 'GuiFinal/Races/Town04Track04', '2014-03-07', 18000.0, 18, 0, 2);
 
 INSERT INTO DBRace (id, "order", laps, bestLapTime, bestRaceTime, duelReward, historyReward, historyReward2nd, historyReward3rd, raceCount, duelCount, route, placeId, type, simpleRaceModeState, timeTrialModeState, eliminationModeState, challengeModeState, vehicleId, difficulty) VALUES
-  (101, 1, 2, 0.0, 0.0, 500.0, 1500.0, 750.0, 350.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 1, 0, 1, 0, 0, 0, 1, 0.525),
-  (102, 2, 2, 0.0, 0.0, 1000.0, 2000.0, 1000.0, 450.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 2, 1, 0, 0, 0, 0, 1, 0.55),
-  (103, 3, 2, 0.0, 0.0, 1500.0, 2500.0, 1250.0, 550.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 3, 1, 0, 0, 0, 0, 2, 0.575),
-  (104, 4, 2, 0.0, 0.0, 2000.0, 3000.0, 1500.0, 650.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 4, 1, 0, 0, 0, 0, 2, 0.6),
-  (105, 5, 2, 0.0, 0.0, 2500.0, 3500.0, 1750.0, 750.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 5, 1, 0, 0, 0, 0, 2, 0.625),
-  (106, 6, 3, 0.0, 0.0, 3000.0, 4000.0, 2000.0, 850.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 6, 1, 0, 0, 0, 0, 3, 0.65),
-  (107, 7, 3, 0.0, 0.0, 3500.0, 4500.0, 2250.0, 950.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 7, 1, 0, 0, 0, 0, 3, 0.675),
-  (108, 8, 3, 0.0, 0.0, 4000.0, 5000.0, 2500.0, 1050.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 8, 1, 0, 0, 0, 0, 4, 0.7),
-  (109, 9, 3, 0.0, 0.0, 4500.0, 5500.0, 2750.0, 1150.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 9, 1, 0, 0, 0, 0, 4, 0.725),
-  (110, 10, 3, 0.0, 0.0, 5000.0, 6000.0, 3000.0, 1250.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 10, 1, 0, 0, 0, 0, 4, 0.75),
-  (111, 11, 3, 0.0, 0.0, 5500.0, 6500.0, 3250.0, 1350.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 11, 1, 0, 0, 0, 0, 5, 0.775),
-  (112, 12, 3, 0.0, 0.0, 6000.0, 7000.0, 3500.0, 1450.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 12, 1, 0, 0, 0, 0, 5, 0.8),
-  (113, 13, 3, 0.0, 0.0, 6500.0, 7500.0, 3750.0, 1550.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 13, 1, 0, 0, 0, 0, 5, 0.825),
-  (114, 14, 3, 0.0, 0.0, 7000.0, 8000.0, 4000.0, 1650.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 14, 1, 0, 0, 0, 0, 6, 0.85),
-  (115, 15, 3, 0.0, 0.0, 7500.0, 8500.0, 4250.0, 1750.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 15, 1, 0, 0, 0, 0, 6, 0.875),
-  (116, 16, 3, 0.0, 0.0, 8000.0, 9000.0, 4500.0, 1850.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 16, 1, 0, 0, 0, 0, 6, 0.9),
-  (117, 17, 3, 0.0, 0.0, 8500.0, 9500.0, 4750.0, 1950.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 17, 1, 0, 0, 0, 0, 7, 0.925),
-  (118, 18, 3, 0.0, 0.0, 9000.0, 10000.0, 5000.0, 2050.0, 0, 0, 'Path01(0),Path01|Path02,Path02|Path03,Path03|Path01', 18, 1, 0, 0, 0, 0, 7, 0.95);
+  (101, 1, 2, 0.0, 0.0, 500.0, 1500.0, 750.0, 350.0, 0, 0, 'Path01(0),Path02,Path03', 1, 0, 1, 0, 0, 0, 1, 0.525),
+  (102, 2, 2, 0.0, 0.0, 1000.0, 2000.0, 1000.0, 450.0, 0, 0, 'Path01(0),Path02,Path03', 2, 1, 0, 0, 0, 0, 1, 0.55),
+  (103, 3, 2, 0.0, 0.0, 1500.0, 2500.0, 1250.0, 550.0, 0, 0, 'Path01(0),Path02,Path03', 3, 1, 0, 0, 0, 0, 2, 0.575),
+  (104, 4, 2, 0.0, 0.0, 2000.0, 3000.0, 1500.0, 650.0, 0, 0, 'Path01(0),Path02,Path03', 4, 1, 0, 0, 0, 0, 2, 0.6),
+  (105, 5, 2, 0.0, 0.0, 2500.0, 3500.0, 1750.0, 750.0, 0, 0, 'Path01(0),Path02,Path03', 5, 1, 0, 0, 0, 0, 2, 0.625),
+  (106, 6, 3, 0.0, 0.0, 3000.0, 4000.0, 2000.0, 850.0, 0, 0, 'Path01(0),Path02,Path03', 6, 1, 0, 0, 0, 0, 3, 0.65),
+  (107, 7, 3, 0.0, 0.0, 3500.0, 4500.0, 2250.0, 950.0, 0, 0, 'Path01(0),Path02,Path03', 7, 1, 0, 0, 0, 0, 3, 0.675),
+  (108, 8, 3, 0.0, 0.0, 4000.0, 5000.0, 2500.0, 1050.0, 0, 0, 'Path01(0),Path02,Path03', 8, 1, 0, 0, 0, 0, 4, 0.7),
+  (109, 9, 3, 0.0, 0.0, 4500.0, 5500.0, 2750.0, 1150.0, 0, 0, 'Path01(0),Path02,Path03', 9, 1, 0, 0, 0, 0, 4, 0.725),
+  (110, 10, 3, 0.0, 0.0, 5000.0, 6000.0, 3000.0, 1250.0, 0, 0, 'Path01(0),Path02,Path03', 10, 1, 0, 0, 0, 0, 4, 0.75),
+  (111, 11, 3, 0.0, 0.0, 5500.0, 6500.0, 3250.0, 1350.0, 0, 0, 'Path01(0),Path02,Path03', 11, 1, 0, 0, 0, 0, 5, 0.775),
+  (112, 12, 3, 0.0, 0.0, 6000.0, 7000.0, 3500.0, 1450.0, 0, 0, 'Path01(0),Path02,Path03', 12, 1, 0, 0, 0, 0, 5, 0.8),
+  (113, 13, 3, 0.0, 0.0, 6500.0, 7500.0, 3750.0, 1550.0, 0, 0, 'Path01(0),Path02,Path03', 13, 1, 0, 0, 0, 0, 5, 0.825),
+  (114, 14, 3, 0.0, 0.0, 7000.0, 8000.0, 4000.0, 1650.0, 0, 0, 'Path01(0),Path02,Path03', 14, 1, 0, 0, 0, 0, 6, 0.85),
+  (115, 15, 3, 0.0, 0.0, 7500.0, 8500.0, 4250.0, 1750.0, 0, 0, 'Path01(0),Path02,Path03', 15, 1, 0, 0, 0, 0, 6, 0.875),
+  (116, 16, 3, 0.0, 0.0, 8000.0, 9000.0, 4500.0, 1850.0, 0, 0, 'Path01(0),Path02,Path03', 16, 1, 0, 0, 0, 0, 6, 0.9),
+  (117, 17, 3, 0.0, 0.0, 8500.0, 9500.0, 4750.0, 1950.0, 0, 0, 'Path01(0),Path02,Path03', 17, 1, 0, 0, 0, 0, 7, 0.925),
+  (118, 18, 3, 0.0, 0.0, 9000.0, 10000.0, 5000.0, 2050.0, 0, 0, 'Path01(0),Path02,Path03', 18, 1, 0, 0, 0, 0, 7, 0.95);
 
 -- Computer players: the opponents that PlayerDAO.GetRandomPlayers picks (five a race). The human player is made at run time.
 INSERT INTO DBPlayer (id, name, mail, age, money, xp, vehicleId) VALUES
