@@ -165,7 +165,7 @@ namespace Rusher.Tests
             Assert.Equal("Town01Track01", races[0].Place.Scene);
             Assert.Equal(1, races[0].SimpleRaceModeState);
             Assert.Equal(new[] { "Downtown", "Harbour", "Hills", "Airport" }, races.Select(r => r.Place.Town.Name).Distinct());
-            Assert.Equal(5, races.Count(r => r.Place.Town.Id == 1));
+            Assert.Equal(6, races.Count(r => r.Place.Town.Id == 1));
 
             List<Player> opponents = new PlayerDAO().GetRandomPlayers(player, new VehicleDAO().GetVehicleByName("Silverback Razor DGE"), -2, 1, 5);
             Assert.Equal(5, opponents.Select(p => p.Name).Distinct().Count());

@@ -3,7 +3,7 @@
 -- the game's own DBManager creates every table from the DB* entities, these rows go in, then every row
 -- of a secured table ([DBTable], hasSecurity) is signed with the game's EncryptionManager, as Update does.
 -- Ids are given so that the rows that point at each other can be read here:
---   DBItem ids: vehicles 1-7, races 101-118, skins 201-279 (vehicle v: 200+10(v-1)+1..6, default skin +9),
+--   DBItem ids: vehicles 1-7, races 101-124, skins 201-279 (vehicle v: 200+10(v-1)+1..6, default skin +9),
 --   vehicle items 301-440 (vehicle v: 300+20(v-1)+1..16), store packs 501-507, vinyls 601-602.
 -- Text is ASCII only: a row's checksum covers at most 85 bytes of its values.
 
@@ -380,7 +380,9 @@ INSERT INTO DBVehicleItem (id, speedImprovement, accelerationImprovement, gripIm
   (435, 0.06, 0.0, 0.0, 0.0, 0.0, 0.0, 7),
   (436, 0.09, 0.0, 0.0, 0.0, 0.0, 0.0, 7);
 
--- Towns, in the order EndRaceViewController opens them (after races 2, 6, 12 and 18); scene is the free-roam scene.
+-- Towns, in the order EndRaceViewController opens them (after races 2, 6, 12 and 18: a town but the first opens as its races
+-- come next); scene is the free-roam scene. Six races each, in a row (orders 1-6, 7-12, 13-18, 19-24): the rush screen
+-- (ContentRushController) shows three a page over eight pages and titles a page with the town of its first race.
 INSERT INTO DBTown (id, name, scene, enabled) VALUES
   (1, 'Downtown', 'Town01', 0),
   (2, 'Harbour', 'Town02', 0),
@@ -406,10 +408,17 @@ INSERT INTO DBPlace (id, scene, townId) VALUES
   (15, 'Town04Track01', 4),
   (16, 'Town04Track02', 4),
   (17, 'Town04Track03', 4),
-  (18, 'Town04Track04', 4);
+  (18, 'Town04Track04', 4),
+  (19, 'Town01Track06', 1),
+  (20, 'Town02Track05', 2),
+  (21, 'Town02Track06', 2),
+  (22, 'Town03Track06', 3),
+  (23, 'Town04Track05', 4),
+  (24, 'Town04Track06', 4);
 
--- Races: a DBItem (category Tracks) and a DBRace with the same id, order 1-18. The first (the intro race, Race.All[0])
--- is on Town01Track01 and is open; each win opens the next. vehicleId is the car the race is made for.
+-- Races: a DBItem (category Tracks) and a DBRace with the same id, order 1-24 (races 119-124 are the orders 6, 11, 12, 18, 23
+-- and 24, on places 19-24). The first (the intro race, Race.All[0]) is on Town01Track01 and is open; each win opens the
+-- next. vehicleId is the car the race is made for.
 -- route is the loop of the track scene's PathFinder paths as PathFinder reads it: the start path with its start waypoint,
 -- then each next path in turn (alternatives split by '|' only where the track branches).
 INSERT INTO DBItem (id, name, itemPath, icon, publishingDate, price, xp, xpNeeded, categoryId) VALUES
@@ -430,7 +439,13 @@ INSERT INTO DBItem (id, name, itemPath, icon, publishingDate, price, xp, xpNeede
   (115, 'Terminal', '', 'GuiFinal/Races/Town04Track01', '2014-03-07', 15000.0, 15, 0, 2),
   (116, 'Cargo Lane', '', 'GuiFinal/Races/Town04Track02', '2014-03-07', 16000.0, 16, 0, 2),
   (117, 'Runway', '', 'GuiFinal/Races/Town04Track03', '2014-03-07', 17000.0, 17, 0, 2),
-  (118, 'Control Tower', '', 'GuiFinal/Races/Town04Track04', '2014-03-07', 18000.0, 18, 0, 2);
+  (118, 'Control Tower', '', 'GuiFinal/Races/Town04Track04', '2014-03-07', 18000.0, 18, 0, 2),
+  (119, 'Skyline', '', 'GuiFinal/Races/Town01Track06', '2014-03-07', 5500.0, 5, 0, 2),
+  (120, 'Pier Sprint', '', 'GuiFinal/Races/Town02Track05', '2014-03-07', 9300.0, 9, 0, 2),
+  (121, 'Shipyard', '', 'GuiFinal/Races/Town02Track06', '2014-03-07', 9600.0, 9, 0, 2),
+  (122, 'Ridge Road', '', 'GuiFinal/Races/Town03Track06', '2014-03-07', 14500.0, 14, 0, 2),
+  (123, 'Hangar Row', '', 'GuiFinal/Races/Town04Track05', '2014-03-07', 19000.0, 19, 0, 2),
+  (124, 'Final Approach', '', 'GuiFinal/Races/Town04Track06', '2014-03-07', 20000.0, 20, 0, 2);
 
 INSERT INTO DBRace (id, "order", laps, bestLapTime, bestRaceTime, duelReward, historyReward, historyReward2nd, historyReward3rd, raceCount, duelCount, route, placeId, type, simpleRaceModeState, timeTrialModeState, eliminationModeState, challengeModeState, vehicleId, difficulty) VALUES
   (101, 1, 2, 0.0, 0.0, 500.0, 1500.0, 750.0, 350.0, 0, 0, 'Path01(0),Path02,Path03', 1, 0, 1, 0, 0, 0, 1, 0.525),
@@ -438,19 +453,25 @@ INSERT INTO DBRace (id, "order", laps, bestLapTime, bestRaceTime, duelReward, hi
   (103, 3, 2, 0.0, 0.0, 1500.0, 2500.0, 1250.0, 550.0, 0, 0, 'Path01(0),Path02,Path03', 3, 1, 0, 0, 0, 0, 2, 0.575),
   (104, 4, 2, 0.0, 0.0, 2000.0, 3000.0, 1500.0, 650.0, 0, 0, 'Path01(0),Path02,Path03', 4, 1, 0, 0, 0, 0, 2, 0.6),
   (105, 5, 2, 0.0, 0.0, 2500.0, 3500.0, 1750.0, 750.0, 0, 0, 'Path01(0),Path02,Path03', 5, 1, 0, 0, 0, 0, 2, 0.625),
-  (106, 6, 3, 0.0, 0.0, 3000.0, 4000.0, 2000.0, 850.0, 0, 0, 'Path01(0),Path02,Path03', 6, 1, 0, 0, 0, 0, 3, 0.65),
-  (107, 7, 3, 0.0, 0.0, 3500.0, 4500.0, 2250.0, 950.0, 0, 0, 'Path01(0),Path02,Path03', 7, 1, 0, 0, 0, 0, 3, 0.675),
-  (108, 8, 3, 0.0, 0.0, 4000.0, 5000.0, 2500.0, 1050.0, 0, 0, 'Path01(0),Path02,Path03', 8, 1, 0, 0, 0, 0, 4, 0.7),
-  (109, 9, 3, 0.0, 0.0, 4500.0, 5500.0, 2750.0, 1150.0, 0, 0, 'Path01(0),Path02,Path03', 9, 1, 0, 0, 0, 0, 4, 0.725),
-  (110, 10, 3, 0.0, 0.0, 5000.0, 6000.0, 3000.0, 1250.0, 0, 0, 'Path01(0),Path02,Path03', 10, 1, 0, 0, 0, 0, 4, 0.75),
-  (111, 11, 3, 0.0, 0.0, 5500.0, 6500.0, 3250.0, 1350.0, 0, 0, 'Path01(0),Path02,Path03', 11, 1, 0, 0, 0, 0, 5, 0.775),
-  (112, 12, 3, 0.0, 0.0, 6000.0, 7000.0, 3500.0, 1450.0, 0, 0, 'Path01(0),Path02,Path03', 12, 1, 0, 0, 0, 0, 5, 0.8),
-  (113, 13, 3, 0.0, 0.0, 6500.0, 7500.0, 3750.0, 1550.0, 0, 0, 'Path01(0),Path02,Path03', 13, 1, 0, 0, 0, 0, 5, 0.825),
-  (114, 14, 3, 0.0, 0.0, 7000.0, 8000.0, 4000.0, 1650.0, 0, 0, 'Path01(0),Path02,Path03', 14, 1, 0, 0, 0, 0, 6, 0.85),
-  (115, 15, 3, 0.0, 0.0, 7500.0, 8500.0, 4250.0, 1750.0, 0, 0, 'Path01(0),Path02,Path03', 15, 1, 0, 0, 0, 0, 6, 0.875),
-  (116, 16, 3, 0.0, 0.0, 8000.0, 9000.0, 4500.0, 1850.0, 0, 0, 'Path01(0),Path02,Path03', 16, 1, 0, 0, 0, 0, 6, 0.9),
-  (117, 17, 3, 0.0, 0.0, 8500.0, 9500.0, 4750.0, 1950.0, 0, 0, 'Path01(0),Path02,Path03', 17, 1, 0, 0, 0, 0, 7, 0.925),
-  (118, 18, 3, 0.0, 0.0, 9000.0, 10000.0, 5000.0, 2050.0, 0, 0, 'Path01(0),Path02,Path03', 18, 1, 0, 0, 0, 0, 7, 0.95);
+  (106, 7, 3, 0.0, 0.0, 3000.0, 4000.0, 2000.0, 850.0, 0, 0, 'Path01(0),Path02,Path03', 6, 1, 0, 0, 0, 0, 3, 0.65),
+  (107, 8, 3, 0.0, 0.0, 3500.0, 4500.0, 2250.0, 950.0, 0, 0, 'Path01(0),Path02,Path03', 7, 1, 0, 0, 0, 0, 3, 0.675),
+  (108, 9, 3, 0.0, 0.0, 4000.0, 5000.0, 2500.0, 1050.0, 0, 0, 'Path01(0),Path02,Path03', 8, 1, 0, 0, 0, 0, 4, 0.7),
+  (109, 10, 3, 0.0, 0.0, 4500.0, 5500.0, 2750.0, 1150.0, 0, 0, 'Path01(0),Path02,Path03', 9, 1, 0, 0, 0, 0, 4, 0.725),
+  (110, 13, 3, 0.0, 0.0, 5000.0, 6000.0, 3000.0, 1250.0, 0, 0, 'Path01(0),Path02,Path03', 10, 1, 0, 0, 0, 0, 4, 0.75),
+  (111, 14, 3, 0.0, 0.0, 5500.0, 6500.0, 3250.0, 1350.0, 0, 0, 'Path01(0),Path02,Path03', 11, 1, 0, 0, 0, 0, 5, 0.775),
+  (112, 15, 3, 0.0, 0.0, 6000.0, 7000.0, 3500.0, 1450.0, 0, 0, 'Path01(0),Path02,Path03', 12, 1, 0, 0, 0, 0, 5, 0.8),
+  (113, 16, 3, 0.0, 0.0, 6500.0, 7500.0, 3750.0, 1550.0, 0, 0, 'Path01(0),Path02,Path03', 13, 1, 0, 0, 0, 0, 5, 0.825),
+  (114, 17, 3, 0.0, 0.0, 7000.0, 8000.0, 4000.0, 1650.0, 0, 0, 'Path01(0),Path02,Path03', 14, 1, 0, 0, 0, 0, 6, 0.85),
+  (115, 19, 3, 0.0, 0.0, 7500.0, 8500.0, 4250.0, 1750.0, 0, 0, 'Path01(0),Path02,Path03', 15, 1, 0, 0, 0, 0, 6, 0.875),
+  (116, 20, 3, 0.0, 0.0, 8000.0, 9000.0, 4500.0, 1850.0, 0, 0, 'Path01(0),Path02,Path03', 16, 1, 0, 0, 0, 0, 6, 0.9),
+  (117, 21, 3, 0.0, 0.0, 8500.0, 9500.0, 4750.0, 1950.0, 0, 0, 'Path01(0),Path02,Path03', 17, 1, 0, 0, 0, 0, 7, 0.925),
+  (118, 22, 3, 0.0, 0.0, 9000.0, 10000.0, 5000.0, 2050.0, 0, 0, 'Path01(0),Path02,Path03', 18, 1, 0, 0, 0, 0, 7, 0.95),
+  (119, 6, 2, 0.0, 0.0, 2750.0, 3750.0, 1875.0, 800.0, 0, 0, 'Path01(0),Path02,Path03', 19, 1, 0, 0, 0, 0, 2, 0.6375),
+  (120, 11, 3, 0.0, 0.0, 4650.0, 5650.0, 2825.0, 1180.0, 0, 0, 'Path01(0),Path02,Path03', 20, 1, 0, 0, 0, 0, 4, 0.733),
+  (121, 12, 3, 0.0, 0.0, 4800.0, 5800.0, 2900.0, 1215.0, 0, 0, 'Path01(0),Path02,Path03', 21, 1, 0, 0, 0, 0, 4, 0.742),
+  (122, 18, 3, 0.0, 0.0, 7250.0, 8250.0, 4125.0, 1700.0, 0, 0, 'Path01(0),Path02,Path03', 22, 1, 0, 0, 0, 0, 6, 0.8625),
+  (123, 23, 3, 0.0, 0.0, 9500.0, 10500.0, 5250.0, 2150.0, 0, 0, 'Path01(0),Path02,Path03', 23, 1, 0, 0, 0, 0, 7, 0.975),
+  (124, 24, 3, 0.0, 0.0, 10000.0, 11000.0, 5500.0, 2250.0, 0, 0, 'Path01(0),Path02,Path03', 24, 1, 0, 0, 0, 0, 7, 1.0);
 
 -- Computer players: the opponents that PlayerDAO.GetRandomPlayers picks (five a race). The human player is made at run time.
 INSERT INTO DBPlayer (id, name, mail, age, money, xp, vehicleId) VALUES
@@ -496,7 +517,7 @@ INSERT INTO DBAchievement (id, gameCenter, gameCenterSynch, googlePlus, googlePl
   (29, 'rusher.achievement.29', 1, 'rusher_achievement_29', 1, 'rusher_achievement_29', 1, 0.0),
   (30, 'rusher.achievement.30', 1, 'rusher_achievement_30', 1, 'rusher_achievement_30', 1, 0.0);
 
--- Leaderboards: 1 the score, 2-5 one per town (town id + 1), 6-23 the best time of each race (order + 5).
+-- Leaderboards: 1 the score, 2-5 one per town (town id + 1), 6-29 the best time of each race (order + 5).
 INSERT INTO DBLeaderboard (id, name, gameCenter, googlePlus, facebook) VALUES
   (1, 'Rusher Score', 'rusher.leaderboard.01', 'rusher_leaderboard_01', 'rusher_leaderboard_01'),
   (2, 'Downtown Score', 'rusher.leaderboard.02', 'rusher_leaderboard_02', 'rusher_leaderboard_02'),
@@ -508,19 +529,25 @@ INSERT INTO DBLeaderboard (id, name, gameCenter, googlePlus, facebook) VALUES
   (8, 'Central Park Best Time', 'rusher.leaderboard.08', 'rusher_leaderboard_08', 'rusher_leaderboard_08'),
   (9, 'Neon Avenue Best Time', 'rusher.leaderboard.09', 'rusher_leaderboard_09', 'rusher_leaderboard_09'),
   (10, 'City Loop Best Time', 'rusher.leaderboard.10', 'rusher_leaderboard_10', 'rusher_leaderboard_10'),
-  (11, 'Dockside Best Time', 'rusher.leaderboard.11', 'rusher_leaderboard_11', 'rusher_leaderboard_11'),
-  (12, 'Container Run Best Time', 'rusher.leaderboard.12', 'rusher_leaderboard_12', 'rusher_leaderboard_12'),
-  (13, 'Lighthouse Best Time', 'rusher.leaderboard.13', 'rusher_leaderboard_13', 'rusher_leaderboard_13'),
-  (14, 'Fish Market Best Time', 'rusher.leaderboard.14', 'rusher_leaderboard_14', 'rusher_leaderboard_14'),
-  (15, 'Canyon Pass Best Time', 'rusher.leaderboard.15', 'rusher_leaderboard_15', 'rusher_leaderboard_15'),
-  (16, 'Vineyards Best Time', 'rusher.leaderboard.16', 'rusher_leaderboard_16', 'rusher_leaderboard_16'),
-  (17, 'Summit Best Time', 'rusher.leaderboard.17', 'rusher_leaderboard_17', 'rusher_leaderboard_17'),
-  (18, 'Lakeside Best Time', 'rusher.leaderboard.18', 'rusher_leaderboard_18', 'rusher_leaderboard_18'),
-  (19, 'Pine Curve Best Time', 'rusher.leaderboard.19', 'rusher_leaderboard_19', 'rusher_leaderboard_19'),
-  (20, 'Terminal Best Time', 'rusher.leaderboard.20', 'rusher_leaderboard_20', 'rusher_leaderboard_20'),
-  (21, 'Cargo Lane Best Time', 'rusher.leaderboard.21', 'rusher_leaderboard_21', 'rusher_leaderboard_21'),
-  (22, 'Runway Best Time', 'rusher.leaderboard.22', 'rusher_leaderboard_22', 'rusher_leaderboard_22'),
-  (23, 'Control Tower Best Time', 'rusher.leaderboard.23', 'rusher_leaderboard_23', 'rusher_leaderboard_23');
+  (11, 'Skyline Best Time', 'rusher.leaderboard.11', 'rusher_leaderboard_11', 'rusher_leaderboard_11'),
+  (12, 'Dockside Best Time', 'rusher.leaderboard.12', 'rusher_leaderboard_12', 'rusher_leaderboard_12'),
+  (13, 'Container Run Best Time', 'rusher.leaderboard.13', 'rusher_leaderboard_13', 'rusher_leaderboard_13'),
+  (14, 'Lighthouse Best Time', 'rusher.leaderboard.14', 'rusher_leaderboard_14', 'rusher_leaderboard_14'),
+  (15, 'Fish Market Best Time', 'rusher.leaderboard.15', 'rusher_leaderboard_15', 'rusher_leaderboard_15'),
+  (16, 'Pier Sprint Best Time', 'rusher.leaderboard.16', 'rusher_leaderboard_16', 'rusher_leaderboard_16'),
+  (17, 'Shipyard Best Time', 'rusher.leaderboard.17', 'rusher_leaderboard_17', 'rusher_leaderboard_17'),
+  (18, 'Canyon Pass Best Time', 'rusher.leaderboard.18', 'rusher_leaderboard_18', 'rusher_leaderboard_18'),
+  (19, 'Vineyards Best Time', 'rusher.leaderboard.19', 'rusher_leaderboard_19', 'rusher_leaderboard_19'),
+  (20, 'Summit Best Time', 'rusher.leaderboard.20', 'rusher_leaderboard_20', 'rusher_leaderboard_20'),
+  (21, 'Lakeside Best Time', 'rusher.leaderboard.21', 'rusher_leaderboard_21', 'rusher_leaderboard_21'),
+  (22, 'Pine Curve Best Time', 'rusher.leaderboard.22', 'rusher_leaderboard_22', 'rusher_leaderboard_22'),
+  (23, 'Ridge Road Best Time', 'rusher.leaderboard.23', 'rusher_leaderboard_23', 'rusher_leaderboard_23'),
+  (24, 'Terminal Best Time', 'rusher.leaderboard.24', 'rusher_leaderboard_24', 'rusher_leaderboard_24'),
+  (25, 'Cargo Lane Best Time', 'rusher.leaderboard.25', 'rusher_leaderboard_25', 'rusher_leaderboard_25'),
+  (26, 'Runway Best Time', 'rusher.leaderboard.26', 'rusher_leaderboard_26', 'rusher_leaderboard_26'),
+  (27, 'Control Tower Best Time', 'rusher.leaderboard.27', 'rusher_leaderboard_27', 'rusher_leaderboard_27'),
+  (28, 'Hangar Row Best Time', 'rusher.leaderboard.28', 'rusher_leaderboard_28', 'rusher_leaderboard_28'),
+  (29, 'Final Approach Best Time', 'rusher.leaderboard.29', 'rusher_leaderboard_29', 'rusher_leaderboard_29');
 
 -- Store packs (category Store): icon is "<texture>|<in-app product id>"; a consumable pack's itemPath is what it gives.
 INSERT INTO DBItem (id, name, itemPath, icon, publishingDate, price, xp, xpNeeded, categoryId) VALUES
