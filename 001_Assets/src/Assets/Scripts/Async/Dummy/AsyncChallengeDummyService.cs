@@ -60,7 +60,7 @@ public class AsyncChallengeDummyService : IAsyncChallengeService
 		if (callback != null) {
 			SocialUser challengerSocialUser = SocialManager.Instance.GetPlatform ("Facebook").GetUser ();
 
-			callback (new AsyncChallenge (0, challengerSocialUser, challengerSocialUser, gameCode, prize, DateTime.MaxValue, AsyncChallengeState.Pending));
+			callback (challengerSocialUser == null ? null : new AsyncChallenge (0, challengerSocialUser, challengerSocialUser, gameCode, prize, DateTime.MaxValue, AsyncChallengeState.Pending));
 		}
 	}
 
@@ -71,10 +71,11 @@ public class AsyncChallengeDummyService : IAsyncChallengeService
 		}
 
 		SocialUser challengerSocialUser = SocialManager.Instance.GetPlatform ("Facebook").GetUser ();
-		AsyncChallenge challenge = new AsyncChallenge (0, challengerSocialUser, challengerSocialUser, gameCode,
+		AsyncChallenge challenge = challengerSocialUser == null ? null : new AsyncChallenge (0, challengerSocialUser, challengerSocialUser, gameCode,
 			3000, DateTime.MaxValue, GetChallengeState ());
 
-		if (challenge.State == AsyncChallengeState.Closed
+		if (challenge == null
+			|| challenge.State == AsyncChallengeState.Closed
 			|| challenge.State == AsyncChallengeState.Invalid
 			|| challenge.State == AsyncChallengeState.Declined
 			|| challenge.State == AsyncChallengeState.Completed) {
@@ -93,12 +94,12 @@ public class AsyncChallengeDummyService : IAsyncChallengeService
 		}
 
 		SocialUser challengerSocialUser = SocialManager.Instance.GetPlatform ("Facebook").GetUser ();
-		AsyncChallenge challenge = new AsyncChallenge (0, challengerSocialUser, challengerSocialUser, gameCode,
+		AsyncChallenge challenge = challengerSocialUser == null ? null : new AsyncChallenge (0, challengerSocialUser, challengerSocialUser, gameCode,
 			3000, DateTime.MaxValue, GetChallengeState ());
 
-		if (challenge.State == AsyncChallengeState.Invalid
+		if (challenge != null && (challenge.State == AsyncChallengeState.Invalid
 			|| challenge.State == AsyncChallengeState.Declined
-			|| challenge.State == AsyncChallengeState.Completed) {
+			|| challenge.State == AsyncChallengeState.Completed)) {
 
 			callback (new AsyncChallenge[]{ challenge });
 		} else {
