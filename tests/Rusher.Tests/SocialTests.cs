@@ -184,6 +184,35 @@ namespace Rusher.Tests
             Assert.Equal(100f, Stored(26));
         }
 
+        [Fact]
+        public void AGooglePlusOnlyPlayerPastStory14GetsTheMainMenu()
+        {
+            FreshGame(false);
+            PastTheTutorial(new SystemInfoDAO().GetPlayer());
+            PlayerPrefs.SetInt("GooglePlus", 1);
+            StartGarage(true);
+
+            Assert.NotNull(Drawn("Ana"));
+            Assert.NotNull(Drawn("BULLDOG RT"));
+        }
+
+        [Fact]
+        public void AScreenshotPickAfterShareVisitsPostsOnceAndStaysOnTheMenu()
+        {
+            ReturningPlayer(true);
+            for (int i = 0; i < 3; i++)
+            {
+                OpenGoogleShareScreen();
+                TapOn("GuiFinal/MainMenu/Back");
+            }
+            TapOn("GuiFinal/MainMenu/ScreenshotPublisher");
+            TapOn("GuiFinal/Social/googleplus");
+            Engine.Run(3);
+
+            Assert.Single(Posted());
+            Assert.Equal("TopbarController,ContentMainController,BottombarMainController", Controllers());
+        }
+
         // Taps the button MainSteam drew with that text.
         static void TapButton(string text)
         {

@@ -66,6 +66,8 @@ public class ContentMainController : IStateController
 		this.context.GetPlayerPanel ().OnTouchBegan -= OnPlayerPanelTouchBegan;
 		this.context.GetNextVehicle ().OnClick -= HandleNextVehicleOnClick;
 		this.context.GetPrevVehicle ().OnClick -= HandlePrevVehicleOnClick;
+		this.context.GetSocialPanel ().OnPlatformSelected -= HandleShareOnClick;
+		this.context.GetSocialPanel ().OnPlatformSelected -= HandleScreenshotPublisherOnClick;
 
 		vehicleIterator.Deinitialize();
 		
