@@ -2,7 +2,8 @@
 // this project. Sign-in succeeds locally (user "local"). The Graph API keeps what it is told: a POST to a path is kept in
 // persistentDataPath/Facebook/<path>.txt (one JSON object a line; an uploaded image is kept as a file beside it and named
 // by its "image" field), a GET of the path gives back {"data": [...]}; "me" is the local user and "me/friends" is read
-// from persistentDataPath/Facebook/friends.txt ("id<TAB>name" a line) when there is one, as is a friend's own path.
+// from persistentDataPath/Facebook/friends.txt ("id<TAB>name" a line) when there is one, as is a friend's own path. The
+// request dialog (AppRequest) keeps what it was asked in persistentDataPath/Facebook/apprequests.txt.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,6 +51,12 @@ public static class FB {
 
     public static void API(string query, HttpMethod method, FacebookDelegate callback, WWWForm formData) {
         Answer(query, method, Fields(formData), callback);
+    }
+
+    // The request dialog, where the player picks the friends to invite: what the game asked is kept as a POST to
+    // "apprequests". Only the parameters the game passes.
+    public static void AppRequest(string message, string title = "") {
+        Answer("apprequests", HttpMethod.POST, new Dictionary<string, object> { { "message", message }, { "title", title } }, null);
     }
 
     static void Answer(string query, HttpMethod method, Dictionary<string, object> fields, FacebookDelegate callback) {

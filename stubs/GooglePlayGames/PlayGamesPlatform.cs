@@ -1,6 +1,7 @@
 // Stand-in for the Google Play Games Unity plugin (0.9.x; GooglePlayGames.PlayGamesPlatform, BasicApi, Android), written
 // from its callers in this project. Sign-in succeeds locally; scores and achievement progress are kept in files under
-// persistentDataPath/GooglePlayGames and given back (the keeping is the local platform's, UnityEngine/SocialPlatforms).
+// persistentDataPath/GooglePlayGames, given back and logged by its own screens (the local platform's work,
+// UnityEngine/SocialPlatforms).
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;

@@ -1,6 +1,7 @@
 // Stand-in for Unity's local social platform (UnityEngine.SocialPlatforms.Local, Social.Active by default): the user signs
 // in locally; scores and achievement progress are kept in files under persistentDataPath/Social and given back; friends
-// are read from persistentDataPath/Social/friends.txt ("id<TAB>name" a line) when there is one.
+// are read from persistentDataPath/Social/friends.txt ("id<TAB>name" a line) when there is one. Its own leaderboard and
+// achievement screens log what it holds: each leaderboard with the player's score, each achievement with its progress.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -94,8 +95,16 @@ namespace UnityEngine.SocialPlatforms {
         internal Local(string service) { Service = service; }
 
         public ILocalUser localUser { get { return user; } }
-        public void ShowLeaderboardUI() { }
-        public void ShowAchievementsUI() { }
+
+        // The service's own screens show (log) what it holds.
+        public void ShowLeaderboardUI() {
+            foreach (var kv in StandInStore.Read(Service, "scores.txt")) Debug.Log(Service + " leaderboard " + kv.Key + ": " + user.userName + " " + kv.Value);
+        }
+
+        public void ShowAchievementsUI() {
+            foreach (LocalAchievement a in LocalAchievement.From(StandInStore.Read(Service, "achievements.txt")))
+                Debug.Log(Service + " achievement " + a.id + ": " + StandInStore.Text(a.percentCompleted) + "%");
+        }
 
         public void LoadScores(string leaderboardID, Action<IScore[]> callback) {
             var d = StandInStore.Read(Service, "scores.txt");

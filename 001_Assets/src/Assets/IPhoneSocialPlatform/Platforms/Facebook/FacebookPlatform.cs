@@ -120,7 +120,12 @@ namespace Fusion.Social {
 		
 		public override void Invite(string title, string message, List<SocialUser> recipients = null) {
 			if(IsLoggedIn()) {
-				foreach(SocialUser recipient in recipients ?? new List<SocialUser>()) {
+				// With no recipients the SDK's own request dialog lets the player pick the friends.
+				if(recipients == null || recipients.Count == 0) {
+					FB.AppRequest(message, title: title);
+					return;
+				}
+				foreach(SocialUser recipient in recipients) {
 					FB.API("/" + recipient.Id + "/apprequests", HttpMethod.POST, null, new Dictionary<string, string> { { "title", title }, { "message", message } });
 				}
 			}

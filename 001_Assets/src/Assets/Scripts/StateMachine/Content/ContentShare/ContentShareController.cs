@@ -114,7 +114,7 @@ public class ContentShareController : IStateController
 				}
 			}		
 		}
-		else
+		else if(socialPlatform.IsAvailable(SocialFeatures.Leaderboards))
 		{
 			this.context.GetShareFeaturesList().AddItem(new SocialFeatureListItem("LeaderboardFeature", 0, 
 															"GuiFinal/Social/leaderboardicon", "Leaderboards", collapsed, true));
