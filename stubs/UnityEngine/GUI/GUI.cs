@@ -222,37 +222,37 @@ namespace UnityEngine {
             return HorizontalSlider(position, value, leftValue, rightValue, skin.Builtin("horizontalslider"), skin.Builtin("horizontalsliderthumb"));
         }
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) {
-            TakeName();
-            Rect screen = Record("HorizontalSlider", position, null, null, slider.normal);
-            Vector2 p;
-            if (Hit(s_Pressed, screen, out p) && screen.width > 0f) value = leftValue + (rightValue - leftValue) * Clamp((p.x - screen.x) / screen.width, 0f, 1f);
-            return Clamp(value, leftValue, rightValue);
+            return Slider("HorizontalSlider", position, value, leftValue, rightValue, slider, false);
         }
         public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) {
             return VerticalSlider(position, value, topValue, bottomValue, skin.Builtin("verticalslider"), skin.Builtin("verticalsliderthumb"));
         }
         public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue, GUIStyle slider, GUIStyle thumb) {
+            return Slider("VerticalSlider", position, value, topValue, bottomValue, slider, true);
+        }
+        static float Slider(string kind, Rect position, float value, float start, float end, GUIStyle slider, bool vertical) {
             TakeName();
-            Rect screen = Record("VerticalSlider", position, null, null, slider.normal);
+            Rect screen = Record(kind, position, null, null, slider.normal);
             Vector2 p;
-            if (Hit(s_Pressed, screen, out p) && screen.height > 0f) value = topValue + (bottomValue - topValue) * Clamp((p.y - screen.y) / screen.height, 0f, 1f);
-            return Clamp(value, topValue, bottomValue);
+            float length = vertical ? screen.height : screen.width;
+            if (Hit(s_Pressed, screen, out p) && length > 0f) value = start + (end - start) * Clamp((vertical ? p.y - screen.y : p.x - screen.x) / length, 0f, 1f);
+            return Clamp(value, start, end);
         }
 
         // A touch (began or moved) inside centres the thumb (of the given size) on the touched point; the value stays in [left, right - size].
         public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue, GUIStyle style) {
-            TakeName();
-            Rect screen = Record("HorizontalScrollbar", position, null, null, style.normal);
-            Vector2 p;
-            if (Hit(s_Pressed, screen, out p) && screen.width > 0f) value = leftValue + (rightValue - leftValue) * (p.x - screen.x) / screen.width - size * 0.5f;
-            return Clamp(value, leftValue, Math.Max(leftValue, rightValue - size));
+            return Scrollbar("HorizontalScrollbar", position, value, size, leftValue, rightValue, style, false);
         }
         public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue, GUIStyle style) {
+            return Scrollbar("VerticalScrollbar", position, value, size, topValue, bottomValue, style, true);
+        }
+        static float Scrollbar(string kind, Rect position, float value, float size, float start, float end, GUIStyle style, bool vertical) {
             TakeName();
-            Rect screen = Record("VerticalScrollbar", position, null, null, style.normal);
+            Rect screen = Record(kind, position, null, null, style.normal);
             Vector2 p;
-            if (Hit(s_Pressed, screen, out p) && screen.height > 0f) value = topValue + (bottomValue - topValue) * (p.y - screen.y) / screen.height - size * 0.5f;
-            return Clamp(value, topValue, Math.Max(topValue, bottomValue - size));
+            float length = vertical ? screen.height : screen.width;
+            if (Hit(s_Pressed, screen, out p) && length > 0f) value = start + (end - start) * (vertical ? p.y - screen.y : p.x - screen.x) / length - size * 0.5f;
+            return Clamp(value, start, Math.Max(start, end - size));
         }
 
         // ---- groups ----

@@ -1,4 +1,4 @@
-// Stand-in host side of UnityEngine.Input (no Unity counterpart): the Player and the tests queue touches, keys, axes and typed text here.
+// Stand-in host side of UnityEngine.Input (no Unity counterpart): the Player and the tests queue touches, keys and typed text here.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -11,8 +11,6 @@ namespace UnityEngine {
         static readonly Dictionary<int, Vector2> lastPos = new Dictionary<int, Vector2>();
         static readonly Dictionary<int, int> tapCounts = new Dictionary<int, int>();
         static readonly Dictionary<int, int> lastEndFrame = new Dictionary<int, int>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly HashSet<string> pressedLastFrame = new HashSet<string>();
         static int frame;
 
         internal static readonly List<Touch> current = new List<Touch>();
@@ -21,8 +19,6 @@ namespace UnityEngine {
         internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
-        internal static readonly HashSet<string> buttonsDown = new HashSet<string>();
-        internal static Vector3 accel;
 
         // Queue a touch for the next frame (Unity screen coordinates: origin bottom-left, y up).
         public static void Touch(int fingerId, float x, float y, TouchPhase phase) {
@@ -42,16 +38,8 @@ namespace UnityEngine {
 
         static bool KeyAt(int i, KeyCode k) { return i < pendingKeys.Count && pendingKeys[i].Contains(k); }
 
-        public static void SetAxis(string name, float value) { axes[name] = value; }
-        public static void SetAcceleration(Vector3 a) { accel = a; }
-
         // The on-screen keyboard: the open TouchScreenKeyboard gets the text and is done.
         public static void Type(string text) { TouchScreenKeyboard.HostType(text); }
-
-        internal static float Axis(string name) {
-            float v;
-            return name != null && axes.TryGetValue(name, out v) ? v : 0f;
-        }
 
         // Called by Engine.Step at the start of each frame.
         internal static void NextFrame() {
@@ -99,13 +87,6 @@ namespace UnityEngine {
             keysDown.Clear();
             List<KeyCode> keys = Pop(pendingKeys);
             if (keys != null) { keysDown.UnionWith(keys); keysHeld.UnionWith(keys); }
-
-            buttonsDown.Clear();
-            List<string> pressed = new List<string>();
-            foreach (KeyValuePair<string, float> kv in axes) if (kv.Value != 0f) pressed.Add(kv.Key);
-            foreach (string b in pressed) if (!pressedLastFrame.Contains(b)) buttonsDown.Add(b);
-            pressedLastFrame.Clear();
-            pressedLastFrame.UnionWith(pressed);
         }
 
         static List<T> Pop<T>(List<List<T>> queue) {
@@ -118,10 +99,8 @@ namespace UnityEngine {
         // Forget all input (and the IO caches: prefs, resources, keyboard, screen) — called by Engine.Reset.
         public static void Reset() {
             pendingTouches.Clear(); pendingKeys.Clear(); lastPos.Clear(); tapCounts.Clear(); lastEndFrame.Clear();
-            axes.Clear(); pressedLastFrame.Clear(); buttonsDown.Clear(); current.Clear();
-            keysHeld.Clear(); keysDown.Clear(); keysUp.Clear();
+            current.Clear(); keysHeld.Clear(); keysDown.Clear(); keysUp.Clear();
             mousePos = Vector2.zero; mouseHeld = mouseDown = mouseUp = false;
-            accel = Vector3.zero;
             frame = 0;
             Input.Reset();
             TouchScreenKeyboard.Reset();

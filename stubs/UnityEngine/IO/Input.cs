@@ -33,7 +33,6 @@ namespace UnityEngine {
             }
         }
         public static int touchCount { get { return multiTouch ? HostInput.current.Count : System.Math.Min(1, HostInput.current.Count); } }
-        public static Touch GetTouch(int index) { return touches[index]; }
         public static bool multiTouchEnabled { get { return multiTouch; } set { multiTouch = value; } }
 
         // The mouse follows finger 0.
@@ -48,13 +47,12 @@ namespace UnityEngine {
         public static bool anyKey { get { return HostInput.keysHeld.Count > 0 || HostInput.mouseHeld; } }
         public static bool anyKeyDown { get { return HostInput.keysDown.Count > 0 || HostInput.mouseDown; } }
 
-        // Axes and buttons by name: the values the host set, 0 otherwise; a button is pressed while its value is not 0.
-        public static float GetAxis(string axisName) { return HostInput.Axis(axisName); }
-        public static float GetAxisRaw(string axisName) { return HostInput.Axis(axisName); }
-        public static bool GetButton(string buttonName) { return HostInput.Axis(buttonName) != 0f; }
-        public static bool GetButtonDown(string buttonName) { return HostInput.buttonsDown.Contains(buttonName); }
+        // The host has no joystick and no accelerometer: axes at 0, buttons up, no tilt.
+        public static float GetAxis(string axisName) { return 0f; }
+        public static bool GetButton(string buttonName) { return false; }
+        public static bool GetButtonDown(string buttonName) { return false; }
 
-        public static Vector3 acceleration { get { return HostInput.accel; } }
+        public static Vector3 acceleration { get { return Vector3.zero; } }
         public static string[] GetJoystickNames() { return new string[0]; }
 
         internal static void Reset() { multiTouch = true; }

@@ -11,8 +11,6 @@ namespace UnityEngine {
         public TextAsset() { }
         internal TextAsset(string name, byte[] data) { this.name = name; this.data = data ?? new byte[0]; }
 
-        public byte[] bytes { get { return data; } }
-
         public string text {
             get {
                 using (StreamReader r = new StreamReader(new MemoryStream(data), Encoding.UTF8, true)) return r.ReadToEnd();
@@ -22,9 +20,6 @@ namespace UnityEngine {
 
     public sealed class Resources {
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
         // A file (any extension; each path part matched ignoring case) is a TextAsset, or a decoded Texture2D for a texture
         // request on a png/jpg. With no file: null for TextAsset or untyped requests, else a blank placeholder of the asked type.

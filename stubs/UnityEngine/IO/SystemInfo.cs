@@ -34,8 +34,6 @@ namespace UnityEngine {
                 return b.ToString();
             }
         }
-        public static string deviceModel { get { return "Headless"; } }
-        public static string operatingSystem { get { return "Headless stand-in"; } }
         public static int systemMemorySize { get { return 2048; } }
         public static int processorCount { get { return 4; } }
     }

@@ -54,21 +54,7 @@ namespace UnityEngine {
             pixels[i + 3] = HasAlpha(fmt) ? ToByte(color.a) : (byte)255;
         }
 
-        public Color[] GetPixels() {
-            Color[] r = new Color[width * height];
-            for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) r[y * width + x] = GetPixel(x, y);
-            return r;
-        }
-
-        public void SetPixels(Color[] colors) {
-            if (colors == null || colors.Length < width * height) throw new System.ArgumentException("Array size must be at least width*height");
-            for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) SetPixel(x, y, colors[y * width + x]);
-        }
-
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
-
-        public bool Resize(int width, int height) { Allocate(width, height); return true; }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { fmt = format; Allocate(width, height); return true; }
 
         // There is no rendered screen: the region read comes back black.
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) {

@@ -11,8 +11,6 @@ namespace UnityEngine {
 
         public WWW(string url) { Fetch(url); }
         public WWW(string url, WWWForm form) { Fetch(url); }
-        public WWW(string url, byte[] postData) { Fetch(url); }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) { Fetch(url); }
 
         // Completes at once: "file:" URLs and plain paths are read from disk; http(s) fails as with no network (never contacted).
         void Fetch(string url) {

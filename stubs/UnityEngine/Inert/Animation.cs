@@ -52,6 +52,5 @@ namespace UnityEngine {
         public void Blend(string animation) { }
         public void Stop() { }
         public bool IsPlaying(string name) { return false; }
-        public bool isPlaying { get { return false; } }
     }
 }

@@ -113,17 +113,6 @@ namespace UnityEngine {
             return transform.position + transform.rotation * ScreenToLocal(position);
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 position) {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float halfW, halfH;
-            HalfExtents(out halfW, out halfH);
-            float nx, ny;
-            if (orthographic) { nx = local.x / halfW; ny = local.y / halfH; }
-            else { nx = local.x / (halfW * local.z); ny = local.y / (halfH * local.z); }
-            Rect r = pixelRect;
-            return new Vector3(r.x + (nx + 1f) * 0.5f * r.width, r.y + (ny + 1f) * 0.5f * r.height, local.z);
-        }
-
         // From the near clip plane, through the screen point.
         public Ray ScreenPointToRay(Vector3 position) {
             Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));

@@ -53,7 +53,6 @@ namespace UnityEngine {
     public struct JointSpring {
         public float spring;
         public float damper;
-        public float targetPosition;
     }
 
     public struct WheelFrictionCurve {
@@ -97,17 +96,12 @@ namespace UnityEngine {
     }
 
     public struct RaycastHit {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Vector2 textureCoord { get; set; }
-        public Collider collider { get; set; }
     }
 
     public class Collision {
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
         public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null; } }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : rigidbody != null ? rigidbody.gameObject : null; } }
     }

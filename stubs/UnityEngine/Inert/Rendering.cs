@@ -39,11 +39,9 @@ namespace UnityEngine {
         public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
         public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-        public float GetFloat(string propertyName) { float f; return floats.TryGetValue(propertyName, out f) ? f : 0f; }
         public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
         public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f); }
         public void SetVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
-        public Vector4 GetVector(string propertyName) { Vector4 v; return vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero; }
 
         public void CopyPropertiesFromMaterial(Material mat) {
             textures = new Dictionary<string, Texture>(mat.textures);
@@ -183,7 +181,6 @@ namespace UnityEngine {
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) {
             this.width = width; this.height = height; this.depth = depth; this.format = format;
         }
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
@@ -198,7 +195,6 @@ namespace UnityEngine {
     }
 
     public class Graphics {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 

@@ -53,62 +53,8 @@ namespace UnityEngine {
             if (num > 180f) num -= 360f;
             return a + num * Clamp01(t);
         }
-        public static float InverseLerp(float from, float to, float value) {
-            if (from < to) {
-                if (value < from) return 0f;
-                if (value > to) return 1f;
-                return (value - from) / (to - from);
-            }
-            if (from <= to) return 0f;
-            if (value < to) return 1f;
-            if (value > from) return 0f;
-            return 1f - (value - to) / (from - to);
-        }
-        public static float MoveTowards(float current, float target, float maxDelta) {
-            if (Abs(target - current) <= maxDelta) return target;
-            return current + Sign(target - current) * maxDelta;
-        }
-
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-        }
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-        }
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (originalTo - current > 0f == output > originalTo) {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
-            }
-            return output;
-        }
-
-        public static bool Approximately(float a, float b) {
-            return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        }
 
         public static float Repeat(float t, float length) { return t - (float)Math.Floor(t / length) * length; }
-        public static float PingPong(float t, float length) {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
-        }
-        public static float DeltaAngle(float current, float target) {
-            float num = Repeat(target - current, 360f);
-            if (num > 180f) num -= 360f;
-            return num;
-        }
 
         public static int ClosestPowerOfTwo(int value) {
             if (value <= 0) return 0;

@@ -62,14 +62,6 @@ namespace UnityEngine {
             return m;
         }
 
-        public Matrix4x4 transpose {
-            get {
-                Matrix4x4 r = new Matrix4x4();
-                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i];
-                return r;
-            }
-        }
-
         public Matrix4x4 inverse {
             get {
                 double[] a = new double[16];
@@ -98,26 +90,6 @@ namespace UnityEngine {
                 for (int i = 0; i < 16; i++) r[i] = (float)(inv[i] / det);
                 return r;
             }
-        }
-
-        public Vector3 MultiplyPoint(Vector3 v) {
-            float x = m00 * v.x + m01 * v.y + m02 * v.z + m03;
-            float y = m10 * v.x + m11 * v.y + m12 * v.z + m13;
-            float z = m20 * v.x + m21 * v.y + m22 * v.z + m23;
-            float w = 1f / (m30 * v.x + m31 * v.y + m32 * v.z + m33);
-            return new Vector3(x * w, y * w, z * w);
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 v) {
-            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03,
-                m10 * v.x + m11 * v.y + m12 * v.z + m13,
-                m20 * v.x + m21 * v.y + m22 * v.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v) {
-            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
         }
 
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs) {

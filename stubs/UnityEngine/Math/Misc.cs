@@ -36,7 +36,6 @@ namespace UnityEngine {
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
         public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
         public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
 
@@ -61,10 +60,6 @@ namespace UnityEngine {
 
         public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-        public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
-
         public override string ToString() { return string.Format("Origin: {0}, Dir: {1}", m_Origin, m_Direction); }
     }
 
@@ -86,10 +81,6 @@ namespace UnityEngine {
         public static int NameToLayer(string layerName) {
             for (int i = 0; i < s_Names.Length; i++) if (s_Names[i] != null && s_Names[i] == layerName) return i;
             return -1;
-        }
-
-        public static string LayerToName(int layer) {
-            return layer >= 0 && layer < s_Names.Length && s_Names[layer] != null ? s_Names[layer] : "";
         }
     }
 
@@ -122,8 +113,6 @@ namespace UnityEngine {
                 m_Keys = list.ToArray();
             }
         }
-
-        public int length { get { return m_Keys.Length; } }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
             float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);

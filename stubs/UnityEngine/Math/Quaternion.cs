@@ -113,17 +113,6 @@ namespace UnityEngine {
                 from.z + (to.z - from.z) * t, from.w + (to.w - from.w) * t));
         }
 
-        public static Quaternion Slerp(Quaternion from, Quaternion to, float t) {
-            t = Mathf.Clamp01(t);
-            float cos = Dot(from, to);
-            if (cos < 0f) { cos = -cos; to = new Quaternion(-to.x, -to.y, -to.z, -to.w); }
-            if (cos > 0.9995f) return Lerp(from, to, t);
-            double angle = Math.Acos(cos);
-            double sin = Math.Sin(angle);
-            float a = (float)(Math.Sin((1 - t) * angle) / sin), b = (float)(Math.Sin(t * angle) / sin);
-            return Normalized(new Quaternion(from.x * a + to.x * b, from.y * a + to.y * b, from.z * a + to.z * b, from.w * a + to.w * b));
-        }
-
         public static float Angle(Quaternion a, Quaternion b) {
             float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
             return (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
@@ -147,9 +136,6 @@ namespace UnityEngine {
                 (xy + wz) * p.x + (1f - (xx + zz)) * p.y + (yz - wx) * p.z,
                 (xz - wy) * p.x + (yz + wx) * p.y + (1f - (xx + yy)) * p.z);
         }
-
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 0.999999f; }
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
 
         public override bool Equals(object other) {
             if (!(other is Quaternion)) return false;

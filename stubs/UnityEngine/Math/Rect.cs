@@ -9,14 +9,6 @@ namespace UnityEngine {
         public Rect(float left, float top, float width, float height) {
             m_XMin = left; m_YMin = top; m_Width = width; m_Height = height;
         }
-        public Rect(Rect source) {
-            m_XMin = source.m_XMin; m_YMin = source.m_YMin; m_Width = source.m_Width; m_Height = source.m_Height;
-        }
-
-        public static Rect MinMaxRect(float left, float top, float right, float bottom) {
-            return new Rect(left, top, right - left, bottom - top);
-        }
-
         public float x { get { return m_XMin; } set { m_XMin = value; } }
         public float y { get { return m_YMin; } set { m_YMin = value; } }
         public float width { get { return m_Width; } set { m_Width = value; } }
@@ -53,24 +45,10 @@ namespace UnityEngine {
     }
 
     public class RectOffset {
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) {
-            this.left = left; this.right = right; this.top = top; this.bottom = bottom;
-        }
-
         public int left { get; set; }
         public int right { get; set; }
         public int top { get; set; }
         public int bottom { get; set; }
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
-
-        public Rect Add(Rect rect) {
-            return new Rect(rect.x - left, rect.y - top, rect.width + left + right, rect.height + top + bottom);
-        }
-        public Rect Remove(Rect rect) {
-            return new Rect(rect.x + left, rect.y + top, rect.width - left - right, rect.height - top - bottom);
-        }
 
         public override string ToString() {
             return string.Format(CultureInfo.InvariantCulture, "RectOffset (l:{0} r:{1} t:{2} b:{3})", left, right, top, bottom);

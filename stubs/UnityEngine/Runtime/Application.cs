@@ -33,13 +33,6 @@ namespace UnityEngine {
         public static string streamingAssetsPath {
             get { return !string.IsNullOrEmpty(Engine.StreamingAssetsPath) ? Engine.StreamingAssetsPath : dataPath + "/StreamingAssets"; }
         }
-        public static string temporaryCachePath {
-            get {
-                string p = !string.IsNullOrEmpty(Engine.TemporaryCachePath) ? Engine.TemporaryCachePath : Path.Combine(Path.GetTempPath(), "rusher-cache");
-                Directory.CreateDirectory(p);
-                return p;
-            }
-        }
 
         public static void LoadLevel(string name) { Engine.LoadLevel(Engine.SceneIndex(name), name, false, null); }
         public static void LoadLevel(int index) { Engine.LoadLevel(index, null, false, null); }
@@ -48,17 +41,14 @@ namespace UnityEngine {
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.LoadLevelAsync(name, true); }
         public static bool CanStreamedLevelBeLoaded(string levelName) { return Engine.SceneIndex(levelName) >= 0; }
 
-        public static int loadedLevel { get { return Engine.loadedLevel; } }
         public static string loadedLevelName { get { return Engine.loadedLevelName; } }
         public static bool isLoadingLevel { get { return Engine.IsLoadingLevel; } }
-        public static int levelCount { get { return Engine.SceneCount; } }
 
         // Sets Engine.QuitRequested after sending OnApplicationQuit.
         public static void Quit() { Engine.Quit(); }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         // The stand-in has no build to verify.

@@ -19,7 +19,6 @@ namespace UnityEngine {
         }
 
         public T GetComponent<T>() { return go != null ? go.GetComponent<T>() : default(T); }
-        public Component GetComponent(Type type) { return go != null ? go.GetComponent(type) : null; }
         public T GetComponentInChildren<T>() { return go != null ? go.GetComponentInChildren<T>() : default(T); }
         public T[] GetComponentsInChildren<T>() { return go != null ? go.GetComponentsInChildren<T>() : new T[0]; }
 

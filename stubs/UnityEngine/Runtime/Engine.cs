@@ -12,8 +12,8 @@ namespace UnityEngine {
     public static class Engine {
         // The fixed step of the frame loop, in seconds.
         public static float FrameStep = 1f / 30f;
-        // Read by Application.dataPath, persistentDataPath, streamingAssetsPath, temporaryCachePath (null: their defaults).
-        public static string DataPath, PersistentDataPath, StreamingAssetsPath, TemporaryCachePath;
+        // Read by Application.dataPath, persistentDataPath, streamingAssetsPath (null: their defaults).
+        public static string DataPath, PersistentDataPath, StreamingAssetsPath;
         // Set by Application.Quit().
         public static bool QuitRequested;
         // Where Debug.Log* write; every line is also kept in Logged.
@@ -349,7 +349,6 @@ namespace UnityEngine {
         // ---- levels ----
 
         internal static int SceneIndex(string name) { return name == null ? -1 : sceneNames.IndexOf(name); }
-        internal static int SceneCount { get { return sceneNames.Count; } }
         internal static bool IsLoadingLevel { get { return loading || loads.Count > 0; } }
 
         // During a frame the load happens at its end (after the deferred Destroys); from the host, at once.

@@ -19,8 +19,6 @@ namespace UnityEngine {
 
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return instanceId; }
-
         public override bool Equals(object other) {
             Object o = other as Object;
             if (ReferenceEquals(o, null) && other != null) return false;

@@ -38,7 +38,6 @@ namespace UnityEngine {
         internal AsyncOperation(bool isDone) { done = isDone; }
 
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
         public int priority { get; set; }
     }
 }
