@@ -658,14 +658,6 @@ namespace Rusher.Tests
             void OnPauseEvent(object source, PauseEvent e) { Heard.Add(e); }
         }
 
-        static float Achievement(int id)
-        {
-            RenreTo.Persistence.DBManager db = new RenreTo.Persistence.DBManager(Constants.RUSHER_DB, false);
-            DBAchievement stored = db.FindOne<DBAchievement>("id = " + id);
-            db.Disconnect();
-            return stored.Progress;
-        }
-
         [Fact]
         public void TheIntroRaceEndsWithItsStoryAndGoesToTheGarage()
         {

@@ -79,9 +79,7 @@ namespace Rusher.Tests
             Engine.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
             if (!fromTheSplash)
             {
-                Scenes.Register();
-                Application.LoadLevel("_Garage");
-                Engine.Run(3);
+                LoadScene("_Garage", 3);
                 return;
             }
             ForgetPlatforms();
@@ -91,6 +89,14 @@ namespace Rusher.Tests
             Application.LoadLevel(0);
             Engine.Run(4);
             Scenes.SplashScene = splashScene;
+        }
+
+        // That scene of the Player's scene table, loaded as the program loads it, then that many seconds.
+        public static void LoadScene(string name, float settle)
+        {
+            Scenes.Register();
+            Application.LoadLevel(name);
+            Engine.Run(settle);
         }
 
         // A tap at that point (GUI coordinates), then that many seconds.
@@ -132,6 +138,15 @@ namespace Rusher.Tests
             System.Collections.Generic.List<Race> before = Race.All;
             finish();
             for (int i = 0; i < 500 && ReferenceEquals(Race.All, before); i++) Thread.Sleep(10);
+        }
+
+        // An achievement's progress as the save keeps it.
+        public static float Achievement(int id)
+        {
+            RenreTo.Persistence.DBManager db = new RenreTo.Persistence.DBManager(Constants.RUSHER_DB, false);
+            DBAchievement stored = db.FindOne<DBAchievement>("id = " + id);
+            db.Disconnect();
+            return stored.Progress;
         }
 
         public static InterfaceManager Menus { get { return (InterfaceManager)UnityEngine.Object.FindObjectOfType(typeof(InterfaceManager)); } }

@@ -13,28 +13,10 @@ namespace Rusher.Tests
     // The player's save through the game's DAOs, on a fresh copy of the seed database that the build makes.
     public class PersistenceTests
     {
-        // A fresh engine and a fresh copy of the seed database where the game keeps the player's (Constants.RUSHER_DB).
-        static string FreshDatabase()
+        // A fresh engine and copy of the seed database (Constants.RUSHER_DB) with a player, Ana, at 15000 and the first car.
+        static Player NewPlayer()
         {
-            TestWorld.Start(TestWorld.GameAssets);
-            Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "rusher-persistence-" + Environment.ProcessId);
-            return TestWorld.FreshSave();
-        }
-
-        // The first start as Splash and StartUpViewController do it: a player, their settings, the first car and race.
-        static Player NewPlayer(string name)
-        {
-            Player player = new Player();
-            PlayerDAO playerDAO = new PlayerDAO();
-            playerDAO.Persist(player);
-            new SystemInfoDAO().Persist(new SystemInfo { Player = player });
-            player.Name = name;
-            player.Money = 15000;
-            player.Vehicle = new VehicleDAO().GetFirstVehicle();
-            playerDAO.Persist(player);
-            playerDAO.Persist(new PlayerItem(player, player.Vehicle));
-            playerDAO.Persist(new PlayerItem(player, new RaceDAO().GetFirstRace()));
-            return player;
+            return Garage.NewPlayer(Path.Combine(Path.GetTempPath(), "rusher-persistence-" + Environment.ProcessId), 15000);
         }
 
         // Raw SQL, behind the back of the DAOs and of the checksums they keep.
@@ -48,8 +30,8 @@ namespace Rusher.Tests
         [Fact]
         public void NewPlayerIsReadBackWithMoneyVehicleAndItems()
         {
-            FreshDatabase();
-            Player player = NewPlayer("Ana");
+            Player player = NewPlayer();
+            new PlayerDAO().Persist(new PlayerItem(player, new RaceDAO().GetFirstRace())); // the first race, as the first start gives it
 
             Player read = new SystemInfoDAO().GetPlayer();
 
@@ -65,8 +47,7 @@ namespace Rusher.Tests
         [Fact]
         public void BuyingAnItemTakesTheMoneyAndGivesTheItem()
         {
-            FreshDatabase();
-            Player player = NewPlayer("Ana");
+            Player player = NewPlayer();
             PlayerDAO playerDAO = new PlayerDAO();
             Item nitro = new VehicleDAO().GetItemsByVehicleAndCategory(player.Vehicle, new CategoryDAO().GetNitroCategory())[0];
             Assert.False(playerDAO.IsMyOwn(player, nitro));
@@ -83,8 +64,7 @@ namespace Rusher.Tests
         [Fact]
         public void AppliedSkinIsFoundByCategory()
         {
-            FreshDatabase();
-            Player player = NewPlayer("Ana");
+            Player player = NewPlayer();
             Skin skin = new VehicleDAO().GetVehicleSkins(player.Vehicle)[2];
 
             new PlayerDAO().Persist(new AppliedItem(player, skin, player.Vehicle), true);
@@ -97,8 +77,7 @@ namespace Rusher.Tests
         [Fact]
         public void LoansPastTheirDeadlineExpire()
         {
-            FreshDatabase();
-            Player player = NewPlayer("Ana");
+            Player player = NewPlayer();
             Update_1_0_2.LoanVehicle();
             Vehicle lent = new VehicleDAO().GetVehicleByName("Cheetah SC DTM");
             ItemDAO itemDAO = new ItemDAO();
@@ -118,7 +97,8 @@ namespace Rusher.Tests
         [Fact]
         public void AnUnchangedRowPassesItsChecksumAndAnEditedOneFails()
         {
-            string db = FreshDatabase();
+            NewPlayer();
+            string db = Constants.RUSHER_DB;
             DBManager manager = new DBManager(db, false);
             Assert.True(EncryptionManager.Instance.Checksum(manager.FindOne<DBPlayer>("name = 'Chuck'")));
 
@@ -131,7 +111,8 @@ namespace Rusher.Tests
         [Fact]
         public void AnEditedRowReadByTheGameDeletesTheSaveAndQuits()
         {
-            string db = FreshDatabase();
+            NewPlayer();
+            string db = Constants.RUSHER_DB;
             Sql(db, "UPDATE DBPlayer SET money = 999999 WHERE name = 'Chuck'");
 
             Assert.Equal("Chuck", new PlayerDAO().GetPlayerByNick("Chuck").Name);
@@ -154,8 +135,7 @@ namespace Rusher.Tests
         [Fact]
         public void SeedListsVehiclesRacesByTownOpponentsAndPacks()
         {
-            FreshDatabase();
-            Player player = NewPlayer("Ana");
+            Player player = NewPlayer();
 
             List<Vehicle> vehicles = new VehicleDAO().GetVehicles();
             Assert.Equal("Bulldog RT", vehicles[0].Name);

@@ -40,15 +40,6 @@ namespace Rusher.Tests
             return progress;
         }
 
-        // The achievement's progress as the database keeps it.
-        static float Stored(int id)
-        {
-            RenreTo.Persistence.DBManager db = new RenreTo.Persistence.DBManager(Constants.RUSHER_DB, false);
-            DBAchievement stored = db.FindOne<DBAchievement>("id = " + id);
-            db.Disconnect();
-            return stored.Progress;
-        }
-
         static long Score(string leaderboard)
         {
             long score = 0;
@@ -64,26 +55,9 @@ namespace Rusher.Tests
 
             new StoreDAO().MakeMeWithThepack("GOLD Experience");
 
-            Assert.Equal(100f, Stored(17));
+            Assert.Equal(100f, Achievement(17));
             Assert.Equal(100, Reported("rusher_achievement_17"));
             Assert.True(Score("rusher_leaderboard_01") >= before + 2500);
-        }
-
-        // The screenshot publisher as the garage scene holds it: on the screenshot camera, with the player's name and logo.
-        static ScreenshotPublisher Publisher()
-        {
-            GameObject main = new GameObject("Main Camera");
-            main.AddComponent<Camera>();
-            GameObject shot = new GameObject("ScreenshotCamera");
-            shot.AddComponent<Camera>().enabled = false;
-            ScreenshotPublisher publisher = shot.AddComponent<ScreenshotPublisher>();
-            publisher.mainCamera = main.GetComponent<Camera>();
-            publisher.screenshotCamera = shot.GetComponent<Camera>();
-            publisher.text = new GameObject("Name").AddComponent<TextMesh>();
-            publisher.logo = new GameObject("Logo").AddComponent<MeshRenderer>();
-            publisher.logo.sharedMaterial = new Material(Shader.Find("Diffuse"));
-            Engine.Step();
-            return publisher;
         }
 
         static string[] Posted()
@@ -96,8 +70,9 @@ namespace Rusher.Tests
         public void SharingWhileSignedOutPostsNothing()
         {
             GoogleGamesPlatform platform = FreshGame(false);
+            StartGarage(); // the garage scene holds the screenshot camera
 
-            ScreenshotPublisher publisher = Publisher();
+            ScreenshotPublisher publisher = UnityEngine.Object.FindObjectOfType<ScreenshotPublisher>();
             publisher.Publish("Look at my car", platform);
             Engine.Run(4f);
 
@@ -162,7 +137,7 @@ namespace Rusher.Tests
             ReturningPlayer(false);
             TapOn("GuiFinal/MainMenu/Store");
             TapOn("GuiFinal/MainMenu/Back"); // leaving the store without buying: "just looking" +20%
-            Assert.Equal(20f, Stored(20));
+            Assert.Equal(20f, Achievement(20));
             Assert.Equal(-1, Reported("rusher_achievement_20"));
 
             OpenGoogleShareScreen();
@@ -181,7 +156,7 @@ namespace Rusher.Tests
 
             string image = Assert.Single(Posted());
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4));
-            Assert.Equal(100f, Stored(26));
+            Assert.Equal(100f, Achievement(26));
         }
 
         // Taps the button MainSteam drew with that text.
@@ -191,19 +166,11 @@ namespace Rusher.Tests
             Tap(button.Rect.center.x, button.Rect.center.y, 0);
         }
 
-        static void SteamScene()
-        {
-            new GameObject("Achievements").AddComponent<Achievements>();
-            new GameObject("MainSteam").AddComponent<MainSteam>();
-            Engine.Step();
-            Engine.Step();
-        }
-
         [Fact]
         public void MainSteamUnlocksAnAchievementAndReadsItBack()
         {
             FreshGame(false);
-            SteamScene();
+            LoadScene("MainSteam", 0.1f);
 
             TapButton("SetAchievement ONE_GAME");
             Engine.Step();
@@ -212,7 +179,7 @@ namespace Rusher.Tests
             Assert.True(achieved);
 
             Engine.Reset(); // a new run reads the unlocked achievement back from Steam, so it can clear it
-            SteamScene();
+            LoadScene("MainSteam", 0.1f);
             TapButton("ClearAchievement ONE_GAME");
             Steamworks.SteamInterface.Stats.GetAchievement("ACH_WIN_ONE_GAME", out achieved);
             Assert.False(achieved);
