@@ -308,7 +308,13 @@ namespace RenreTo.GUI
 					break;
 				}
 			}
-			if (callback == null && attrName.EndsWith("Handler") && widgetType.GetEvent("On" + attrName.Substring(0, attrName.Length - 7)) != null) callback = widgetType.GetEvent("On" + attrName.Substring(0, attrName.Length - 7)).EventHandlerType;
+			// Por último busca el evento On* del widget (el nombre sin "Handler")
+			if (callback == null && attrName.EndsWith("Handler")) {
+				EventInfo widgetEvent = widgetType.GetEvent("On" + attrName.Substring(0, attrName.Length - 7));
+				if (widgetEvent != null) {
+					callback = widgetEvent.EventHandlerType;
+				}
+			}
 			// Comprueba que exista, y que sea una interfaz de estas
 			if (callback != null && callback.GetMethod("Invoke") != null) { 
 				// Intenta bindear el método con una función del propietario

@@ -9,8 +9,7 @@ public class DynamicContentManager : SingletonBehaviour<DynamicContentManager>
 {
     private Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
 
-    public void GetTexture(string url, Action<Texture2D> onLoaded)
-    {
+    public void GetTexture(string url, Action<Texture2D> onLoaded) {
         if (textures.ContainsKey(url)) {
             onLoaded(textures[url]);
             return;
@@ -18,8 +17,7 @@ public class DynamicContentManager : SingletonBehaviour<DynamicContentManager>
         StartCoroutine(Download(url, onLoaded));
     }
 
-    private IEnumerator Download(string url, Action<Texture2D> onLoaded)
-    {
+    private IEnumerator Download(string url, Action<Texture2D> onLoaded) {
         WWW www = WWW.LoadFromCacheOrDownload(url, 1);
         yield return www;
 
