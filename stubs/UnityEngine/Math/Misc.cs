@@ -5,10 +5,10 @@ using System.Globalization;
 
 namespace UnityEngine {
 
-    // Seeded with a fixed number so that runs repeat; `seed` reseeds it.
+    // Seeded anew at each launch, as Unity's; `seed` reseeds it.
     public sealed class Random {
-        static int s_Seed;
-        static System.Random s_Rng = new System.Random(0);
+        static int s_Seed = Environment.TickCount;
+        static System.Random s_Rng = new System.Random(s_Seed);
 
         public static int seed {
             get { return s_Seed; }
