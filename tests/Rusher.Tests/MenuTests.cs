@@ -114,17 +114,21 @@ namespace Rusher.Tests
         }
 
         [Fact]
-        public void AChangedSettingIsInTheDatabaseAfterARestart()
+        public void AChangedSettingTurnsItsAlternativeOffAndIsShownAfterARestart()
         {
             Prepare(15000);
             StartGarage();
             TapOn("GuiFinal/MainMenu/Options");
             TapOn("MPH");
             Assert.Equal(SystemInfo.MeasureUnits.Imperial, new SystemInfoDAO().GetSystemInfo().MeasureUnit);
+            Assert.False(Drawn("KM/H").On);
             TestWorld.Start(TestWorld.GameAssets);
             Engine.PersistentDataPath = data;
             StartGarage();
             Assert.Equal(SystemInfo.MeasureUnits.Imperial, new SystemInfoDAO().GetSystemInfo().MeasureUnit);
+            TapOn("GuiFinal/MainMenu/Options");
+            Assert.True(Drawn("MPH").On);
+            Assert.False(Drawn("KM/H").On);
         }
 
         [Fact]

@@ -53,32 +53,34 @@ namespace UnityEngine {
 
         // ---- host side ----
 
-        internal static void BeginFrame() {
+        // As Unity sends the frame's input events to OnGUI before Update and repaints after LateUpdate, a frame has an input
+        // pass (its touches and key; nothing it draws is kept) and a repaint pass (no input; what it draws is the frame's Drawn).
+        internal static void BeginFrame(bool input) {
             s_Current = new List<GUIRecord>();
             s_Clips.Clear();
             s_Matrix = Matrix4x4.identity; s_Color = Color.white; s_Enabled = true; depth = 0; s_Skin = null;
             s_NextName = null; s_FocusClaimed = false;
             s_Ended.Clear(); s_Pressed.Clear(); s_Began.Clear(); s_Moved.Clear();
             float h = Screen.height;
-            foreach (Touch t in Input.touches) {
+            if (input) foreach (Touch t in Input.touches) {
                 Vector2 p = new Vector2(t.position.x, h - t.position.y);
                 if (t.phase == TouchPhase.Ended) s_Ended.Add(p);
                 if (t.phase == TouchPhase.Began) { s_Began.Add(p); s_Pressed.Add(p); }
                 if (t.phase == TouchPhase.Moved) { s_Pressed.Add(p); s_Moved.Add(new Drag { position = p, delta = t.deltaPosition }); }
             }
             Event.current = new Event(EventType.Repaint, KeyCode.None);
-            foreach (KeyCode k in s_Keys)
+            if (input) foreach (KeyCode k in s_Keys)
                 if (k > KeyCode.None && k < KeyCode.Mouse0 && Input.GetKeyDown(k)) { Event.current = new Event(EventType.KeyDown, k); break; }
             GUILayout.BeginFrame();
         }
 
-        internal static void EndFrame() {
+        internal static void EndFrame(bool input) {
             if (s_Clips.Count > 0) {
                 Debug.LogError("GUI Error: You are pushing more GUIClips than you are popping. Make sure they are balanced.");
                 s_Clips.Clear();
             }
             if (s_Began.Count > 0 && !s_FocusClaimed) s_Focused = "";
-            Drawn = s_Current;
+            if (!input) Drawn = s_Current;
             s_Current = new List<GUIRecord>();
         }
 

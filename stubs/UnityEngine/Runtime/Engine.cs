@@ -71,7 +71,7 @@ namespace UnityEngine {
             lock (Logged) Logged.Clear();
         }
 
-        // One frame: time, input, pending Starts, FixedUpdate, Update, coroutines, LateUpdate, OnGUI, end-of-frame
+        // One frame: time, input, pending Starts, FixedUpdate, OnGUI for the input, Update, coroutines, LateUpdate, OnGUI, end-of-frame
         // coroutines, deferred Destroy, then the level loads asked for during the frame.
         public static void Step() {
             if (inFrame) throw new InvalidOperationException("Engine.Step during a frame");
@@ -93,16 +93,21 @@ namespace UnityEngine {
                         RunCoroutines(Phase.Fixed);
                     } finally { Time.inFixedUpdate = false; }
                 }
+                if (Input.touchCount > 0 || HostInput.keysDown.Count > 0) GUIPass(true);
                 Broadcast("Update");
                 RunCoroutines(Phase.Normal);
                 Broadcast("LateUpdate");
                 Broadcast("OnPostRender", mb => { Camera c = mb.GetComponent<Camera>(); return c != null && c.enabled; });
-                GUI.BeginFrame();
-                try { Broadcast("OnGUI"); } finally { GUI.EndFrame(); }
+                GUIPass(false);
                 RunCoroutines(Phase.EndOfFrame);
                 ProcessDestroys();
                 ProcessLoads();
             } finally { inFrame = false; }
+        }
+
+        static void GUIPass(bool input) {
+            GUI.BeginFrame(input);
+            try { Broadcast("OnGUI"); } finally { GUI.EndFrame(input); }
         }
 
         // Steps until that much time (of frame steps) has passed, or until Application.Quit.

@@ -101,6 +101,15 @@ public class ContentOptionsController : IStateController
         tapToSteerModeToggle.OnToggled += HandleTapToSteerModeOnToggled;
         tapToSteerModeToggle.OnTouchEnded += HandleTapToSteerModeOnTouchEnded;
 
+        // The saved choice of each toggle group on first: a toggle set off below in a group with none on would stay on (and be saved)
+        (systemInfo.MeasureUnit == SystemInfo.MeasureUnits.Metric ? kmphToggle : mphToggle).SetToggled(true);
+        (systemInfo.CameraView == SystemInfo.CameraViews.Car ? backModeToggle : asphaltModeToggle).SetToggled(true);
+        Toggle languageToggle = this.context.GetOptionsMiscPanels().Get<Toggle>("LanguagePanel/Controls/OptionsLanguagesToggleGroup/" + systemInfo.Language);
+        if (languageToggle != null)
+        {
+            languageToggle.SetToggled(true);
+        }
+
         musicSlider.SetCurrentValue(systemInfo.MusicVolume);
         soundSlider.SetCurrentValue(systemInfo.SoundVolume);
         kmphToggle.SetToggled(systemInfo.MeasureUnit == SystemInfo.MeasureUnits.Metric);
