@@ -17,12 +17,16 @@ public static class Scenes {
 		Engine.AddScene("MainSteam", MainSteamScene);
 	}
 
-	// The first scene: the updates, then _Splash (Startup copies the database and tells Splash when it is ready).
+	// The first scene: the updates (each with its update file), then _Splash (Startup copies the database and tells Splash when it is ready).
 	static void SplashScreen () {
 		GameObject updater = new GameObject("_Updater");
 		updater.SetActive(false);
-		updater.AddComponent<Update_1_0_2>().version = "1.0.2";
-		updater.AddComponent<Update_1_1>().version = "1.1";
+		Update update = updater.AddComponent<Update_1_0_2>();
+		update.version = "1.0.2";
+		update.dbUpdateFile = (TextAsset)Resources.Load("Updates/DBUpdate1_0_2", typeof(TextAsset));
+		update = updater.AddComponent<Update_1_1>();
+		update.version = "1.1";
+		update.dbUpdateFile = (TextAsset)Resources.Load("Updates/DBUpdate1_1", typeof(TextAsset));
 		updater.SetActive(true);
 
 		GameObject splash = new GameObject("_Splash");

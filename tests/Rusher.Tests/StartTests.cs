@@ -133,6 +133,24 @@ namespace Rusher.Tests
             Assert.Equal(1, listener.Heard);
         }
 
+        // A save of 1.0.1 (the version Update gives a save with no game info) runs the updates once: each records its version.
+        [Fact]
+        public void AnOlderSaveIsUpdatedOnceAndKeepsTheVersionItReached()
+        {
+            Boot("_Garage");
+            Engine.Run(2);
+            GameInfoDAO gameInfoDAO = new GameInfoDAO();
+            GameInfo gameInfo = gameInfoDAO.GetGameInfo();
+            gameInfo.Version = "1.0.1";
+            gameInfoDAO.Persist(gameInfo);
+
+            Boot("_Garage");
+            Engine.Run(2);
+            Assert.Equal("1.1", gameInfoDAO.GetGameInfo().Version);
+            Assert.True(new ItemDAO().IsLent(new VehicleDAO().GetVehicleByName("Cheetah SC DTM")));
+            Assert.False(Updater.Instance.UpdateNeeded);
+        }
+
         [Fact]
         public void AnEmptyNameIsRefused()
         {
