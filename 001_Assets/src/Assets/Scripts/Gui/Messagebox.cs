@@ -73,8 +73,8 @@ public static class Messagebox {
         float width = 600.0f;
         Label messageLabel = new Label("Message", message);
         messageLabel.SetStyle(GUIBinder.ParseStyle("GuiFinal/Skin:StoryDialogMessage"));
-        if (widthAdaptable)
-            width = Mathf.Clamp(messageLabel.GetPreferredSize().x + 80.0f, 300.0f, 900.0f);
+        if (widthAdaptable) // no narrower than its buttons: two take 440 px in the middle
+            width = Mathf.Clamp(messageLabel.GetPreferredSize().x + 80.0f, cancelText == null ? 300.0f : 480.0f, 900.0f);
 
         float top = 0.0f;
         dialog = new Group("Messagebox");

@@ -13,6 +13,7 @@ public class TopBarOptionsController : IStateController {
 		this.context.GetCreditsButton ().OnClick += HandleCreditsButtonClick;
 		this.context.GetShareButton ().OnClick += HandleShareButtonClick;
 		this.context.GetStoreButton ().OnClick += HandleStoreButtonClick;
+		this.context.GetHelpButton ().OnClick += HandleHelpButtonClick;
 	}
 
 	public void Unbind(StateContext context) {
@@ -23,6 +24,7 @@ public class TopBarOptionsController : IStateController {
 		this.context.GetCreditsButton ().OnClick -= HandleCreditsButtonClick;
 		this.context.GetShareButton ().OnClick -= HandleShareButtonClick;
 		this.context.GetStoreButton ().OnClick -= HandleStoreButtonClick;
+		this.context.GetHelpButton ().OnClick -= HandleHelpButtonClick;
 	}
 
 	#region IStateController implementation
@@ -49,6 +51,11 @@ public class TopBarOptionsController : IStateController {
 	private void HandleStoreButtonClick(Widget source) {
 		AudioManager.Instance.PlayBackButton ();
 		context.SetState (new TopBarStoreState ());
+	}
+
+	private void HandleHelpButtonClick(Widget source) {
+		AudioManager.Instance.PlayMainButton ();
+		Help.Show (context.GetCurrentStateName ());
 	}
 
 	private void HandleShareButtonClick(Widget source) {

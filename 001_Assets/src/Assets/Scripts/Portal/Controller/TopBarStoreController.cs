@@ -24,6 +24,7 @@ public class TopBarStoreController : IStateController {
 		tbContext.GetCreditsButton ().OnClick += HandleCreditsButtonClick;
 		tbContext.GetShareButton ().OnClick += HandleShareButtonClick;
 		tbContext.GetOptionButton ().OnClick += HandleOptionButtonClick;
+		tbContext.GetHelpButton ().OnClick += HandleHelpButtonClick;
 		UpdateMoney ();
 		ResizeMoneyAndXpLabels ();
 		EventBus.Instance.Subscribe<StoreItemBuyedEvent> (this);
@@ -37,6 +38,7 @@ public class TopBarStoreController : IStateController {
 		tbContext.GetCreditsButton ().OnClick -= HandleCreditsButtonClick;
 		tbContext.GetShareButton ().OnClick -= HandleShareButtonClick;
 		tbContext.GetOptionButton ().OnClick -= HandleOptionButtonClick;
+		tbContext.GetHelpButton ().OnClick -= HandleHelpButtonClick;
 		EventBus.Instance.Unsubscribe<StoreItemBuyedEvent> (this);
 	}
 
@@ -107,6 +109,11 @@ public class TopBarStoreController : IStateController {
 		AudioManager.Instance.PlayMainButton ();
 		EventBus.Instance.Dispacth ((TopBarStoreController) this, new ShareEvent ());
 	}	
+
+	private void HandleHelpButtonClick(Widget source) {
+		AudioManager.Instance.PlayMainButton ();
+		Help.Show (tbContext.GetCurrentStateName ());
+	}
 
 	private void HandleOptionButtonClick(Widget source) {
 		AudioManager.Instance.PlayBackButton ();

@@ -15,6 +15,7 @@ public class TopbarShareController : IStateController
         this.context.GetShareButton().OnClick += HandleShareButtonClick;
         this.context.GetStoreButton().OnClick += HandleStoreButtonClick;
         this.context.GetOptionButton().OnClick += HandleOptionsButtonClick;
+        this.context.GetHelpButton().OnClick += HandleHelpButtonClick;
     }
 
     public void Unbind(StateContext context)
@@ -26,6 +27,7 @@ public class TopbarShareController : IStateController
         this.context.GetShareButton().OnClick -= HandleShareButtonClick;
         this.context.GetStoreButton().OnClick -= HandleStoreButtonClick;
         this.context.GetOptionButton().OnClick -= HandleOptionsButtonClick; 
+        this.context.GetHelpButton().OnClick -= HandleHelpButtonClick;
     }
 
     public void OnChangeStateCancelled()
@@ -71,6 +73,14 @@ public class TopbarShareController : IStateController
         context.SetState(new TopbarOptionsState());
     }
     
+    private void HandleHelpButtonClick(GUIWidget source)
+    {
+        // Play main sound
+        AudioManager.Instance.PlayMainButton();
+
+        Help.Show(context.GetCurrentStateName());
+    }
+
     private void HandleShareButtonClick(GUIWidget source)
     {
         // Play back sound
