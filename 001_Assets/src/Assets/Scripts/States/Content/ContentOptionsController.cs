@@ -474,8 +474,6 @@ public class ContentOptionsController : IStateController
         AudioManager.Instance.PlaySecondaryButton();
         if (source.IsToggled())
         {
-            SystemInfoDAO systemInfoDAO = new SystemInfoDAO();
-            SystemInfo systemInfo = systemInfoDAO.GetSystemInfo();
             systemInfo.Language = (SystemLanguage)System.Enum.Parse(typeof(SystemLanguage), ((Widget)source).GetName());
             if (!Singleton<AchievementManager>.Instance.IsAchieved(28) && !Localize.Instance.CurrentLanguage.Equals(systemInfo.Language))
             {
