@@ -26,6 +26,7 @@ namespace UnityEngine {
 
         static readonly List<Clip> s_Clips = new List<Clip>();
         static readonly List<Vector2> s_Ended = new List<Vector2>(), s_Pressed = new List<Vector2>(), s_Began = new List<Vector2>();
+        static Rect s_HotSlider;
         static readonly List<Drag> s_Moved = new List<Drag>();
         static readonly KeyCode[] s_Keys = (KeyCode[])Enum.GetValues(typeof(KeyCode));
         static List<GUIRecord> s_Current = new List<GUIRecord>();
@@ -65,7 +66,7 @@ namespace UnityEngine {
             if (input) foreach (Touch t in Input.touches) {
                 Vector2 p = new Vector2(t.position.x, h - t.position.y);
                 if (t.phase == TouchPhase.Ended) s_Ended.Add(p);
-                if (t.phase == TouchPhase.Began) { s_Began.Add(p); s_Pressed.Add(p); }
+                if (t.phase == TouchPhase.Began) { s_Began.Add(p); s_Pressed.Add(p); s_HotSlider = new Rect(); }
                 if (t.phase == TouchPhase.Moved) { s_Pressed.Add(p); s_Moved.Add(new Drag { position = p, delta = t.deltaPosition }); }
             }
             Event.current = new Event(EventType.Repaint, KeyCode.None);
@@ -88,7 +89,7 @@ namespace UnityEngine {
             s_Current = new List<GUIRecord>();
             Drawn = new List<GUIRecord>();
             s_Clips.Clear();
-            s_Ended.Clear(); s_Pressed.Clear(); s_Began.Clear(); s_Moved.Clear();
+            s_Ended.Clear(); s_Pressed.Clear(); s_Began.Clear(); s_Moved.Clear(); s_HotSlider = new Rect();
             s_Matrix = Matrix4x4.identity; s_Color = Color.white; s_Enabled = true; depth = 0;
             s_Skin = null; s_DefaultSkin = null;
             s_NextName = null; s_Focused = ""; s_FocusClaimed = false;
@@ -219,7 +220,7 @@ namespace UnityEngine {
         public static void SetNextControlName(string name) { s_NextName = name; }
         public static string GetNameOfFocusedControl() { return s_Focused; }
 
-        // A touch (began or moved) inside moves the value to the touched point, proportionally.
+        // A touch that began inside moves the value to the touched point, proportionally.
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) {
             return HorizontalSlider(position, value, leftValue, rightValue, skin.Builtin("horizontalslider"), skin.Builtin("horizontalsliderthumb"));
         }
@@ -235,9 +236,13 @@ namespace UnityEngine {
         static float Slider(string kind, Rect position, float value, float start, float end, GUIStyle slider, bool vertical) {
             TakeName();
             Rect screen = Record(kind, position, null, null, slider.normal);
-            Vector2 p;
             float length = vertical ? screen.height : screen.width;
-            if (Hit(s_Pressed, screen, out p) && length > 0f) value = start + (end - start) * Clamp((vertical ? p.y - screen.y : p.x - screen.x) / length, 0f, 1f);
+            // The touch that began inside keeps the slider till it lifts (Unity's hot control): moved past an end, it gives that end.
+            if (Hit(s_Began, screen)) s_HotSlider = screen;
+            if (s_Pressed.Count > 0 && s_HotSlider == screen && length > 0f) {
+                Vector2 p = s_Pressed[0];
+                value = start + (end - start) * Clamp((vertical ? p.y - screen.y : p.x - screen.x) / length, 0f, 1f);
+            }
             return Clamp(value, start, end);
         }
 
