@@ -5,15 +5,9 @@ using System.Globalization;
 
 namespace UnityEngine {
 
-    // Seeded anew at each launch, as Unity's; `seed` reseeds it.
+    // Seeded anew at each launch, as Unity's.
     public sealed class Random {
-        static int s_Seed = Environment.TickCount;
-        static System.Random s_Rng = new System.Random(s_Seed);
-
-        public static int seed {
-            get { return s_Seed; }
-            set { s_Seed = value; s_Rng = new System.Random(value); }
-        }
+        static System.Random s_Rng = new System.Random(Environment.TickCount);
 
         // In [0, 1], both ends included, as Unity's.
         public static float value { get { return s_Rng.Next(0, 0x1000001) / (float)0x1000000; } }
