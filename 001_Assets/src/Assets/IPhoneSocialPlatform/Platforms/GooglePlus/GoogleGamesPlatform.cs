@@ -303,19 +303,25 @@ namespace Fusion.Social {
 		
 		private void IncrementLeaderboardResultSucessfulEvent(string result) {
 			GooglePlusPluginManager.incrementLeaderboardResultSucessfulEvent -= IncrementLeaderboardResultSucessfulEvent;
+			GooglePlusPluginManager.incrementLeaderboardResultFailedEvent -= IncrementLeaderboardResultFailedEvent;
+			GooglePlusPluginManager.incrementLeaderboardResultCastingErrorEvent -= IncrementLeaderboardResultCastingErrorEvent;
 			if(this.incrementLeaderboardCallback != null) {
 				incrementLeaderboardCallback(true, result);
 			}
 		}
 		
 		private void IncrementLeaderboardResultFailedEvent(string result) {
+			GooglePlusPluginManager.incrementLeaderboardResultSucessfulEvent -= IncrementLeaderboardResultSucessfulEvent;
 			GooglePlusPluginManager.incrementLeaderboardResultFailedEvent -= IncrementLeaderboardResultFailedEvent;
+			GooglePlusPluginManager.incrementLeaderboardResultCastingErrorEvent -= IncrementLeaderboardResultCastingErrorEvent;
 			if(this.incrementLeaderboardCallback != null) {
 				incrementLeaderboardCallback(false, result);
 			}
 		}
 		
 		private void IncrementLeaderboardResultCastingErrorEvent(string result) {
+			GooglePlusPluginManager.incrementLeaderboardResultSucessfulEvent -= IncrementLeaderboardResultSucessfulEvent;
+			GooglePlusPluginManager.incrementLeaderboardResultFailedEvent -= IncrementLeaderboardResultFailedEvent;
 			GooglePlusPluginManager.incrementLeaderboardResultCastingErrorEvent -= IncrementLeaderboardResultCastingErrorEvent;
 			if(this.incrementLeaderboardCallback != null) {
 				incrementLeaderboardCallback(false, result);
@@ -374,7 +380,7 @@ namespace Fusion.Social {
 						}
 					});
 				} else {
-					PlayGamesPlatform.Instance.IncrementAchievement(achievementId, (int)progress, delegate(bool success) {
+					PlayGamesPlatform.Instance.ReportProgress(achievementId, progress, delegate(bool success) {
 						if(setAchievementProgressCallback != null) {
 							setAchievementProgressCallback(success);
 						}
@@ -392,7 +398,7 @@ namespace Fusion.Social {
 						}
 					});
 				} else {
-					PlayGamesPlatform.Instance.IncrementAchievement(achievement.Id, (int)progress, delegate(bool success) {
+					PlayGamesPlatform.Instance.ReportProgress(achievement.Id, progress, delegate(bool success) {
 						if(setAchievementProgressCallback != null) {
 							setAchievementProgressCallback(success);
 						}
