@@ -199,7 +199,9 @@ public class AsyncChallengeService : IAsyncChallengeService
 		if (String.IsNullOrEmpty (www.error)) {
 			Dictionary<string, object> json = Json.Deserialize (www.text) as Dictionary<string, object>;
 			CreateChallenge (json, callback);
- 		}
+ 		} else {
+			callback (null);
+		}
 	}
 
 	public void GetPendingChallenges (string playerToken, string gameCode, Action<AsyncChallenge[]> callback)
