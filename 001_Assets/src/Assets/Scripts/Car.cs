@@ -48,7 +48,7 @@ public class Car : MonoBehaviour{
 	
 	public float CurrentAcceleratorQuantity{
 		get{
-			return acceleratorAccelerationFactor;
+			return currentAccelerationQuantity;
 		}
 	}
 	
