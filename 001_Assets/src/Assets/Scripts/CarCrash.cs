@@ -79,6 +79,7 @@ public class CarCrash : MonoBehaviour
 		if(crash){
 			if(isAI){
 				followWaypoints.Restart();
+				crash = false;
 				return;
 			}
 			followWaypoints.Stop();
