@@ -219,7 +219,7 @@ public class CarPhysics : MonoBehaviour
 
 		ApplySteer();
 
-		rigidbody.AddForce(transform.TransformDirection(-transform.up) * rigidbody.mass * Mathf.Abs(speed) * aerodinamic);
+		rigidbody.AddForce(-transform.up * rigidbody.mass * Mathf.Abs(speed) * aerodinamic);
 
 		ApplyTailLights();
 	}
@@ -237,7 +237,7 @@ public class CarPhysics : MonoBehaviour
 			allGrounded = allGrounded && wheel.IsGrounded;
 		}
 
-		rigidbody.angularDrag = Mathf.Abs(allGrounded ? speedVector.x : 25);
+		rigidbody.angularDrag = Mathf.Abs(allGrounded ? transform.InverseTransformDirection(speedVector).x : 25);
 		
 		float angle = Vector3.Angle(transform.forward, speedVector);
 		if(angle > 90){
