@@ -126,6 +126,8 @@ public class ContentRushController : IStateController
         EventBus.Instance.Unsubscribe <RaceBuyedEvent>    ( this );
         EventBus.Instance.Unsubscribe <RaceSelectedEvent> ( this );     
         
+        cContext.GetSocialPanel ().OnPlatformSelected -= HandleSocialPanelOnClick;
+        
         cameraController.Lock = false;
     }
 
@@ -273,7 +275,7 @@ public class ContentRushController : IStateController
                 cContext.GetSocialPanel ().OnPlatformSelected -= HandleSocialPanelOnClick;
             }
         }
-        else {
+        else if ( platforms.Length == 1 ) {
             cContext.SetState ( new ContentShareState ( platforms[0] ) );
         }
     }
