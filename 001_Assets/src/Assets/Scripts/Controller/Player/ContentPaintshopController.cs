@@ -98,6 +98,7 @@ public class ContentPaintshopController : IStateController {
         EventBus.Instance.Unsubscribe<SkinItemDeleteEvent>(this);
         EventBus.Instance.Unsubscribe<LayerFlipEvent>(this);
         EventBus.Instance.Unsubscribe<LayerToggleChangeEvent>(this);
+        this.context.GetSocialPanel().OnPlatformSelected -= HandleScreenshotPublisherOnClick;
 
         content = this.context.GetContents();
         if (content != null) {
@@ -144,6 +145,7 @@ public class ContentPaintshopController : IStateController {
             this.context.GetSocialPanel().AddPlatform(socialPlatform);
         }
         if (postSocialPlatforms.Length > 1) {
+            this.context.GetSocialPanel().OnPlatformSelected -= HandleScreenshotPublisherOnClick;
             this.context.GetSocialPanel().OnPlatformSelected += HandleScreenshotPublisherOnClick;
 
             if (this.context.GetSocialPanel().GetVisibility().Equals(RenreTo.GUI.Visibility.Invisible)) {
@@ -153,7 +155,7 @@ public class ContentPaintshopController : IStateController {
                 this.context.GetPlayerPanel().SetWidgetAnimation(new FadeInAnimation(.5f), null);
                 this.context.GetSocialPanel().SetWidgetAnimation(new FadeOutAnimation(0.5f), null);
             }
-        } else {
+        } else if (postSocialPlatforms.Length == 1) {
             ScreenshotPublisher.Instance.Publish(
                     Localize.Instance.LocalizeKey("@{Facebook.Message}"),
                     postSocialPlatforms[0]);
