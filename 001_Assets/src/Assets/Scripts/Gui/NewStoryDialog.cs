@@ -33,9 +33,11 @@ public class NewStoryDialog {
 
     private int currentPage;
     private int rusherGirlPose;
+    private string[] parameters;
     
     private NewStoryDialog(Message message, PageChanged onPageChanged, params string[] parameters) {
         this.message = message;
+        this.parameters = parameters;
         rusherGirlPose = 0;
         currentPage = 0;
         OnPageChanged = onPageChanged;
@@ -149,6 +151,7 @@ public class NewStoryDialog {
     }
 
     private static NewStoryDialog currentDialog = null;
+    private static Timer currentTimer = null;
 
     public static void Show(int messageId, params string[] parameters) {
         Show(messageId, 0.0f, null, parameters);
@@ -167,7 +170,7 @@ public class NewStoryDialog {
     }
 
     public static void Show(string message, PageChanged onPageChanged, params string[] parameters) {
-        Show(JsonReader.Deserialize<Message>(message), 0.0f, onPageChanged);
+        Show(JsonReader.Deserialize<Message>(message), 0.0f, onPageChanged, parameters);
     }
 
     private static void Show(Message message, float delay, PageChanged onPageChanged, params string[] parameters) {
@@ -177,6 +180,7 @@ public class NewStoryDialog {
             Close();
         currentDialog = new NewStoryDialog(message, onPageChanged, parameters);
         Timer timer = new Timer(OnTimeout, delay);
+        currentTimer = timer;
         timer.Schedule();
     }
 
@@ -200,6 +204,8 @@ public class NewStoryDialog {
     }
 
     private static void OnTimeout(Timer timer) {
+        if (currentDialog == null || timer != currentTimer)
+            return;
         currentDialog.newStoryDialog.SetWidgetAnimation(new FadeInAnimation(0.5f), null);
         currentDialog.actionButton.SetWidgetAnimation(new FadeInAnimation(0.5f), null);
         currentDialog.rusherGirl.SetWidgetAnimation(new FadeInAnimation(0.5f), null);
@@ -221,7 +227,10 @@ public class NewStoryDialog {
             currentPage = newPage;
             rusherGirl.Destroy();
             rusherGirl.SetImage("GuiFinal/RusherGirl/" + message.pages[newPage].girlpose);
-            messageLabel.SetText(message.pages[newPage].message);
+            if (parameters == null)
+                messageLabel.SetText(message.pages[newPage].message);
+            else
+                messageLabel.SetText(string.Format(Localize.Instance.LocalizeKey(message.pages[newPage].message), parameters));
             actionButton.SetText(newPage + 1 == message.pages.Length ? "@{Strings.Ok}" : "@{Strings.Next}");
             if (OnPageChanged != null)
                 OnPageChanged(currentPage);
