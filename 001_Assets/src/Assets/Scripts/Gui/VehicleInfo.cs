@@ -212,6 +212,9 @@ public sealed class VehicleInfo : MonoBehaviour {
     }
 
     public void Hide() {
+        if (gui == null) {
+            return;
+        }
         var originalOffset = gui.GetOffsets();
         var newOffset = new Widget.Offsets(originalOffset);
         newOffset.Left = new Widget.Measure(-gui.GetWidth().Value, Widget.MeasureUnit.Pixels);
