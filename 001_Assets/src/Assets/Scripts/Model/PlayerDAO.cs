@@ -84,7 +84,7 @@ public class PlayerDAO
         
         var rndPlayers = new List<Player>();
 
-        while (rndPlayers.Count < count)
+        while (rndPlayers.Count < count && players.Exists(p => p.Id != player.Id))
         {
             var rndPlayer = players[UnityEngine.Random.Range(0, players.Count)];
             if (rndPlayer.Id != player.Id)
@@ -412,6 +412,8 @@ public class PlayerDAO
         }
         catch (Exception)
         {
+            db.Disconnect();
+            throw;
         }
         
         db.Disconnect();
