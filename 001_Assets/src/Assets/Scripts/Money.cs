@@ -35,7 +35,11 @@ public class Money : MonoBehaviour {
 				AudioFXs.Instance.PlayOneShot(audioClip);
 			}
 			
-			Destroy(this);
+			if(destroyAfterPlay) {
+				collider.enabled = false;
+			} else {
+				Destroy(this);
+			}
 			return;
 		}
 	}
