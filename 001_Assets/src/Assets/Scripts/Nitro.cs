@@ -40,7 +40,11 @@ public class Nitro : MonoBehaviour {
 				animation.Play(clip.name);
 			}
 			
-			Destroy(this);
+			if(destroyAfterPlay) {
+				collider.enabled = false;
+			} else {
+				Destroy(this);
+			}
 			return;
 		}
 	}
