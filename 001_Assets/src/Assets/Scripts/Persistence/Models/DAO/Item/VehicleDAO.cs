@@ -435,6 +435,7 @@ public class VehicleDAO : ItemDAO
 			db.Disconnect();
 			return null;
 		}
+		db.Disconnect();
 		return new Skin( dbItem, dbSkin ) { Vehicle = vehicle };
 	}
 
@@ -465,6 +466,7 @@ public class VehicleDAO : ItemDAO
 			db.Disconnect();
 			return null;
 		}
+		db.Disconnect();
 		return new Skin( dbItem, dbSkin ) { Vehicle = new Vehicle( dbVehicle, dbItemVehicle ), Category = new CategoryDAO().GetSkinCategory() };
 	}
 
@@ -522,7 +524,7 @@ public class VehicleDAO : ItemDAO
 
 		Item skin = playerDAO.GetAppliedItemByCategory( player, vehicle, categoryDAO.GetSkinCategory() );
 		if( skin == null ){
-			skin = GetVehicleSkins( vehicle )[0];
+			skin = GetVehicleSkins( vehicle ).FirstOrDefault();
 		}
 		return skin;
 	}
@@ -535,6 +537,7 @@ public class VehicleDAO : ItemDAO
 	{
         db.Connect( Constants.RUSHER_DB );
         DBItem dbItem = new DBItem( vehicleItem );
+        bool wasStored = dbItem.Id > 0;
         try
         {
         Debug.Log("VehicleItem.Id: "+vehicleItem.ID+" Vehicle.Id: "+ vehicleItem.Vehicle.ID );
@@ -546,7 +549,8 @@ public class VehicleDAO : ItemDAO
         }
         catch (Exception e)
         {
-            if( dbItem.Id > 0 )
+            Debug.LogError( e.Message );
+            if( !wasStored && dbItem.Id > 0 )
             {
                 db.Delete( dbItem );
             }
@@ -564,6 +568,7 @@ public class VehicleDAO : ItemDAO
 	public void Persist( Vehicle vehicle )
     {
 		DBItem dbItem = new DBItem( vehicle );
+		bool wasStored = dbItem.Id > 0;
 		try
         {
 			db.Connect( Constants.RUSHER_DB );
@@ -575,7 +580,7 @@ public class VehicleDAO : ItemDAO
         catch ( Exception e )
         {
 			Debug.LogError (e.Message);
-			if( dbItem.Id > 0 )
+			if( !wasStored && dbItem.Id > 0 )
             {
 				db.Delete( dbItem );
 			}
@@ -594,6 +599,7 @@ public class VehicleDAO : ItemDAO
     {
         db.Connect( Constants.RUSHER_DB );
         DBItem dbItem = new DBItem( skin );
+        bool wasStored = dbItem.Id > 0;
         DBSkin dbSkin = new DBSkin( skin );
         try
         {
@@ -604,7 +610,8 @@ public class VehicleDAO : ItemDAO
         }
         catch( Exception e )
         {
-            if ( dbItem.Id > 0 )
+            Debug.LogError( e.Message );
+            if ( !wasStored && dbItem.Id > 0 )
             {
                 db.Delete( dbItem );
             }
