@@ -66,6 +66,7 @@ public class ContentStoreController : IStateController {
 		cContext.GetStoreItems().OnDrag -= OnDrag;
 		cContext.GetStoreItems().OnTouchEnded -= OnTouchEnded;
 		cContext.GetStoreItems().OnTouchBegan -= OnTouchBegan;
+		cContext.GetSocialPanel().OnPlatformSelected -= HandleSocialPanelOnClick;
 		EventBus.Instance.Unsubscribe<ShareEvent>(this);
 		EventBus.Instance.Unsubscribe<StoreItemBuyedEvent> (this);
 		EventBus.Instance.Unsubscribe<StoreItemSelectedEvent> (this);
@@ -169,7 +170,7 @@ public class ContentStoreController : IStateController {
 				cContext.GetSocialPanel().SetWidgetAnimation(new FadeOutAnimation(0f));
 				cContext.GetSocialPanel().OnPlatformSelected -= HandleSocialPanelOnClick;
 			}
-		} else {
+		} else if (platforms.Length == 1) {
 			cContext.SetState(new ContentShareState(platforms[0]));
 		}
 	}
