@@ -113,11 +113,16 @@ public class RushSpawner : Spawner
             {
                 List<Skin> skins2 = vehicleDAO.GetVehicleSkins(aiPlayer.Vehicle);
                 Skin skin2 = null;
-                while (skin2 == null || skins.Contains(skin2.ID))
+                List<Skin> unusedSkins = skins2.FindAll(s => !skins.Contains(s.ID));
+                if (unusedSkins.Count == 0)
                 {
-                    skin2 = skins2[Random.Range(0, skins2.Count)];
+                    unusedSkins = skins2;
                 }
-                skins.Add(skin2.ID);
+                if (unusedSkins.Count > 0)
+                {
+                    skin2 = unusedSkins[Random.Range(0, unusedSkins.Count)];
+                    skins.Add(skin2.ID);
+                }
                 SetupVehicle(aiPlayer, spawnedObjects[aiPlayer.Name], false, spawnPosition, skin2, race, handicap);
                 reflectionMaterials.AddRange(VehicleLoader.FindReflexionMaterials(spawnedObjects[aiPlayer.Name]));
                 spawnPosition++;
