@@ -139,7 +139,7 @@ public class DuelQuestPanel : QuestPanel {
         Destroy(oponentInstance);
         oponentInstance = null;
         
-        Destroy(endPoint.GetComponent<DuelQuestMode>());
+        Destroy(vehicle.gameObject.GetComponent<DuelQuestMode>());
         endPoint.SetActive(false);
         
         MinimapCamera.Instance.FindVehicles();
