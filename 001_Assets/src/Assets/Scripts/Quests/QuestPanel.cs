@@ -107,6 +107,9 @@ public abstract class QuestPanel : MonoBehaviour {
 	
 	void OnTriggerExit(Collider vehicle) {
 		if ((vehicle.gameObject.layer & vehicleLayer) > 0 && vehicle.transform.root.name.Equals(Constants.PLAYER_GO_NAME)) { 
+			if (alreadyFired && reduceTimeScale != null) {
+				SetTimeScale(1.0f);
+			}
 			alreadyFired = false;
 		}
 	}
