@@ -57,7 +57,7 @@ public class SprintQuestPanel : QuestPanel {
     }
     
     protected override void OnQuestEnded(bool won) {
-        Destroy(endPoint.GetComponent<SprintQuestMode>());
+        Destroy(vehicle.gameObject.GetComponent<SprintQuestMode>());
         endPoint.SetActive(false);
 		
 		if (indicators != null) {
