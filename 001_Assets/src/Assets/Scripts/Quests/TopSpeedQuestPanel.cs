@@ -11,9 +11,11 @@ public class TopSpeedQuestPanel : QuestPanel {
     
     protected override string GetQuestMessageText() {
         var systemInfo = new SystemInfoDAO().GetSystemInfo();
-        var unit = systemInfo.MeasureUnit == SystemInfo.MeasureUnits.Metric ? "KM/H" : "MPH";
+        var isMetric = systemInfo.MeasureUnit == SystemInfo.MeasureUnits.Metric;
+        var unit = isMetric ? "KM/H" : "MPH";
         var speed = Localize.Instance.LocalizeKey("@{QuestPanel.TopSpeedMessage}");
-        speed = string.Format(speed, quest.Speed, unit, quest.Time);
+        var shownSpeed = isMetric ? quest.Speed : Mathf.RoundToInt(quest.Speed / Constants.MS_TO_KMS * Constants.MS_TO_MPH);
+        speed = string.Format(speed, shownSpeed, unit, quest.Time);
         
         return speed + "\n" + description.text;
     }
@@ -43,5 +45,6 @@ public class TopSpeedQuestPanel : QuestPanel {
     }
     
     protected override void OnQuestEnded(bool won) {
+        Destroy(GameObject.Find("_TopSpeedQuestMode"));
     }
 }
