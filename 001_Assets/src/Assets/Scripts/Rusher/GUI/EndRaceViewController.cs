@@ -640,8 +640,6 @@ public class EndRaceViewController : MonoBehaviour
 	
 	private bool EnableNextRace()
 	{
-		bool hasCalledFacefication = false;
-
 		PlayerDAO playerDAO = new PlayerDAO();
 		RaceDAO raceDAO = new RaceDAO();
 		Race race = SessionManager.Instance.Get<Race>(Constants.RACE);
@@ -674,8 +672,6 @@ public class EndRaceViewController : MonoBehaviour
 
 					nextRace.Category = trackCategory;
 					raceDAO.Persist(nextRace);
-					
-					hasCalledFacefication = true;
 				}
 				break;
 				
@@ -709,7 +705,7 @@ public class EndRaceViewController : MonoBehaviour
 		race.Category = new CategoryDAO().GetTrackCategory();
 		raceDAO.Persist(race);
 		
-		return hasCalledFacefication;
+		return true;
 	}
 
 	private string GetPilotName(IRusherVehicle vehicle)
