@@ -54,7 +54,7 @@ public class RusherVehiclePSS : IRusherVehiclePart, IRusherVehiclePowerSteeringS
 		}
 		set {
 			maxSteerAngle = value;
-			steerAngle = Mathf.Clamp (value, -maxSteerAngle, maxSteerAngle);
+			steerAngle = Mathf.Clamp (steerAngle, -maxSteerAngle, maxSteerAngle);
 		}
 	}
 	
