@@ -88,7 +88,7 @@ public class RusherVehicleTownGPS : IRusherVehicleGPS, IRusherVehiclePart {
 			}
 			
 			PathFinder.Waypoint nextWaypoint = currentWaypointIndex < (Waypoints.Length - 1) ? Waypoints[currentWaypointIndex + 1] :
-				 Waypoints[currentWaypointIndex];
+				 Waypoints[0];
 			
 			Vector3 position = OwnerVehicle.Transform.position;
 			Vector3 diffVectorCurrentWaypoint = currentWaypoint.position - position;
@@ -104,6 +104,7 @@ public class RusherVehicleTownGPS : IRusherVehicleGPS, IRusherVehiclePart {
 				if(currentWaypointIndex == Waypoints.Length) {
 					EventBus.Instance.Dispacth (this, new LapEvent(OwnerVehicle.Transform.gameObject, lapTime, 1));
 					lapTime = 0;
+					currentWaypointIndex = 0;
 				}
 			}
 		} else {
@@ -116,6 +117,7 @@ public class RusherVehicleTownGPS : IRusherVehicleGPS, IRusherVehiclePart {
 			if(lowModeDistance < 0) {
 				EventBus.Instance.Dispacth (this, new LapEvent(OwnerVehicle.Transform.gameObject, lapTime, 1));
 				lapTime = 0;
+				currentWaypointIndex = 0;
 			} else {
 				PathFinder.Waypoint nextWaypoint = currentWaypointIndex < (Waypoints.Length - 1) ? 
 						Waypoints[currentWaypointIndex + 1] : Waypoints[0];
