@@ -106,6 +106,15 @@ public class SessionManager : MonoBehaviour
         else
         {
             data[key] = val;
+            if (persistent && !persistentKeys.Contains(key))
+            {
+                persistentKeys.Add(key);
+                modifiedKeys.Remove(key);
+            }
+            else if (!persistentKeys.Contains(key) && !modifiedKeys.Contains(key))
+            {
+                modifiedKeys.Add(key);
+            }
         }
     }
 
