@@ -20,6 +20,7 @@ public class Credits : MonoBehaviour
 	private Group group;
 	private Image logo;
 	private float time;
+	private bool leaving;
 
 	void Awake()
 	{
@@ -75,10 +76,11 @@ public class Credits : MonoBehaviour
 
 		time += Time.deltaTime;
 
-		if (time > 6)
+		if (time > 6 && !leaving)
 		{
 			if (Input.touchCount > 0 || Input.anyKeyDown)
 			{
+				leaving = true;
 				group.SetWidgetAnimation(new FadeInAnimation(0.3f), null);
 				new Timer(OnTimeout, 4).Schedule();
 			}
