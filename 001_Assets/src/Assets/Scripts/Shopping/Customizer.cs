@@ -296,6 +296,10 @@ public class Customizer {
 		{
 			activeLayer = layers.Count == 0 ? -1 : Mathf.Clamp(activeLayer - 1, 0, layers.Count - 1);
 		}
+		else if (index < activeLayer)
+		{
+			--activeLayer;
+		}
 		
 		for (int i = index; i < layers.Count; ++i)
 		{
@@ -402,7 +406,7 @@ public class Customizer {
 	
 	public Color GetColor(Vector2 position)
 	{
-		return ((Texture2D)(target.renderer.sharedMaterial.mainTexture)).GetPixel(Mathf.RoundToInt(position.x * (mainTexture.width)), Mathf.RoundToInt(position.y * mainTexture.height));
+		return ((Texture2D)mainTexture).GetPixel(Mathf.RoundToInt(position.x * (mainTexture.width)), Mathf.RoundToInt(position.y * mainTexture.height));
 	}
 	
 	public int GetLayerIndex(Layer layer)
