@@ -29,6 +29,7 @@ namespace Fusion.Social {
 		public virtual void Logout () {
 			if(asyncPlayer != null) {
 				service.Logout(asyncPlayer.Token, null);
+				asyncPlayer = null;
 			}
 		}
 		
