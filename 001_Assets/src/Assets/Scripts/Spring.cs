@@ -74,7 +74,7 @@ public class Spring
         SpringForce = -distance * SpringConstant;
         DamperForce = -Speed * DamperConstant;
         Speed += (SpringForce + DamperForce) * Time.deltaTime;
-        Distance += Speed;
+        Distance += Speed * Time.deltaTime;
         return Distance;
     }
 
