@@ -149,6 +149,8 @@ public class ContentShareController : IStateController
 		
 		this.context.GetShareLogInOutButton().OnToggled -= OnShareLogInOutButtonToggled;
 		this.context.GetShareInviteButton().OnClick -= OnShareInviteButtonClicked;
+		this.context.GetShareFriendsList().OnItemSelected -= OnFriendSelected;
+		this.context.GetSocialPanel().OnPlatformSelected -= HandleSocialPanelOnClick;
 		this.context.GetShareFeaturesList().OnItemSelected -= OnFeatureSelected;		
 	}
 
@@ -568,7 +570,7 @@ public class ContentShareController : IStateController
 				context.GetSocialPanel().OnPlatformSelected -= HandleSocialPanelOnClick;
 			}
 		}
-		else
+		else if(socialPlatforms.Length == 1)
 		{
 			context.SetState(new ContentShareState(socialPlatforms[0]));
 		}
