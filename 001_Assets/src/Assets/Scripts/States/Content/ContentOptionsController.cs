@@ -235,6 +235,7 @@ public class ContentOptionsController : IStateController
         panelsGroup.OnTouchEnded -= OnTouchEnded;
 
         EventBus.Instance.Unsubscribe<ShareEvent>(this);
+        this.context.GetSocialPanel().OnPlatformSelected -= HandleSocialPanelOnClick;
     }
 
     public void OnChangeStateCancelled()
@@ -317,7 +318,7 @@ public class ContentOptionsController : IStateController
 
         this.context.GetOptionsPageIndicator().SetCurrentPage((int)startOffset);
 
-        if (Input.GetJoystickNames().Length > 0 && (int)startOffset == 0)
+        if (Input.GetJoystickNames().Length == 0 || (int)startOffset == 0)
         {
             blockGameMode = false;
             this.context.GetOptionsControlsPanelsFilter().SetVisibility(Visibility.INVISIBLE);
@@ -384,7 +385,7 @@ public class ContentOptionsController : IStateController
                 this.context.GetSocialPanel().OnPlatformSelected -= HandleSocialPanelOnClick;
             }
         }
-        else
+        else if (platforms.Length == 1)
         {
             this.context.SetState(new ContentShareState(platforms[0]));
         }
@@ -400,7 +401,7 @@ public class ContentOptionsController : IStateController
     {
         float width = Mathf.Max(0.0f, (newValue * (this.context.GetOptionsMusicSlider().GetWidthInPixels() - 10) / (this.context.GetOptionsMusicSlider().GetRightValue())) - 2);
         this.context.GetOptionsMusicSliderFw().SetWidth(width * SCALE_FACTOR_X);
-        systemInfo.MusicVolume = this.context.GetOptionsMusicSlider().GetCurrentValue() * SCALE_FACTOR_Y;
+        systemInfo.MusicVolume = this.context.GetOptionsMusicSlider().GetCurrentValue();
         MusicManager.Instance.SetMusicVolume(systemInfo.MusicVolume);
     }
 
@@ -415,7 +416,7 @@ public class ContentOptionsController : IStateController
     {
         float width = Mathf.Max(0.0f, (newValue * (this.context.GetOptionsFxSlider().GetWidthInPixels() - 10) / (this.context.GetOptionsFxSlider().GetRightValue())) - 2);
         this.context.GetOptionsFxSliderFw().SetWidth(width * SCALE_FACTOR_X);
-        systemInfo.SoundVolume = this.context.GetOptionsFxSlider().GetCurrentValue() * SCALE_FACTOR_Y;
+        systemInfo.SoundVolume = this.context.GetOptionsFxSlider().GetCurrentValue();
         AudioFXs.Instance.SetSFXVolume(systemInfo.SoundVolume);
     }
 
