@@ -31,6 +31,7 @@ public class StoryDialog
 	
 	private int rusherGirlPose;
 	private int currentPage;
+	private string[] parameters;
 	
 	[Serializable]
 	private class Page
@@ -52,6 +53,7 @@ public class StoryDialog
 		this.message = message;
 		this.rusherGirlPose = 0;
 		this.currentPage = 0;
+		this.parameters = parameters;
 		this.OnPageChanged = onPageChanged;
 		
 		BuildUi(parameters);
@@ -223,7 +225,7 @@ public class StoryDialog
 
 	public static void Show(string message, PageChanged onPageChanged, params string[] parameters)
 	{
-		Show(JsonReader.Deserialize<Message>(message), 0f, onPageChanged, new string[]{});
+		Show(JsonReader.Deserialize<Message>(message), 0f, onPageChanged, parameters);
 	}
 	
 	private static void Show(Message message, float delay, PageChanged onPageChanged, params string[] parameters)
@@ -241,6 +243,7 @@ public class StoryDialog
 		currentDialog = new StoryDialog(message, onPageChanged, parameters);
 		
 		Timer t = new Timer(OnTimeout, delay);
+		currentTimer = t;
 		t.Schedule();
 	}
 	
@@ -324,6 +327,10 @@ public class StoryDialog
 	
 	private static void OnTimeout(Timer timer)
 	{
+		if (currentDialog == null || timer != currentTimer)
+		{
+			return;
+		}
 		currentDialog.storyDialog.SetWidgetAnimation(new FadeInAnimation(0.5f), null);
 	
 		currentDialog.Highlight();
@@ -332,6 +339,7 @@ public class StoryDialog
 	}
 	
 	private static StoryDialog currentDialog = null;
+	private static Timer currentTimer = null;
 	
 	private void ResizeStoryDialog()
 	{
@@ -352,10 +360,14 @@ public class StoryDialog
 			currentPage = nextPage;
 			
 			rusherGirl.SetImage("GuiFinal/RusherGirl/" + message.pages[nextPage].girlpose);
-			messageLabel.SetText(message.pages[nextPage].message);
+			messageLabel.SetText(parameters == null ? message.pages[nextPage].message : string.Format(Localize.Instance.LocalizeKey(message.pages[nextPage].message), parameters));
 			actionButton.SetText(nextPage + 1 == message.pages.Length ? "@{Strings.Ok}" : "@{Strings.Next}");
 			
 			Highlight();
+			if (highlightArrow != null)
+			{
+				GUIManager.SharedInstance.BringToFront(highlightArrow);
+			}
 			
 			if (OnPageChanged != null)
 			{
