@@ -104,6 +104,10 @@ public class NitroAndAcceleratorFx : MonoBehaviour
    
    private void StopAcceleratorFx()
    {
+        if (!isAcc) {
+		    return;
+        }
+
         isAcc = false;
 		if(anim == null)
 		{
