@@ -20,7 +20,10 @@ public class Update_1_1 : Update
     /// </summary>
     public override void Run()
     {
-        UpdateDB();
+        if (!UpdateDB())
+        {
+            return;
+        }
 
         // decrypt existing database
         DecryptDB();

@@ -26,7 +26,7 @@ public class Update : MonoBehaviour
 				get {
 						GameInfoDAO gameInfoDAO = new GameInfoDAO();
 						GameInfo gameInfo = gameInfoDAO.GetGameInfo();
-						return gameInfo != null && !string.IsNullOrEmpty(gameInfo.Version) && !(gameInfo.Version.CompareTo(version) < 0);
+						return gameInfo != null && !string.IsNullOrEmpty(gameInfo.Version) && !(new System.Version(gameInfo.Version).CompareTo(new System.Version(version)) < 0);
 				}
 		}
 
@@ -35,9 +35,9 @@ public class Update : MonoBehaviour
 				UpdateDB();
 		}
 		
-		public void UpdateDB()
+		public bool UpdateDB()
 		{
-				if(dbUpdateFile == null) return;
+				if(dbUpdateFile == null) return true;
 		
 				GameInfoDAO gameInfoDAO = new GameInfoDAO();
 				
@@ -63,9 +63,11 @@ public class Update : MonoBehaviour
 				} catch (Exception ex) {
 						Debug.LogError(ex.Message);
 						Debug.LogError(ex.StackTrace);
+						return false;
 				}
 				
 				GenerateChecksum(typeof(GameInfo));
+				return true;
 	}
 		
 		protected void GenerateChecksum(Type type)

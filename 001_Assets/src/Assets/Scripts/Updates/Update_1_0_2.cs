@@ -13,7 +13,7 @@ public class Update_1_0_2 : Update
 
 		public override void Run()
 		{		
-				UpdateDB();
+				if(!UpdateDB()) return;
 				GenerateChecksum(typeof(DBVehicle));
 				GenerateChecksum(typeof(DBQuest));
 				GenerateChecksum(typeof(DBCategory));
