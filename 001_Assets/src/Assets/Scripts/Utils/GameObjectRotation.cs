@@ -14,10 +14,11 @@ public class GameObjectRotation : MonoBehaviour
     public Spin inicialSpin = Spin.Off;
 
     private Vector2 lastDragDelta = Vector2.zero;
-    private float degPerScreen = 360f / Screen.width;
+    private float degPerScreen;
 
     void Awake()
     {
+        degPerScreen = 360f / Screen.width;
         gestureSystem = GestureSystem.SharedInstance;
         gestureSystem.OnDrag += OnDrag;
 
@@ -67,7 +68,7 @@ public class GameObjectRotation : MonoBehaviour
 
         if(Mathf.Abs(lastDragDelta.x) > maxRotationSpeed || Mathf.Abs(lastDragDelta.y) > maxRotationSpeed)
         {
-            lastDragDelta = new Vector2(Mathf.Sign(lastDragDelta.x) * maxRotationSpeed, Mathf.Sign(lastDragDelta.y) * maxRotationSpeed);
+            lastDragDelta = new Vector2(Mathf.Clamp(lastDragDelta.x, -maxRotationSpeed, maxRotationSpeed), Mathf.Clamp(lastDragDelta.y, -maxRotationSpeed, maxRotationSpeed));
         }
 
         Rotate(lastDragDelta);
