@@ -11,6 +11,7 @@ public class InstallShader : MonoBehaviour
         
         foreach(Renderer renderer in renderers)
         {
+            material = new Material(shader);
             material.CopyPropertiesFromMaterial(renderer.sharedMaterial);
             renderer.material = material;
         }
