@@ -181,13 +181,13 @@ public class PathFinder : MonoBehaviour
     {
         Vector3 start;
         
-        if((raceData[startPath].Length - 1) == startIndex || isInverted)
+        if(startIndex > 0 && ((raceData[startPath].Length - 1) == startIndex || isInverted))
         {
             start = Vector3.Normalize(startWaypoint.position - raceData[startPath][startIndex - 1].position);
         }
         else
         {
-            start = Vector3.Normalize(startWaypoint.position - raceData[startPath][startIndex + 1].position);
+            start = Vector3.Normalize(raceData[startPath][startIndex + 1].position - startWaypoint.position);
         }
         
         return start;
