@@ -99,6 +99,8 @@ public class Startup : MonoBehaviour {
 	}
 	
 	private void StreamingAssetsImportFailedEvent(string error) {
+		Debug.LogError("Streaming assets import failed: " + error);
+		SendMessage("SetStreamingAssetsImportSuccessful", true);
 	}
 
 	/// <summary>
