@@ -67,6 +67,7 @@ public class ContentFreeRoamingController : IStateController
 		cContext.GetFreeRoamingTowns ().OnTouchBegan -= OnTouchBegan;
 		cContext.GetFreeRoamingTowns ().OnTouchEnded -= OnTouchEnded;
 		cContext.GetFreeRoamingTowns ().RemoveAll ();
+		cContext.GetSocialPanel ().OnPlatformSelected -= HandleSocialPanelOnClick;
 	}
 
 	public void OnChangeStateCancelled ()
@@ -165,7 +166,7 @@ public class ContentFreeRoamingController : IStateController
 				
 				cContext.GetSocialPanel ().OnPlatformSelected -= HandleSocialPanelOnClick;			
 			}
-		} else {
+		} else if (platforms.Length == 1) {
 			cContext.SetState (new ContentShareState(platforms [0]));
 		}
 	}
