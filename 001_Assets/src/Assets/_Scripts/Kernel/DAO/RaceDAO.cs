@@ -321,6 +321,7 @@ public class RaceDAO
                 list2.Add(item);
             }
         }
+        this.db.Disconnect();
         return list2;
     }
     public Vehicle GetVehicle(Race race)
