@@ -23,7 +23,7 @@ public class Ghost : MonoBehaviour
     {
         t = transform;
         r = rigidbody;
-		fileStream = new FileStream(Path.Combine(Application.persistentDataPath, "GH02DNK04.bin"), FileMode.Create);
+		fileStream = new FileStream(Path.Combine(Application.persistentDataPath, "GH02DNK04.bin"), FileMode.Open, FileAccess.Read);
 		fileReader = new BinaryReader(fileStream);
 		currentTime = fileReader.ReadSingle();
     }
