@@ -96,9 +96,11 @@ public class RaceHistory : MonoBehaviour
 	public void Stop(Action callback)
 	{
 		startTime = lastTime = 0.0f;
+		stopCallback = callback;
+		if (saving) return;
+		saving = true;
 		savingWriter = currentWriter;
 		currentWriter = 0;
-		stopCallback = callback;
 		UnityThreading.Schedule(()=> Save());
 	}
 
@@ -114,6 +116,13 @@ public class RaceHistory : MonoBehaviour
 			delegate() {
 				saving = false;
 				if (startTime == 0.0f && stopCallback != null) {
+					if (savingWriter != currentWriter && streams[currentWriter].Length > 0L) {
+						savingWriter = currentWriter;
+						currentWriter = 0;
+						saving = true;
+						UnityThreading.Schedule(()=> Save());
+						return;
+					}
 					fileWriter.Flush();
 					fileWriter.Close();
 					stopCallback();
