@@ -64,7 +64,12 @@ public class ContentAsyncChallengeSettingsController : IStateController {
 			socialPlatform.GetFriendMetadata(friend.Id, Constants.ASYNC_CHALLENGE_UNLOCKED_TRACKS, (friendTracks) => {
 				int fTracks = int.Parse(string.IsNullOrEmpty(friendTracks) ? "0" : friendTracks);
 				int tracks = pTracks & fTracks;
+				Race selectedRace = currentSelectedRace < races.Count ? races[currentSelectedRace] : null;
 				races = races.Where (r => (1 << r.Order & tracks) > 0).ToList ();
+				if (challenge.IsChallenger && races.Count > 0) {
+					currentSelectedRace = Math.Max(0, races.IndexOf(selectedRace));
+					UpdateRace(challenge);
+				}
 			});
 		}
 
