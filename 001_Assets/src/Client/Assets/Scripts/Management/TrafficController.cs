@@ -40,14 +40,14 @@ public class TrafficController : SingletonBehaviour<TrafficController>
             if(Routers.Length > 0)
             {
                 int count = 0;
-                Router router = Routers[Random.Range(0, Routers.Length - 1)];
-                Route route = router.Routes[Random.Range(0, router.Routes.Length - 1)];
+                Router router = Routers[Random.Range(0, Routers.Length)];
+                Route route = router.Routes[Random.Range(0, router.Routes.Length)];
 
                 while (count < 10 && (!route.TwoWay || this.traffic.Where(a => a.CurrentRoute != null && a.CurrentRoute.Equals(route)).Count() > 0))
                 {
                     count++;
-                    router = Routers[Random.Range(0, Routers.Length - 1)];
-                    route = router.Routes[Random.Range(0, router.Routes.Length - 1)];
+                    router = Routers[Random.Range(0, Routers.Length)];
+                    route = router.Routes[Random.Range(0, router.Routes.Length)];
                 }
                 if (router == null || route == null || count == 10)
                 {
