@@ -51,6 +51,7 @@ namespace UnityEngine {
         public static float GetAxis(string axisName) { return 0f; }
         public static bool GetButton(string buttonName) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }
+        public static bool GetButtonUp(string buttonName) { return false; }
 
         public static Vector3 acceleration { get { return Vector3.zero; } }
         public static string[] GetJoystickNames() { return new string[0]; }

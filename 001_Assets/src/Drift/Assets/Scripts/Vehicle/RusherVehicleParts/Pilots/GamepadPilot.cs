@@ -90,10 +90,12 @@ public class GamepadPilot : IRusherVehiclePart, IRusherVehiclePilot {
             EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, new ChangeGearEvent(engine.CurrentGear - 1, engine.CurrentGear));
         }
         else if (isPositiveGear) {
+            int previousGear = engine.CurrentGear;
             while (engine.CurrentGear > 0 && ownerVehicle.SpeedVector.z < engine.CurrentGearBaseSpeed)
                 --engine.CurrentGear;
 
-            EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, new ChangeGearEvent(engine.CurrentGear + 1, engine.CurrentGear));
+            if (engine.CurrentGear != previousGear)
+                EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, new ChangeGearEvent(previousGear, engine.CurrentGear));
         }
 
         /////////////////////// HANDBRAKE
@@ -109,7 +111,7 @@ public class GamepadPilot : IRusherVehiclePart, IRusherVehiclePilot {
         if ((Input.GetKey(KeyCode.Space) || Input.GetButton("Fire2")) && !isMovingSlowly && !backwardsTired) {
             engine.Handbrake = true;
         }
-        else if (Input.GetKeyUp(KeyCode.Space) || Input.GetButton("Fire2") || ((isMovingSlowly || backwardsTired) && engine.Handbrake))
+        else if (Input.GetKeyUp(KeyCode.Space) || Input.GetButtonUp("Fire2") || ((isMovingSlowly || backwardsTired) && engine.Handbrake))
             engine.Handbrake = false;
     }
 
