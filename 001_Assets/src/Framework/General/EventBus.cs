@@ -65,7 +65,7 @@ public class EventBus : Singleton<EventBus>
                 list.Remove(s);
                 continue;
             }
-            if (s.Source != null && !IsFrom(source, s.Source))
+            if (!ReferenceEquals(s.Source, null) && !IsFrom(source, s.Source))
             {
                 continue;
             }
