@@ -133,7 +133,7 @@ public class MinimapCamera : MonoBehaviour {
                 Vector3 position = Vector3.Scale(transform.InverseTransformPoint(vehicle.Transform.position), new Vector3(ss, ss, ss));
                 position.z = 0.0f;
 
-                if(position.x*position.x + position.y*position.y < 60*60) {
+                if(position.x*position.x + position.y*position.y < (60*SCALE_FACTOR)*(60*SCALE_FACTOR)) {
                     if(vehicle.IsHuman) {
                         GUI.DrawTexture(new Rect(left + SIZE * 0.5f + position.x - arrowWidth * 0.4f, top + SIZE * 0.5f - position.y - arrowHeight * 0.4f, arrowWidth, arrowHeight), arrow);
                     } else {
