@@ -173,6 +173,7 @@ public class ImprovementsPanel{
             improvementGroup.Get<Label>("Price").SetText("# " + improvementsItems[improvementeCategory][improvementsIndexes[improvementeCategory]].Price);
             improvementGroup.Get<Image>("LevelIcon").SetImage("GuiFinal/Shop/ImprovLevel0" + (improvementsIndexes[improvementeCategory] + 1));
             improvementGroup.Get<Group>("XPIcon").Get<Label>("Value").SetText(string.Format("{0:D2}", improvementsItems[improvementeCategory][improvementsIndexes[improvementeCategory]].Xp));
+            improvementGroup.Get<Button>(improvementGroup.GetName().Replace("Improvement", string.Empty) + "BuyButton").SetVisibility(Visibility.Visible);
 
         } else{
             improvementGroup.Get<Label>("Price").SetText(string.Empty);
