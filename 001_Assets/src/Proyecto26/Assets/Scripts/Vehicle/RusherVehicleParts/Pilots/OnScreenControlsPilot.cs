@@ -131,10 +131,12 @@ public class OnScreenControlsPilot : IRusherVehiclePart, IRusherVehiclePilot {
             EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, new ChangeGearEvent(engine.CurrentGear - 1, engine.CurrentGear));
         }
         else if (isPositiveGear) {
+            int previousGear = engine.CurrentGear;
             while (engine.CurrentGear > 0 && ownerVehicle.SpeedVector.z < engine.CurrentGearBaseSpeed)
                 --engine.CurrentGear;
 
-            EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, new ChangeGearEvent(engine.CurrentGear + 1, engine.CurrentGear));
+            if (engine.CurrentGear != previousGear)
+                EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, new ChangeGearEvent(previousGear, engine.CurrentGear));
         }
 
         /////////////////////// HANDBRAKE
