@@ -340,12 +340,7 @@ public class MusicManager : MonoBehaviour
     if (Caching.IsVersionCached(file_path, 1))
     {
       // get music assetbundle
-      using (var www2 = WWW.LoadFromCacheOrDownload(file_path, 1))
-      {
-        AssetBundle bundle = www2.assetBundle;
-        clip = bundle.Load(file, typeof(AudioClip)) as AudioClip;
-        bundle.Unload(false);
-      }
+      StartCoroutine(LoadCachedSong(file_path, file));
     } else
     {
       // music assetbundle asynchronously
@@ -353,6 +348,11 @@ public class MusicManager : MonoBehaviour
       clip = Resources.Load("Music/" + defaultSong, typeof(AudioClip)) as AudioClip;
     }
     
+    PlayClip(clip);
+  }
+
+  private void PlayClip(AudioClip clip)
+  {
     if( clip != null )
     {
       audioSource.Stop();
@@ -408,6 +408,22 @@ public class MusicManager : MonoBehaviour
         }
 
         downloading = false;
+    }
+  }
+
+  private IEnumerator LoadCachedSong(string file_path, string file)
+  {
+    using (var www2 = WWW.LoadFromCacheOrDownload(file_path, 1))
+    {
+      yield return www2;
+      AssetBundle bundle = www2.assetBundle;
+      if (bundle == null)
+      {
+        yield break;
+      }
+      AudioClip clip = bundle.Load(file, typeof(AudioClip)) as AudioClip;
+      bundle.Unload(false);
+      PlayClip(clip);
     }
   }
 }
