@@ -398,10 +398,14 @@ public class RusherVehicleAIPilot: IRusherVehiclePart, IRusherVehiclePilot
 			{
 				currentPath = futurePath = currentWaypoint.path;
 			}
+			string previousPath = futurePath;
 			string nextPath = GetFuturePath(currentWaypoint.path);
 			PathFinder.Waypoint futureWaypoint = gps.GetWaypoint(nextPath, delta - currentWaypoint.endCount);
-			float halfStreetWidth = futureWaypoint.streetWidth * 0.5f;
-			offset = Random.Range(-halfStreetWidth, halfStreetWidth);
+			if(!nextPath.Equals(previousPath))
+			{
+				float halfStreetWidth = futureWaypoint.streetWidth * 0.5f;
+				offset = Random.Range(-halfStreetWidth, halfStreetWidth);
+			}
 			return futureWaypoint;
 		}
 	}
@@ -448,8 +452,8 @@ public class RusherVehicleAIPilot: IRusherVehiclePart, IRusherVehiclePilot
 			if(ownerVehicle.SpeedVector.z <= engine.CurrentGearBaseSpeed)
 			{
 				engine.CurrentGear--;
+				EventBus.Instance.Dispacth(this, new ChangeGearEvent(engine.CurrentGear + 1, engine.CurrentGear));
 			}
-			EventBus.Instance.Dispacth(this, new ChangeGearEvent(engine.CurrentGear + 1, engine.CurrentGear));
 		}
 	}
 	
