@@ -128,13 +128,17 @@ public class TiltAndIconsPilot : IRusherVehiclePart, IRusherVehiclePilot
 		}
 		else if(backwards)
 		{
+			int previousGear = engine.CurrentGear;
 			while(engine.CurrentGear > 0 && 
 				ownerVehicle.SpeedVector.z < engine.CurrentGearBaseSpeed)
 			{
 				engine.CurrentGear--;
 			}
-			EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, 
-				new ChangeGearEvent(engine.CurrentGear + 1, engine.CurrentGear));
+			if(engine.CurrentGear != previousGear)
+			{
+				EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, 
+					new ChangeGearEvent(previousGear, engine.CurrentGear));
+			}
 		}
 		
 		bool isSlow =  ownerVehicle.SpeedVector.z * 3.6f < 60f;
