@@ -151,6 +151,7 @@ public class TrafficAI : MonoBehaviour
                 // If we didn't find anywhere for this vehicle to go, remove it from the world
                 if (nearest == null)
                 {
+                    TrafficController.Instance.Remove(this);
                     Destroy(gameObject);
                     TrafficController.Instance.Spawn(1);
                     return;
