@@ -16,7 +16,7 @@ public class BottombarOptionsState : IState
         Widget.Offsets initialPosition = panelBg.GetOffsets();
         Widget.Offsets finalPosition   = new Widget.Offsets(initialPosition);
         
-        float cellHeight =  panelBg.GetWidthInPixels();
+        float cellHeight =  panelBg.GetHeightInPixels();
 
         finalPosition.Bottom = new Widget.Measure(-cellHeight, Widget.MeasureUnit.PIXEL);
 
