@@ -237,6 +237,9 @@ public class BottombarAsyncChallengeVehicleState : IState
 
         FadeOutAnimation anim = new FadeOutAnimation(0.2f, 0.5f);
         bbContext.GetNextButton().SetWidgetAnimation(anim);
+        bbContext.GetNextButton().OnClick -= OnPlay;
+        bbContext.GetNextVehicleButton().OnClick -= OnNextVehicleButtonClicked;
+        bbContext.GetPrevVehicleButton().OnClick -= OnPrevVehicleButtonClicked;
         bbContext.GetNextVehicleButton().SetVisibility(Visibility.GONE);
         bbContext.GetPrevVehicleButton().SetVisibility(Visibility.GONE);
 
@@ -416,11 +419,15 @@ public class BottombarFreedrivingState : IState
             garageButton.SetWidgetAnimation(new FadeInAnimation(0.2f, 0.2f));
         }
 
-        timer.Stop();
+        if (timer != null) {
+            timer.Stop();
+        }
 
-        this.freedrivingGlow.SetWidgetAnimation(null);
-        this.freedrivingGlow.SetLeftOffset(770);
-        this.freedrivingGlow.SetAlpha(0);
+        if (this.freedrivingGlow != null) {
+            this.freedrivingGlow.SetWidgetAnimation(null);
+            this.freedrivingGlow.SetLeftOffset(770);
+            this.freedrivingGlow.SetAlpha(0);
+        }
     }
 
     public IStateController GetController()
