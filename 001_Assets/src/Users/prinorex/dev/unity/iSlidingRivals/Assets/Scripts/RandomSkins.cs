@@ -33,7 +33,7 @@ public class RandomSkins : MonoBehaviour
             }
 
             if (skinItems.Count > 0) {
-                index = Random.Range(0, skinTextures.Count-1);
+                index = Random.Range(0, skinTextures.Count);
                 timer = new Timer(OnTimerExpire, 0.1f);
                 timer.Schedule();
             } else { //0 skins
@@ -76,6 +76,8 @@ public class RandomSkins : MonoBehaviour
                     }, 0.5f).Schedule();
                 }
             });
+        } else {
+            FinishSelection();
         }
     }
 
