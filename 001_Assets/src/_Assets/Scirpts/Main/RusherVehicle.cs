@@ -496,7 +496,9 @@ public class RusherVehicle: MonoBehaviour, IRusherVehicle {
 			floorHits++;
 		}
 		
-		floorNormal /= floorHits;
+		if (floorHits > 0) {
+			floorNormal /= floorHits;
+		}
 
 		anyDriveWheelGrounded = rearLeftWheel.IsGrounded || rearRightWheel.IsGrounded;
 		anyWheelGrounded = frontLeftWheel.IsGrounded || frontRightWheel.IsGrounded || anyDriveWheelGrounded;
