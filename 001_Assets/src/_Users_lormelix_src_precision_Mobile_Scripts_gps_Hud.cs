@@ -101,8 +101,10 @@ public class Hud : MonoBehaviour {
 			if(canShowPause && pauseButton != null) {
 				pauseButton.Register(new TapRecognizer(OnPauseTap, 0.3f, 15f));			
 			}
-			pauseButton.enabled = canShowPause;
-			pauseButton.Visible = canShowPause;
+			if(pauseButton != null) {
+				pauseButton.enabled = canShowPause;
+				pauseButton.Visible = canShowPause;
+			}
 
 			if(cameraButton != null) {
 				cameraButton.Register(new TapRecognizer(OnCameraTap, 0.3f, 15f));
@@ -182,7 +184,7 @@ public class Hud : MonoBehaviour {
 	
 	private void updateAsphaltCameraData() {
 		speedValueLabel.Text = Mathf.RoundToInt(physics.Speed*speedFactor).ToString() + speedUnitTextMesh.text;
-		if(Time.frameCount % 15 == 0) {
+		if(race != null && Time.frameCount % 15 == 0) {
 			int position = RaceInfo.Instance.GetPositionRace(vehicle);
 			if(race.Type != Race.RaceType.Elimination) {
 				positionLabel.Text = position+positions[position-1];
