@@ -117,8 +117,8 @@ public class Help {
 
 		float minWidth = 0f;
 		float maxWidth = 0f;
-		style.CalcMinMaxWidth(new GUIContent(info.text), out minWidth, out maxWidth);
-		float height2 = style.CalcHeight(new GUIContent(info.text), maxWidth);
+		style.CalcMinMaxWidth(new GUIContent(Localize.Instance.LocalizeKey(info.text)), out minWidth, out maxWidth);
+		float height2 = style.CalcHeight(new GUIContent(Localize.Instance.LocalizeKey(info.text)), maxWidth);
 
 		Label text = new Label("Text" + container.GetChildCount(), Localize.Instance.LocalizeKey(info.text));
 		text.SetStretchMode(Widget.StretchMode.WRAP_CONTENT);
