@@ -18,7 +18,8 @@ namespace Fusion.Gui
 
 		private void OnEnable()
 		{
-			this.font								= Resources.GetBuiltinResource(typeof(Font), "Arial.ttf") as Font;
+			if (this.font == null)
+				this.font							= Resources.GetBuiltinResource(typeof(Font), "Arial.ttf") as Font;
 		}
 
 							//	Public
