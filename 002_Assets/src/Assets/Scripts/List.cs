@@ -216,6 +216,12 @@ public class List : RenreTo.GUI.ScrollView
         }
 
         this.insertedItems.Clear();
+        this.deletedItems.Clear();
+
+        this.newInterpolator = null;
+        this.deleteInterpolator = null;
+        this.selectedItemInterpolator = null;
+        this.nonSelectedItemInterpolator = null;
     }
 
     public bool RemoveItem(string itemName)
@@ -376,7 +382,7 @@ public class List : RenreTo.GUI.ScrollView
             this.AddItem(item);
         }
 
-        if (index >= 0 && index < GetChildCount() && !this.children.ContainsValue(item))
+        if (index >= 0 && index <= GetChildCount() && !this.children.ContainsValue(item))
         {
 
             insertedItems.Add(new ItemAtPosition(index, item));
