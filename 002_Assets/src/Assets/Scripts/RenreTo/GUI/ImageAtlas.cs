@@ -64,7 +64,7 @@ namespace RenreTo.GUI
         public void SetColumns(int c)
         {
             this.columns = c;
-            this.numberOfImages = this.columns * this.rows;
+            this.SetNumberOfImages(this.columns * this.rows);
         }
 
         public int GetColumns()
@@ -75,7 +75,7 @@ namespace RenreTo.GUI
         public void SetRows(int r)
         {
             this.rows = r;
-            this.numberOfImages = this.columns * this.rows;
+            this.SetNumberOfImages(this.columns * this.rows);
         }
 
         public void SetCurrentImage(int indexImage)
