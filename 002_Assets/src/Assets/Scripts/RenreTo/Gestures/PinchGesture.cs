@@ -66,7 +66,7 @@ namespace RenreTo.Gestures
 			
 			if(delta != 0f)
 			{
-				gestureSystem.PerformPinch(new PinchEvent(firstTouch, secondTouch, center, (delta * Time.deltaTime)/lastFirstTouch.DeltaTime));
+				gestureSystem.PerformPinch(new PinchEvent(firstTouch, secondTouch, center, lastFirstTouch.DeltaTime != 0f ? (delta * Time.deltaTime)/lastFirstTouch.DeltaTime : delta));
 			}
 		}
 	}
