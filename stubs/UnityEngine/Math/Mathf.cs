@@ -48,13 +48,14 @@ namespace UnityEngine {
         }
 
         public static float Lerp(float from, float to, float t) { return from + (to - from) * Clamp01(t); }
-        public static float LerpAngle(float a, float b, float t) {
-            float num = Repeat(b - a, 360f);
-            if (num > 180f) num -= 360f;
-            return a + num * Clamp01(t);
-        }
+        public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
 
         public static float Repeat(float t, float length) { return t - (float)Math.Floor(t / length) * length; }
+        public static float DeltaAngle(float current, float target) {
+            float num = Repeat(target - current, 360f);
+            if (num > 180f) num -= 360f;
+            return num;
+        }
 
         public static int ClosestPowerOfTwo(int value) {
             if (value <= 0) return 0;

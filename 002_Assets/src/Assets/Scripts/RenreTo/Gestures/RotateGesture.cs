@@ -103,7 +103,7 @@ namespace RenreTo.Gestures
 				recalculateLastAngle = false;
 			}
 			
-			float angleDelta = angle - lastAngle;
+			float angleDelta = Mathf.DeltaAngle(lastAngle, angle);
 			accumulatedAngle += angleDelta;
 			lastAngle = angle;
 			
