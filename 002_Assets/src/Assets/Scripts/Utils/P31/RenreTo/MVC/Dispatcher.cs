@@ -199,7 +199,7 @@ public class Dispatcher : MonoBehaviour {
 		filterMappings.AddRange(configFileFilterMappings);
 		filterMappings.AddRange(this.filterMappings);
 		foreach(FilterMapping filterMapping in filterMappings) {
-			string pattern = filterMapping.pattern.Replace("**","/?([0-9a-zA-Z\\.\\-_](/[0-9a-zA-Z\\.\\-_])*)?");
+			string pattern = filterMapping.pattern.Replace("**","/?([0-9a-zA-Z\\.\\-_]+(/[0-9a-zA-Z\\.\\-_]+){0,})?");
 			pattern = pattern.Replace("*", "[0-9a-zA-Z\\.\\-_]+");
 			Regex regex = new Regex("([a-zA-Z][0-9a-zA-Z+\\-\\.]*:)?/{0,2}" + pattern);
 			if(regex.IsMatch(url)) {
@@ -222,7 +222,7 @@ public class Dispatcher : MonoBehaviour {
 		mappings.AddRange(configFileMappings);
 		mappings.AddRange(this.mappings);
 		foreach(Mapping mapping in mappings) {
-			string pattern = mapping.pattern.Replace("**","/?([0-9a-zA-Z\\.\\-_](/[0-9a-zA-Z\\.\\-_])*)?");
+			string pattern = mapping.pattern.Replace("**","/?([0-9a-zA-Z\\.\\-_]+(/[0-9a-zA-Z\\.\\-_]+){0,})?");
 			pattern = pattern.Replace("*", "[0-9a-zA-Z\\.\\-_]+");
 			Regex regex = new Regex("([a-zA-Z][0-9a-zA-Z+\\-\\.]*:)?/{0,2}" + pattern);
 			if(regex.IsMatch(url)) {
