@@ -17,6 +17,7 @@ namespace RenreTo.GUI
 		protected GUIContent content;
 		private KeyCode shortcut;
 		private string text;
+		private int lastShortcutFrame = -1;
 		
 		private ClickHandler ClickHandlerInvoker;
 		
@@ -162,8 +163,10 @@ namespace RenreTo.GUI
 		protected override void DrawWidget()
 		{
 			if(shortcut != KeyCode.None && Input.GetKeyDown(shortcut)
-				&& visibility.Equals(Visibility.Visible) && enabled)
+				&& visibility.Equals(Visibility.Visible) && enabled
+				&& lastShortcutFrame != Time.frameCount)
 			{
+				lastShortcutFrame = Time.frameCount;
 				FireClickHandlers();
 			}
 			
