@@ -353,7 +353,11 @@ namespace RenreTo.GUI
 		public override void SetWidth(Measure measure)
 		{
 			compositeWidth = measure;
-			compositeWidget.SetWidth(measure);
+
+			if(compositeWidget != null)
+			{
+				compositeWidget.SetWidth(measure);
+			}
 		}
 
 		public override void SetWidth(float width)
@@ -369,7 +373,11 @@ namespace RenreTo.GUI
 		public override void SetHeight(Measure measure)
 		{
 			compositeHeight = measure;
-			compositeWidget.SetHeight(measure);
+
+			if(compositeWidget != null)
+			{
+				compositeWidget.SetHeight(measure);
+			}
 		}
 
 		public override void SetHeight(float height)
@@ -386,7 +394,11 @@ namespace RenreTo.GUI
 		{
 			compositeWidth = width;
 			compositeHeight = height;
-			compositeWidget.SetSize(width, height);
+
+			if(compositeWidget != null)
+			{
+				compositeWidget.SetSize(width, height);
+			}
 		}
 
 		public override void SetSize(float width, float height)
