@@ -45,7 +45,7 @@ namespace RenreTo.GUI
 		public virtual void Insert(int index, Widget widget)
 		{
 			if(widget == null || childrenNames.Contains(widget.GetName())
-				|| index < 0 || index >= childrenNames.Count)
+				|| index < 0 || index > childrenNames.Count)
 			{
 				return;
 			}
