@@ -44,7 +44,7 @@ namespace RenreTo.GUI
 			
 			className = className.Substring(1);
 			
-			GUIBinder.BindUi(this,className);
+			instantiatedWidgets.Add(GUIBinder.BindUi(this,className));
 		}
 	}
 }
