@@ -71,10 +71,10 @@ namespace RenreTo.GUI {
 		
 		protected override void DrawTextComponent(Rect rect, string oldText) {
 			if (style != null) {
-				UnityEngine.GUI.PasswordField(GetRect(), text, passwordMask, style);
+				text = UnityEngine.GUI.PasswordField(GetRect(), text, passwordMask, style);
 			}
 			else {
-				UnityEngine.GUI.PasswordField(GetRect(), text, passwordMask);
+				text = UnityEngine.GUI.PasswordField(GetRect(), text, passwordMask);
 			}
 		}
 	}
