@@ -351,7 +351,9 @@ namespace RenreTo.GUI {
 		/// </summary>
 		public override void InternalInvalidate() {
 			base.InternalInvalidate();
-			viewRect = RecalculateViewRect();
+			if (adjustViewRectAutomatically) {
+				viewRect = RecalculateViewRect();
+			}
 		}
 		
 		/// <summary>
@@ -395,14 +397,22 @@ namespace RenreTo.GUI {
 				
 				if (verticalScrollStyle != null && verticalScrollStyle.normal.background != null) {
 					float w = Mathf.Max(verticalScrollStyle.normal.background.width, verticalScrollStyle.fixedWidth);
-					Rect _scrollRect = new Rect(rect.width - w, rect.y, w, rect.height - w);
+					Rect _scrollRect = new Rect(rect.x + rect.width - w, rect.y, w, rect.height - w);
+					Vector2 beforeScroll = scrollPosition;
 					scrollPosition.y = UnityEngine.GUI.VerticalScrollbar(_scrollRect, scrollPosition.y, rect.height, 0, viewRect.height, verticalScrollStyle);
+					if (beforeScroll != scrollPosition) {
+						FireScrollChangeHandlers(beforeScroll, scrollPosition);
+					}
 				}
 				
 				if (horizontalScrollStyle != null && horizontalScrollStyle.normal.background != null) {
 					float h = Mathf.Max(horizontalScrollStyle.normal.background.height, horizontalScrollStyle.fixedHeight);
-					Rect _scrollRect = new Rect(0, rect.height, rect.width, h);
+					Rect _scrollRect = new Rect(rect.x, rect.y + rect.height, rect.width, h);
+					Vector2 beforeScroll = scrollPosition;
 					scrollPosition.x = UnityEngine.GUI.HorizontalScrollbar(_scrollRect, scrollPosition.x, rect.width, 0, viewRect.width, horizontalScrollStyle);
+					if (beforeScroll != scrollPosition) {
+						FireScrollChangeHandlers(beforeScroll, scrollPosition);
+					}
 				}
 			}
 		}
