@@ -250,7 +250,7 @@ namespace RenreTo {
 								float a = (p3.y - p2.y) / (p3.x - p2.x);
 								distance = Mathf.Abs(a * p.x - p.y + p2.y - p2.x * a) / Mathf.Sqrt(a * a + 1);
 							} else {
-								distance = Mathf.Infinity;
+								distance = Mathf.Abs(p.x - p2.x);
 							}
 							if (distance > maxDistance) {
 								maxDistance = distance;
@@ -433,7 +433,7 @@ namespace RenreTo {
 		}
 
 		public static List<Vector3> SortAntiClockwise(Vector3 center, List<Vector3> vectors) {
-			SortedDictionary<float, Vector3> sortedDict = new SortedDictionary<float, Vector3>();
+			SortedDictionary<float, Vector3> sortedDict = new SortedDictionary<float, Vector3>(Comparer<float>.Create((a, b) => a < b ? -1 : 1));
 			foreach (Vector3 p in vectors) {
 				Vector3 c = p - center;
                 if (c.x > 0 && c.y >= 0)
