@@ -131,7 +131,7 @@ namespace RenreTo {
         if(data.Count == 0) {
           size = col;
         }else if(data[0].Count > col) {
-          size = data[0].Count;
+          size = data[0].Count - 1;
         }
         size += 1;
         
@@ -139,7 +139,7 @@ namespace RenreTo {
           data.Add(new List<string>(new string[size]));
         }
         
-        for(int i=0; i<= row; i++) {
+        for(int i=0; i< data.Count; i++) {
           data[i].AddRange(new List<string>(new string[size-data[i].Count]));
         }
       }
@@ -155,13 +155,13 @@ namespace RenreTo {
     }
 
     public void Add(List<string> row) {
-      if((data.Count > 0 && data[0].Count == row.Count) || (useTag && stringIndex.Count == row.Count)) {
+      if((data.Count > 0 && data[0].Count == row.Count) || (useTag && stringIndex.Count == row.Count) || (!useTag && data.Count == 0)) {
         data.Add(row);
       }
     }
 
     public void Add(string[] row) { 
-      if((data.Count > 0 && data[0].Count == row.Length) || (useTag && stringIndex.Count == row.Length)) {
+      if((data.Count > 0 && data[0].Count == row.Length) || (useTag && stringIndex.Count == row.Length) || (!useTag && data.Count == 0)) {
         data.Add(new List<string>(row));
       }
     }
