@@ -121,10 +121,10 @@ namespace RenreTo.GUI {
       /// <summary>Copy constructor of the Offsets class.</summary>
       /// <param name="offsets">The offsets container to be copied.</param>
       public Offsets (Offsets offsets) {
-        top = new Measure (offsets.Top.Value, MeasureUnit.Pixels);
-        left = new Measure (offsets.Left.Value, MeasureUnit.Pixels);
-        right = new Measure (offsets.Right.Value, MeasureUnit.Pixels);
-        bottom = new Measure (offsets.Bottom.Value, MeasureUnit.Pixels);
+        top = new Measure (offsets.Top.Value, offsets.Top.Unit, offsets.Top.Absolute);
+        left = new Measure (offsets.Left.Value, offsets.Left.Unit, offsets.Left.Absolute);
+        right = new Measure (offsets.Right.Value, offsets.Right.Unit, offsets.Right.Absolute);
+        bottom = new Measure (offsets.Bottom.Value, offsets.Bottom.Unit, offsets.Bottom.Absolute);
       }
 
       /// <summary>Gets or sets the top Measure of this Offsets container.</summary>
@@ -837,7 +837,8 @@ namespace RenreTo.GUI {
     }
 
     public virtual void SetWidth (string width, bool absolute) {
-      this.width = new Measure (Measure.Parse (width).Value, MeasureUnit.Pixels, absolute);
+      this.width = Measure.Parse (width);
+      this.width.Absolute = absolute;
 
       Invalidate ();
     }
@@ -888,7 +889,8 @@ namespace RenreTo.GUI {
     }
 
     public virtual void SetHeight (string height, bool absolute) {
-      this.height = new Measure (Measure.Parse (height).Value, MeasureUnit.Pixels, absolute);
+      this.height = Measure.Parse (height);
+      this.height.Absolute = absolute;
 
       Invalidate ();
     }
