@@ -92,7 +92,7 @@ namespace RenreTo.AssetBundles {
         );
         instance.transform.localScale = info.scale;
         instance.name = info.prefab.name;
-        instance.transform.parent = transform;
+        instance.transform.parent = autodestroy ? transform.parent : transform;
         LoadLightmap(instance, info.lightmapData);
       }
 
@@ -109,7 +109,7 @@ namespace RenreTo.AssetBundles {
         );
         instantiatedPrefab.transform.localScale = prefabInfo.scale;
         instantiatedPrefab.name = prefabInfo.prefab.name;
-        instantiatedPrefab.transform.parent = transform;
+        instantiatedPrefab.transform.parent = autodestroy ? transform.parent : transform;
         LoadLightmap(instantiatedPrefab, prefabInfo.lightmapData);
 
         yield return null;
