@@ -109,11 +109,13 @@ public class Scheduler : MonoBehaviour {
 
       while(scheduledTimer != null && scheduledTimer.NextFireTime < Time.realtimeSinceStartup) {
         scheduledTimer.Timer.Run();
+        ScheduledTimer current;
+        bool stillScheduled = mappedTimers.TryGetValue(scheduledTimer.Timer, out current) && current == scheduledTimer;
         scheduledTimer.CalculateNextFireTime();
 
-        if(scheduledTimer.NextFireTime > Time.realtimeSinceStartup)
+        if(stillScheduled && scheduledTimer.NextFireTime > Time.realtimeSinceStartup)
           Schedule(scheduledTimer);
-        else
+        else if(stillScheduled)
           Stop(scheduledTimer.Timer);
 
         if(timers.Count > 0) {
