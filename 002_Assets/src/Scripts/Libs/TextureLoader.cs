@@ -75,7 +75,7 @@ public class TextureLoader : MonoBehaviour {
       Texture2D texture = new Texture2D( 4, 4, TextureFormat.ARGB32, false);
       w.LoadImageIntoTexture(texture);
 
-      texture.name = texturePath.Substring(texturePath.LastIndexOf("/"));
+      texture.name = Path.GetFileName(texturePath);
       texture.name = texture.name.Substring(0, texture.name.IndexOf("."));
       textures.Add(texture);
 
