@@ -36,10 +36,11 @@ public class ThreadExecutor : MonoBehaviour {
     if(corrutines.Count == 0) return;
 
     lock(instance) {
-      foreach(Action<object> corrutine in corrutines) {
+      List<Action<object>> pending = new List<Action<object>>(corrutines);
+      corrutines.Clear();
+      foreach(Action<object> corrutine in pending) {
         corrutine.Invoke(this);
       }
-      corrutines.Clear();
     }
   }
 }
