@@ -236,7 +236,7 @@ namespace RenreTo.GUI {
 				string name = childrenNames[0];
 				Widget child = children[name];
 				
-				if( child.GetWidth().Value != 0 ) {
+				if( child.GetWidth().Value != 0 && ChildsPerRow > 1 ) {
 					var totalWidth = child.GetWidth().Value * ChildsPerRow;					
 					itemMargin = Mathf.FloorToInt( ( GetWidth().Value * SCALE_FACTOR - totalWidth ) / ( ChildsPerRow - 1 ) ) * 0.9f;				
 				}
