@@ -41,6 +41,7 @@ namespace RenreTo.GUI
 		private float direction;
 		private int currentPage;
 		private bool pageLocked;
+		private int pageSerial;
 
 
 		public TouchPager(string name) : base(name)
@@ -127,7 +128,7 @@ namespace RenreTo.GUI
 		public Group Add()
 		{
 			Vector2 size = new Vector2(this.width.Value, this.height.Value);
-			Group newPage = new Group("TouchPager_" + this.pages.Count + GetHashCode());
+			Group newPage = new Group("TouchPager_" + this.pageSerial++ + GetHashCode());
 			newPage.SetAllMeasuresAbsolute(true);
 			newPage.SetSize(size.x, size.y);
 			newPage.SetStyle(GUIStyle.none);
@@ -154,6 +155,8 @@ namespace RenreTo.GUI
 				this.UninstallEvents(container.Get(name));
 				this.container.Remove(name);
 				this.pages.Remove(page);
+				if(this.currentPage >= this.pages.Count)
+					this.currentPage = Mathf.Max(this.pages.Count - 1, 0);
 				this.FirePageRemoved(page);
 				return true;
 			}
@@ -172,6 +175,8 @@ namespace RenreTo.GUI
 				this.UninstallEvents(widget);
 				this.container.Remove(widget.GetName());
 				this.pages.Remove(page);
+				if(this.currentPage >= this.pages.Count)
+					this.currentPage = Mathf.Max(this.pages.Count - 1, 0);
 
 				this.FirePageRemoved(page);
 
@@ -202,6 +207,8 @@ namespace RenreTo.GUI
 					this.pageLocked = false;
 				this.pages.Remove(page);
 				this.container.Remove(page);
+				if(this.currentPage >= this.pages.Count)
+					this.currentPage = Mathf.Max(this.pages.Count - 1, 0);
 				
 				this.FirePageRemoved(page);
 				
