@@ -153,6 +153,16 @@ namespace RenreTo.Encryption {
 
 				concat = new string (chrs);
 			}
+
+			if (Encoding.UTF8.GetByteCount (concat) > 85) {
+				byte[] bytes = Encoding.UTF8.GetBytes (concat);
+				byte[] folded = new byte[63];
+				for (int i = 0; i < bytes.Length; i++) {
+					folded [i % 63] ^= bytes [i];
+				}
+
+				concat = System.Convert.ToBase64String (folded);
+			}
 		
 			return concat;
 		}
