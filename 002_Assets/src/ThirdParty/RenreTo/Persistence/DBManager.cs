@@ -6,6 +6,7 @@ using UnityEngine;
 using RenreTo.Encryption;
 using Fusion.Concurrency;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace RenreTo.Persistence {
 	/// <summary>
@@ -132,6 +133,7 @@ namespace RenreTo.Persistence {
 		/// <param name="isEncrypted">Establece si la BBDD está cifrada o no.</param>
 		public void Connect(string newPath, bool isEncrypted) {
 			this.SetDatabasePath (newPath);
+			this.Disconnect ();
 			this.isEncrypted = isEncrypted;
 			this.Connect ();
 		}
@@ -355,6 +357,7 @@ namespace RenreTo.Persistence {
 			Type type = typeof(T);
 			if (this.metadata.ContainsKey(type)) {
 				string dropStatement = "DROP TABLE " + this.metadata [type].TableName;
+				this.metadata.Remove (type);
 				
 				SqliteCommand sqlCommand = new SqliteCommand (dropStatement, this.connection);
 				try {
@@ -429,9 +432,9 @@ namespace RenreTo.Persistence {
 	        
 	        DBTableMetadata dbTableMetadata = this.metadata [type];
 	        
-	        string selectStatement = (!string.IsNullOrEmpty (query) && query.ToUpper ().Contains ("SELECT")) ? string.Empty : "SELECT * ";
-	        string fromStatement = (!string.IsNullOrEmpty (query) && query.ToUpper ().Contains ("FROM")) ? string.Empty : " FROM " + dbTableMetadata.TableName;
-	        string whereStatement = (!string.IsNullOrEmpty (query) && !query.ToUpper ().Contains ("SELECT") && !query.ToUpper ().Contains ("FROM") && !query.ToUpper ().Contains ("WHERE")) ? " WHERE " : string.Empty;
+	        string selectStatement = HasKeyword (query, "SELECT") ? string.Empty : "SELECT * ";
+	        string fromStatement = HasKeyword (query, "FROM") ? string.Empty : " FROM " + dbTableMetadata.TableName;
+	        string whereStatement = (!string.IsNullOrEmpty (query) && !HasKeyword (query, "SELECT") && !HasKeyword (query, "FROM") && !HasKeyword (query, "WHERE")) ? " WHERE " : string.Empty;
 	        
 	        string selectQuerySql = selectStatement + fromStatement + whereStatement + query;
 	        SqliteCommand sqlCommand = new SqliteCommand (selectQuerySql, this.connection);
@@ -464,6 +467,10 @@ namespace RenreTo.Persistence {
 			}
 
 			return result;
+		}
+
+		private static bool HasKeyword(string query, string keyword) {
+			return !string.IsNullOrEmpty (query) && Regex.IsMatch (query, "\\b" + keyword + "\\b", RegexOptions.IgnoreCase);
 		}
 
 		public void ExecuteDDL(string ddl) {
