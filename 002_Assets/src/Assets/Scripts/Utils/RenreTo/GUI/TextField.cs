@@ -105,7 +105,7 @@ namespace RenreTo.GUI
 			if(GetName().Equals(focusedControlName))
 			{
 				// if the Return key is pressed then execute the OnReturnPressedHandlers
-				if(UnityEngine.Event.current.isKey && UnityEngine.Event.current.keyCode == KeyCode.Return)
+				if(UnityEngine.Event.current.type == EventType.KeyDown && UnityEngine.Event.current.keyCode == KeyCode.Return)
 				{
 					this.FireReturnPressedHandlers();
 				}
