@@ -180,5 +180,57 @@ namespace Rusher.Tests
             Assert.Equal(mainThread, probe.CallbackThread);
             Assert.NotNull(GameObject.Find("__UnityThreading"));
         }
+
+        [Fact]
+        public void ButtonShortcutClicksOncePerKeyPress()
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            Button back = new Button("Back", "Back");
+            back.SetSize(100, 40);
+            back.SetShortcut(KeyCode.Escape);
+            int clicks = 0;
+            back.OnClick += w => clicks++;
+
+            HostInput.Key(KeyCode.Escape);
+            Engine.Run(0.2f);
+
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
+        public void TouchPagerKeepsPagesUsableAfterRemovals()
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            TouchPager pager = new TouchPager("Pager", 3);
+
+            Assert.True(pager.Remove(pager.GetPage(1).GetName()));
+            pager.Add();
+            Assert.Equal(3, pager.GetNumberOfPages());
+
+            pager.SetCurrentPage(2);
+            pager.SetNumberOfPages(2);
+            Assert.Equal(1, pager.GetCurrentPage());
+            pager.SetCurrentPage(0);
+            Assert.Equal(0, pager.GetCurrentPage());
+        }
+
+        [Fact]
+        public void ListRemoveAllDuringAnAnimationKeepsDrawing()
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            List list = new List("Items");
+            list.SetSize(200, 200);
+            ListItem first = new ListItem("First");
+            list.AddItem(first);
+            list.AddItem(new ListItem("Second"));
+            Engine.Step();
+
+            list.RemoveItem(first);
+            list.RemoveAll();
+            Engine.Run(0.5f);
+
+            Assert.Equal(0, list.GetChildCount());
+            Assert.DoesNotContain(Engine.Logged, l => l.Contains("Exception"));
+        }
     }
 }
