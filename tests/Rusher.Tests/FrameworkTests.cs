@@ -232,5 +232,39 @@ namespace Rusher.Tests
             Assert.Equal(0, list.GetChildCount());
             Assert.DoesNotContain(Engine.Logged, l => l.Contains("Exception"));
         }
+
+        class Honk { }
+        class HonkListener
+        {
+            public int Heard;
+            private void OnHonk(object source, Honk evt) { Heard++; }
+        }
+
+        [Fact]
+        public void AListenerOfADestroyedCarHearsNoOtherCar()
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            GameObject car = new GameObject("Car"), other = new GameObject("Other");
+            HonkListener listener = new HonkListener();
+            EventBus.Instance.Subscribe<Honk>(car, listener);
+
+            Object.DestroyImmediate(car);
+            EventBus.Instance.Dispacth(other, new Honk());
+
+            Assert.Equal(0, listener.Heard);
+            EventBus.Instance.UnsubscribeAll();
+        }
+
+        [Fact]
+        public void APeriodicTimerStoppedByItsHandlerFiresOnce()
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            int calls = 0;
+            new RenreTo.Concurrency.Timer(t => { calls++; t.Stop(); }, 0.5f, 0.5f).Schedule();
+
+            Engine.Run(3f);
+
+            Assert.Equal(1, calls);
+        }
     }
 }

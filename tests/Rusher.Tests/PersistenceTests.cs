@@ -154,5 +154,32 @@ namespace Rusher.Tests
             List<Item> packs = new ItemDAO().GetItems(new CategoryDAO().GetStoreCategory());
             Assert.Contains(packs, p => p.Name == "GOLD Experience" && p.Icon.Split('|')[1] == "rusher.gold");
         }
+
+        [Fact]
+        public void ALongGreekNameIsSavedAndPassesItsChecksum()
+        {
+            Player player = NewPlayer();
+            player.Name = "Κωνσταντίνος Παπαδόπουλος Αλεξανδρόπουλος"; // more than the 85 bytes RSA signs, in UTF-8
+
+            new PlayerDAO().Persist(player);
+
+            DBManager manager = new DBManager(Constants.RUSHER_DB, false);
+            DBPlayer stored = manager.FindOne<DBPlayer>("id = " + player.Id);
+            manager.Disconnect();
+            Assert.Equal(player.Name, stored.Name);
+            Assert.True(EncryptionManager.Instance.Checksum(stored));
+        }
+
+        [Fact]
+        public void TheIntroRaceOnASaveWithFewPlayersTakesThoseThereAre()
+        {
+            NewPlayer();
+            Sql(Constants.RUSHER_DB, "DELETE FROM DBPlayer WHERE name NOT IN ('Ana', 'Chuck', 'Vicky')");
+            Player intro = new Player() { Id = 2112, Name = "IntroRace", Vehicle = new VehicleDAO().GetVehicleByName("Cheetah SC DTM") };
+
+            List<Player> opponents = new PlayerDAO().GetRandomPlayers(intro, new VehicleDAO().GetVehicleByName("Silverback Razor DGE"), -2, 1, 5);
+
+            Assert.Equal(new[] { "Ana", "Chuck", "Vicky" }, opponents.Select(p => p.Name).OrderBy(n => n));
+        }
     }
 }
