@@ -87,6 +87,7 @@ public class TiltToSteerPilot: IRusherVehiclePart, IRusherVehiclePilot {
 		} 
 		else if (Mathf.Sign(engine.CurrentGearTopSpeed) == Mathf.Sign(ownerVehicle.SpeedVector.z)) {
 			bool gear = false;
+			int previousGear = engine.CurrentGear;
 			
 			while (engine.CurrentGear > 0 && ownerVehicle.SpeedVector.z < engine.CurrentGearBaseSpeed) {
 				engine.CurrentGear--;
@@ -94,7 +95,7 @@ public class TiltToSteerPilot: IRusherVehiclePart, IRusherVehiclePilot {
 			}
 			
 			if (gear) {
-				EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, new ChangeGearEvent(engine.CurrentGear + 1, engine.CurrentGear));
+				EventBus.Instance.Dispacth(ownerVehicle.Transform.gameObject, new ChangeGearEvent(previousGear, engine.CurrentGear));
 			}
 		}
 
