@@ -90,12 +90,16 @@ public class RushIntroSpawner : Spawner
                 List<Skin> skins = dao.GetVehicleSkins(oponent.Vehicle);
                 Skin oponentSkin = null;
 
-                while(oponentSkin == null || usedSkins.Contains(oponentSkin.ID))
+                List<Skin> unusedSkins = skins.FindAll(s => !usedSkins.Contains(s.ID));
+                if(unusedSkins.Count == 0)
                 {
-                    oponentSkin = skins[UnityEngine.Random.Range(0, skins.Count)];
+                    unusedSkins = skins;
                 }
-
-                usedSkins.Add(oponentSkin.ID);
+                if(unusedSkins.Count > 0)
+                {
+                    oponentSkin = unusedSkins[UnityEngine.Random.Range(0, unusedSkins.Count)];
+                    usedSkins.Add(oponentSkin.ID);
+                }
                 
                 SetupVehicle(oponent, spawnedObjects[oponent.Name], false, spawnPosition, oponentSkin, race, vehicleOrderHandicap);
                 reflections.AddRange(VehicleLoader.FindReflexionMaterials(spawnedObjects[oponent.Name]));
