@@ -131,10 +131,11 @@ namespace Rusher.Tests
             return child;
         }
 
-        // A race of the given type, spawned and started as RaceStart starts it when its intro ends.
-        static Race StartedRace(Race.RaceType type)
+        // A race of the given type, spawned and started as RaceStart starts it when its intro ends (the save changed first, if asked).
+        static Race StartedRace(Race.RaceType type, Action change = null)
         {
             Race race = NewRace(type);
+            if (change != null) change();
             BuildVehiclePrefabs();
             Engine.AddScene("Track", () => { BuildTrack(); BuildLogic(); });
             Application.LoadLevel("Track");
@@ -683,6 +684,57 @@ namespace Rusher.Tests
             Assert.NotNull(new StoryDAO().GetStory(2));
             Assert.Null(SessionManager.Instance.Get<Race>(Constants.RACE));
             Assert.Equal("_Garage", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void OpponentsWhoseCarHasNoSkinStillRaceWithTheirAIPilot()
+        {
+            StartedRace(Race.RaceType.Simple, () =>
+            {
+                RenreTo.Persistence.DBManager db = new RenreTo.Persistence.DBManager(Constants.RUSHER_DB, false);
+                db.Delete<DBSkin>("id IN (SELECT id FROM DBItem WHERE categoryId = " + new CategoryDAO().GetSkinCategory().Id + ")");
+                db.Disconnect();
+            });
+
+            List<RusherVehicle> field = Vehicles();
+            Assert.Equal(6, field.Count);
+            Assert.All(field.Where(v => v.name != Constants.PLAYER_GO_NAME), v => Assert.NotNull(v.Get<RusherVehicleAIPilot>(RusherVehicleAIPilot.NAME)));
+        }
+
+        class GearListener
+        {
+            public List<ChangeGearEvent> Heard = new List<ChangeGearEvent>();
+            void OnChangeGearEvent(object source, ChangeGearEvent e) { Heard.Add(e); }
+        }
+
+        [Fact]
+        public void ThePlayersPilotsSendAGearChangeOnlyWhenTheGearChanges()
+        {
+            foreach (SystemInfo.ControlsModes mode in new[] { SystemInfo.ControlsModes.TiltAndIconsMode, SystemInfo.ControlsModes.TapToSteerMode, SystemInfo.ControlsModes.OnScreenControlsMode })
+            {
+                StartedRace(Race.RaceType.Simple, () =>
+                {
+                    SystemInfoDAO systemInfoDAO = new SystemInfoDAO();
+                    SystemInfo systemInfo = systemInfoDAO.GetSystemInfo();
+                    systemInfo.ControlsMode = mode;
+                    systemInfoDAO.Persist(systemInfo);
+                });
+                RusherVehicle player = Vehicles().Single(v => v.IsHuman);
+                GearListener listener = new GearListener();
+                EventBus.Instance.Subscribe<ChangeGearEvent>(player.gameObject, listener);
+                // as RaceStart lets the car go when its intro ends; in first gear, halfway between its base and top speeds
+                IRusherVehicleEngine engine = player.Get<IRusherVehicleEngine>(RusherVehicleEngine.NAME);
+                engine.CurrentGear = 1;
+                player.Rigidbody.constraints = RigidbodyConstraints.None;
+                player.Rigidbody.velocity = player.transform.forward * (engine.CurrentGearBaseSpeed + engine.CurrentGearTopSpeed) / 2;
+                Engine.Step();
+                Engine.Step();
+                listener.Heard.Clear();
+
+                Engine.Run(1);
+
+                Assert.Empty(listener.Heard);
+            }
         }
     }
 }
