@@ -246,5 +246,36 @@ namespace Rusher.Tests
             Assert.Null(Customizer.GetLayer(0).Texture);
             Assert.Null(Drawn(vinyl.Icon));
         }
+
+        // A returning player whose car has no skin (the roulette cut short after story 5 was stored) gets one drawn and the menu.
+        [Fact]
+        public void ACarWithoutASkinGetsOneDrawnWhenStory5WasSeen()
+        {
+            Player player = Prepare(15000);
+            new StoryDAO().Persist(new Story(5));
+            new PlayerDAO().DeleteAppliedItem(player, player.Vehicle, new CategoryDAO().GetSkinCategory());
+            StartGarage();
+            Engine.Run(5);
+            Assert.NotNull(new PlayerDAO().GetAppliedSkin(player, player.Vehicle));
+            Assert.NotNull(Drawn("Ana"));
+        }
+
+        // A category fully improved on one car hides its BUY; another owned car's improvements show it again.
+        [Fact]
+        public void AnotherCarsImprovementsCanBeBoughtAfterOneCategoryIsFullOnTheFirst()
+        {
+            Player player = Prepare(15000);
+            foreach (VehicleItem item in new VehicleDAO().GetVehicleItemsByVehicle(player.Vehicle))
+                if (item.Category.Name == "Improvements/Nitro") new PlayerDAO().Persist(new PlayerItem(player, item));
+            new PlayerDAO().Persist(new PlayerItem(player, new VehicleDAO().GetVehicleByName("Bulldog RT Turbo")));
+            StartGarage();
+            TapOn("GARAGE");
+            TapOn("IMPROVEMENTS");
+            Assert.Equal(4, GUI.Drawn.Count(r => r.Text == "BUY"));
+            TapOn("IMPROVEMENTS");
+            TapOn("GuiFinal/MainMenu/ArrowRight");
+            TapOn("IMPROVEMENTS");
+            Assert.Equal(5, GUI.Drawn.Count(r => r.Text == "BUY"));
+        }
     }
 }
