@@ -64,8 +64,8 @@ namespace Rusher.Tests
             }
         }
 
-        // The race's Hud with the 3D widgets and text meshes its scene object holds.
-        static void BuildHud()
+        // The race's Hud with the 3D widgets and text meshes its scene object holds (and its pause button, unless told).
+        static void BuildHud(bool pause = true)
         {
             GameObject go = new GameObject("Hud");
             go.SetActive(false);
@@ -81,7 +81,7 @@ namespace Rusher.Tests
             }
             hud.hud = Child(go, "HudObject");
             hud.hudData = Child(go, "HudData");
-            hud.pauseButton = Child(go, "Pause").AddComponent<Fusion.Gui.Button>();
+            hud.pauseButton = pause ? Child(go, "Pause").AddComponent<Fusion.Gui.Button>() : null;
             hud.timeLabel = Child(go, "Time").AddComponent<Fusion.Gui.Label>();
             hud.notificationLabel = Child(go, "Notification").AddComponent<Fusion.Gui.Label>();
             hud.positionLabel = Child(go, "PositionLabel").AddComponent<Fusion.Gui.Label>();
@@ -735,6 +735,46 @@ namespace Rusher.Tests
 
                 Assert.Empty(listener.Heard);
             }
+        }
+
+        [Fact]
+        public void AHudWithNoPauseButtonIsStillSetUpWithTheRacesLaps()
+        {
+            Race race = NewRace(Race.RaceType.Simple);
+            new GameObject("GuiManager3D", typeof(Camera), typeof(Fusion.Gui.GuiManager3D));
+            BuildHud(false);
+            Engine.Step();
+
+            Assert.Equal("1/" + race.Laps, Hud.Instance.lapsLabel.Text);
+            Assert.DoesNotContain(Engine.Logged.ToList(), l => l.StartsWith("Error"));
+        }
+
+        [Fact]
+        public void ARaceRecordingStoppedWhileASaveRunsKeepsEverySampleAndClosesOnce()
+        {
+            NewRace(Race.RaceType.Challenge);
+            string file = Path.Combine(Application.persistentDataPath, "GH01UNK07.bin");
+            GameObject car = new GameObject("PlayerCar");
+            RaceHistory recorder = car.AddComponent<RaceHistory>();
+            recorder.Start();
+            for (int i = 0; i < 10; i++)
+            {
+                car.transform.position = new Vector3(0, 0, i);
+                Engine.Step();
+            }
+            int stopped = 0;
+
+            // the first save (of the empty buffer) is still waiting on its worker thread
+            recorder.Stop(() => stopped++);
+            for (int i = 0; i < 60; i++)
+            {
+                Engine.Step();
+                System.Threading.Thread.Sleep(10);
+            }
+
+            Assert.Equal(1, stopped);
+            Assert.DoesNotContain(Engine.Logged.ToList(), l => l.StartsWith("Error"));
+            Assert.Equal(32 * Engine.Logged.ToList().Count(l => l.StartsWith("RaceHistory UPDATE")), new FileInfo(file).Length);
         }
     }
 }
