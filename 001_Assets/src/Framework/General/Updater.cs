@@ -79,7 +79,7 @@ public class Updater : Singleton<Updater>, RenreTo.Persistence.IUpdater
 
         updates.Sort((Update update1, Update update2) =>
         {
-            return update1.version.CompareTo(update2.version);
+            return new Version(update1.version).CompareTo(new Version(update2.version));
         });
 
         updates.ForEach(u =>
