@@ -51,6 +51,7 @@ public class ContentGarageController : IStateController
 		if (this.context == null) {
 			return;
 		}
+		this.context.GetSocialPanel ().OnPlatformSelected -= HandleSocialPanelOnClick;
 	}
 	
 	public void OnChangeStateCancelled ()
@@ -110,7 +111,7 @@ public class ContentGarageController : IStateController
 
 				context.GetSocialPanel ().OnPlatformSelected -= HandleSocialPanelOnClick;			
 			}
-		} else {
+		} else if (platforms.Length == 1) {
 			context.SetState (new ContentShareState(platforms [0]));
 		}
 	}	
