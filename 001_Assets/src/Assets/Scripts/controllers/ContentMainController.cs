@@ -171,7 +171,7 @@ public class ContentMainController : IStateController
 				context.GetSocialPanel ().OnPlatformSelected -= HandleScreenshotPublisherOnClick;
 				context.GetSocialPanel ().OnPlatformSelected += HandleShareOnClick;
 			}
-		} else {
+		} else if (platforms.Length == 1) {
 			context.SetState (new ContentShareState(platforms [0]));
 		}
 		
@@ -223,7 +223,7 @@ public class ContentMainController : IStateController
 				context.GetSocialPanel ().OnPlatformSelected -= HandleShareOnClick;
 				context.GetSocialPanel ().OnPlatformSelected += HandleScreenshotPublisherOnClick;
 			}
-		} else {
+		} else if (platforms.Length == 1) {
 			ScreenshotPublisher.Instance.Publish (Localize.Instance.LocalizeKey("@{Facebook.Message}"), platforms[0]);
 		}
 		
