@@ -22,7 +22,7 @@ public class BottombarShareState : IState {
 		Label panelBg = this.context.GetPanelBg();
 		Widget.Offsets originOffset = panelBg.GetOffsets();
 		Widget.Offsets destinationOffset = new Widget.Offsets(originOffset);
-		destinationOffset.Bottom = new Widget.Measure(-panelBg.GetWidthInPixels(), Widget.MeasureUnit.Pixels);
+		destinationOffset.Bottom = new Widget.Measure(-panelBg.GetHeightInPixels(), Widget.MeasureUnit.Pixels);
 
 		panelBg.SetWidgetAnimation (new OffsetsAnimation (originOffset, destinationOffset, 0.75F));
 	}
