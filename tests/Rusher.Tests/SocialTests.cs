@@ -188,6 +188,51 @@ namespace Rusher.Tests
             Assert.Equal("TopbarController,ContentMainController,BottombarMainController", Controllers());
         }
 
+        // Play Games keeps an achievement's progress as the game last set it: "just looking" twice is 40%, not 20 + 40.
+        [Fact]
+        public void AnAchievementsProgressIsReportedAsItStandsNotAddedUp()
+        {
+            ReturningPlayer(true);
+            for (int i = 0; i < 2; i++)
+            {
+                TapOn("GuiFinal/MainMenu/Store");
+                TapOn("GuiFinal/MainMenu/Back");
+            }
+
+            Assert.Equal(40f, Achievement(20));
+            Assert.Equal(40, Reported("rusher_achievement_20"));
+        }
+
+        // A screenshot picked in the paintshop, then one picked in the main menu: each pick counts once ("Wanna sell it?",
+        // +6.7% a post), the paintshop's pick handler gone with the paintshop.
+        [Fact]
+        public void AScreenshotPickAfterThePaintshopCountsOnce()
+        {
+            FreshGame(false);
+            Player player = PastTheTutorial(new SystemInfoDAO().GetPlayer());
+            // the paintshop's base skin, as the first start imports it into the data folder
+            string png = Path.Combine(Application.persistentDataPath, new VehicleDAO().GetDefaultSkin(player.Vehicle).ItemPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(png));
+            File.WriteAllBytes(png, new Texture2D(8, 8).EncodeToPNG());
+            PlayerPrefs.SetInt("GooglePlus", 1);
+            StartGarage(true);
+            TapOn("GARAGE");
+            TapOn(Localize.Instance.LocalizeKey("@{Garage.Paintshop}"));
+            TapOn("GuiFinal/MainMenu/ScreenshotPublisher");
+            TapOn("GuiFinal/Social/googleplus");
+            Engine.Run(3);
+            TapOn("GuiFinal/MainMenu/Back");
+            TapOn("GuiFinal/MainMenu/Back");
+            Engine.Run(1);
+            Assert.Equal("TopbarController,ContentMainController,BottombarMainController", Controllers());
+
+            TapOn("GuiFinal/MainMenu/ScreenshotPublisher");
+            TapOn("GuiFinal/Social/googleplus");
+            Engine.Run(3);
+            Assert.Equal(2, Posted().Length);
+            Assert.Equal(2 * 6.7, Achievement(27), 2);
+        }
+
         // Taps the button MainSteam drew with that text.
         static void TapButton(string text)
         {
