@@ -133,9 +133,8 @@ namespace Rusher.Tests
             Assert.Equal(1, listener.Heard);
         }
 
-        // A save of 1.0.1 (the version Update gives a save with no game info) runs the updates once: each records its version.
-        [Fact]
-        public void AnOlderSaveIsUpdatedOnceAndKeepsTheVersionItReached()
+        // A started game's save set back to 1.0.1, the version Update gives a save with no game info.
+        GameInfoDAO SaveOf101()
         {
             Boot("_Garage");
             Engine.Run(2);
@@ -143,12 +142,48 @@ namespace Rusher.Tests
             GameInfo gameInfo = gameInfoDAO.GetGameInfo();
             gameInfo.Version = "1.0.1";
             gameInfoDAO.Persist(gameInfo);
+            return gameInfoDAO;
+        }
+
+        // A save of 1.0.1 runs the updates once: each records its version.
+        [Fact]
+        public void AnOlderSaveIsUpdatedOnceAndKeepsTheVersionItReached()
+        {
+            GameInfoDAO gameInfoDAO = SaveOf101();
 
             Boot("_Garage");
             Engine.Run(2);
             Assert.Equal("1.1", gameInfoDAO.GetGameInfo().Version);
             Assert.True(new ItemDAO().IsLent(new VehicleDAO().GetVehicleByName("Cheetah SC DTM")));
             Assert.False(Updater.Instance.UpdateNeeded);
+        }
+
+        // An update whose statements the database refuses goes no further (no loan, no version recorded, so it runs again at
+        // the next start), and the updates hand the start back as they do when all goes well.
+        [Fact]
+        public void AnUpdateTheDatabaseRefusesStopsThereAndTheStartGoesOn()
+        {
+            SaveOf101();
+            GameObject.Find("_Updater").GetComponent<Update_1_0_2>().dbUpdateFile = (TextAsset)Resources.Load("GuiFinal/Credits", typeof(TextAsset));
+
+            Updater.Instance.ExecuteUpdates();
+            Assert.False(new ItemDAO().IsLent(new VehicleDAO().GetVehicleByName("Cheetah SC DTM")));
+            Assert.False(Updater.Instance.IsUpdating);
+        }
+
+        // The import plugin fails to unpack the skins (a file stands where their folder goes): the splash goes on to the game.
+        [Fact]
+        public void AFailedImportOfTheSkinsStillStartsTheGame()
+        {
+            string skins = Path.Combine(data, "Vehicles");
+            if (Directory.Exists(skins)) Directory.Delete(skins, true);
+            File.WriteAllText(skins, "");
+            Boot("_Garage");
+            Engine.Run(2);
+            File.Delete(skins);
+
+            Assert.True(Shows("Welcome to your garage!"));
+            Assert.Contains(Engine.Logged, l => l.Contains("Streaming assets import failed"));
         }
 
         [Fact]
