@@ -618,6 +618,8 @@ namespace Rusher.Tests
             WithItsRaceListReload(() => end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 75f)));
             Assert.Equal(money + race.HistoryReward, new SystemInfoDAO().GetPlayer().Money);
             Assert.Equal(2, new RaceDAO().GetRace(race.ID).TimeTrialModeState);
+            Engine.Step();
+            Assert.DoesNotContain(GUI.Drawn, r => r.Texture == "GuiFinal/EndRace/NextButtonDisabled");
 
             WithItsRaceListReload(() => end.OnIndividualRaceFinishEvent(null, new IndividualRaceFinishEvent(player, 1, 70f)));
             Assert.Equal(money + race.HistoryReward + Mathf.RoundToInt(race.HistoryReward * 0.5f), new SystemInfoDAO().GetPlayer().Money);
