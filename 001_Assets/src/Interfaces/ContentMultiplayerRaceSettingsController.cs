@@ -39,24 +39,24 @@ public class ContentMultiplayerRaceSettingsController : IStateController
 		}
 
 		//Bind MultiplayerRaceSettings's buttons.
-		((Widget) cContext.GetMultiplayerRaceSettingsPanels ()).OnTouchBegan += OnMultiplayerRaceSettingsPanelsTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanel ()).OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsPinkSlipsPanel ()).OnTouchBegan += OnMultiplayerRaceSettingsPinkSlipsPanelTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanel ()).OnTouchBegan += OnMultiplayerRaceSettingsBetCashPanelTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButton ()).OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButton ()).OnTouchEnded += OnMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButtonTouchEnded;
+		cContext.GetMultiplayerRaceSettingsPanels ().OnTouchBegan += OnMultiplayerRaceSettingsPanelsTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanel ().OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelTouchBegan;
+		cContext.GetMultiplayerRaceSettingsPinkSlipsPanel ().OnTouchBegan += OnMultiplayerRaceSettingsPinkSlipsPanelTouchBegan;
+		cContext.GetMultiplayerRaceSettingsBetCashPanel ().OnTouchBegan += OnMultiplayerRaceSettingsBetCashPanelTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButton ().OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButton ().OnTouchEnded += OnMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButtonTouchEnded;
 		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceMode ().OnToggled += OnMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceModeToggled;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceMode ()).OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceModeTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceMode ().OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceModeTouchBegan;
 		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelEliminationMode ().OnToggled += OnMultiplayerRaceSettingsTrackSelectorPanelEliminationModeToggled;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelEliminationMode ()).OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelEliminationModeTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelNextRaceButton ()).OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelNextRaceButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelNextRaceButton ()).OnTouchEnded += OnMultiplayerRaceSettingsTrackSelectorPanelNextRaceButtonTouchEnded;
-		((Widget) cContext.GetMultiplayerRaceSettingsPinkSlipsPanelYesButton ()).OnTouchBegan += OnMultiplayerRaceSettingsPinkSlipsPanelYesButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsPinkSlipsPanelNoButton ()).OnTouchBegan += OnMultiplayerRaceSettingsPinkSlipsPanelNoButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanelLessMoneyButton ()).OnTouchBegan += OnMultiplayerRaceSettingsBetCashPanelLessMoneyButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanelLessMoneyButton ()).OnTouchEnded += OnMultiplayerRaceSettingsBetCashPanelLessMoneyButtonTouchEnded;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanelMoreMoneyButton ()).OnTouchBegan += OnMultiplayerRaceSettingsBetCashPanelMoreMoneyButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanelMoreMoneyButton ()).OnTouchEnded += OnMultiplayerRaceSettingsBetCashPanelMoreMoneyButtonTouchEnded;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelEliminationMode ().OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelEliminationModeTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelNextRaceButton ().OnTouchBegan += OnMultiplayerRaceSettingsTrackSelectorPanelNextRaceButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelNextRaceButton ().OnTouchEnded += OnMultiplayerRaceSettingsTrackSelectorPanelNextRaceButtonTouchEnded;
+		cContext.GetMultiplayerRaceSettingsPinkSlipsPanelYesButton ().OnTouchBegan += OnMultiplayerRaceSettingsPinkSlipsPanelYesButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsPinkSlipsPanelNoButton ().OnTouchBegan += OnMultiplayerRaceSettingsPinkSlipsPanelNoButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsBetCashPanelLessMoneyButton ().OnTouchBegan += OnMultiplayerRaceSettingsBetCashPanelLessMoneyButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsBetCashPanelLessMoneyButton ().OnTouchEnded += OnMultiplayerRaceSettingsBetCashPanelLessMoneyButtonTouchEnded;
+		cContext.GetMultiplayerRaceSettingsBetCashPanelMoreMoneyButton ().OnTouchBegan += OnMultiplayerRaceSettingsBetCashPanelMoreMoneyButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsBetCashPanelMoreMoneyButton ().OnTouchEnded += OnMultiplayerRaceSettingsBetCashPanelMoreMoneyButtonTouchEnded;
 
 		//Find camera controller.
 		cameraController = (OrbitalCamera) UnityEngine.Object.FindObjectOfType (typeof(OrbitalCamera));
@@ -98,24 +98,24 @@ public class ContentMultiplayerRaceSettingsController : IStateController
 		}
 
 		//Unbind MultiplayerRaceSettings's buttons.
-		((Widget) cContext.GetMultiplayerRaceSettingsPanels ()).OnTouchBegan -= OnMultiplayerRaceSettingsPanelsTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanel ()).OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsPinkSlipsPanel ()).OnTouchBegan -= OnMultiplayerRaceSettingsPinkSlipsPanelTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanel ()).OnTouchBegan -= OnMultiplayerRaceSettingsBetCashPanelTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButton ()).OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButton ()).OnTouchEnded -= OnMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButtonTouchEnded;
+		cContext.GetMultiplayerRaceSettingsPanels ().OnTouchBegan -= OnMultiplayerRaceSettingsPanelsTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanel ().OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelTouchBegan;
+		cContext.GetMultiplayerRaceSettingsPinkSlipsPanel ().OnTouchBegan -= OnMultiplayerRaceSettingsPinkSlipsPanelTouchBegan;
+		cContext.GetMultiplayerRaceSettingsBetCashPanel ().OnTouchBegan -= OnMultiplayerRaceSettingsBetCashPanelTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButton ().OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButton ().OnTouchEnded -= OnMultiplayerRaceSettingsTrackSelectorPanelPreviousRaceButtonTouchEnded;
 		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceMode ().OnToggled -= OnMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceModeToggled;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceMode ()).OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceModeTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceMode ().OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelSimpleRaceModeTouchBegan;
 		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelEliminationMode ().OnToggled -= OnMultiplayerRaceSettingsTrackSelectorPanelEliminationModeToggled;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelEliminationMode ()).OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelEliminationModeTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelNextRaceButton ()).OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelNextRaceButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsTrackSelectorPanelNextRaceButton ()).OnTouchEnded -= OnMultiplayerRaceSettingsTrackSelectorPanelNextRaceButtonTouchEnded;
-		((Widget) cContext.GetMultiplayerRaceSettingsPinkSlipsPanelYesButton ()).OnTouchBegan -= OnMultiplayerRaceSettingsPinkSlipsPanelYesButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsPinkSlipsPanelNoButton ()).OnTouchBegan -= OnMultiplayerRaceSettingsPinkSlipsPanelNoButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanelLessMoneyButton ()).OnTouchBegan -= OnMultiplayerRaceSettingsBetCashPanelLessMoneyButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanelLessMoneyButton ()).OnTouchEnded -= OnMultiplayerRaceSettingsBetCashPanelLessMoneyButtonTouchEnded;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanelMoreMoneyButton ()).OnTouchBegan -= OnMultiplayerRaceSettingsBetCashPanelMoreMoneyButtonTouchBegan;
-		((Widget) cContext.GetMultiplayerRaceSettingsBetCashPanelMoreMoneyButton ()).OnTouchEnded -= OnMultiplayerRaceSettingsBetCashPanelMoreMoneyButtonTouchEnded;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelEliminationMode ().OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelEliminationModeTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelNextRaceButton ().OnTouchBegan -= OnMultiplayerRaceSettingsTrackSelectorPanelNextRaceButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsTrackSelectorPanelNextRaceButton ().OnTouchEnded -= OnMultiplayerRaceSettingsTrackSelectorPanelNextRaceButtonTouchEnded;
+		cContext.GetMultiplayerRaceSettingsPinkSlipsPanelYesButton ().OnTouchBegan -= OnMultiplayerRaceSettingsPinkSlipsPanelYesButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsPinkSlipsPanelNoButton ().OnTouchBegan -= OnMultiplayerRaceSettingsPinkSlipsPanelNoButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsBetCashPanelLessMoneyButton ().OnTouchBegan -= OnMultiplayerRaceSettingsBetCashPanelLessMoneyButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsBetCashPanelLessMoneyButton ().OnTouchEnded -= OnMultiplayerRaceSettingsBetCashPanelLessMoneyButtonTouchEnded;
+		cContext.GetMultiplayerRaceSettingsBetCashPanelMoreMoneyButton ().OnTouchBegan -= OnMultiplayerRaceSettingsBetCashPanelMoreMoneyButtonTouchBegan;
+		cContext.GetMultiplayerRaceSettingsBetCashPanelMoreMoneyButton ().OnTouchEnded -= OnMultiplayerRaceSettingsBetCashPanelMoreMoneyButtonTouchEnded;
 
 		//Unlock the camera controller.
 		cameraController.Lock=false;

@@ -34,7 +34,7 @@ public static class Messagebox {
     }
 
     public static void Show(string title, string message, string okText) {
-        Show(title, message, okText, (ButtonOkClicked) null);
+        Show(title, message, okText, null);
     }
 
     public static void Show(string title, string message, string okText, ButtonOkClicked onOk) {

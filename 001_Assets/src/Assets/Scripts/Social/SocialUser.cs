@@ -36,7 +36,7 @@ namespace Fusion.Social {
 		
 		public virtual void GetProfilePicture(Action<Texture2D> getProfilePictureCallback) {
 			if(getProfilePictureCallback != null) {
-				getProfilePictureCallback ((Texture2D) null);
+				getProfilePictureCallback (null);
 			}
 		}
 		

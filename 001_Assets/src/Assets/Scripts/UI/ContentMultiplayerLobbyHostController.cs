@@ -27,19 +27,19 @@ public class ContentMultiplayerLobbyHostController : IStateController {
 		cameraController.Lock = true;
 
 		races = new RaceDAO().GetRaces();
-		currentSelectedRace = int.Parse(((Widget)cContext.GetMultiplayerRaceSettingsTrackSelectorPanelIcon()).GetData().ToString());
+		currentSelectedRace = int.Parse(cContext.GetMultiplayerRaceSettingsTrackSelectorPanelIcon().GetData().ToString());
 		if (races != null && races.Count > 0) {
 			cContext.GetMultiplayerLobbyHostTrackSelectorPanelIcon().SetImage (races[currentSelectedRace].Icon);
 			cContext.GetMultiplayerLobbyHostTrackSelectorPanelTitle().SetText (races[currentSelectedRace].Name);
 		}
 		
-		if (bool.Parse(((Widget)cContext.GetMultiplayerRaceSettingsPinkSlipsPanelYesButton()).GetData().ToString()) == true) {
+		if (bool.Parse(cContext.GetMultiplayerRaceSettingsPinkSlipsPanelYesButton().GetData().ToString()) == true) {
 			cContext.GetMultiplayerLobbyHostPinkSlipsPanelYesOrNo().SetText ("@{String.Yes}");
 		} else {
 			cContext.GetMultiplayerLobbyHostPinkSlipsPanelYesOrNo().SetText ("@{String.No}");
 		}
 		
-		currentBet = float.Parse(((Widget)cContext.GetMultiplayerRaceSettingsBetCashPanelMoney()).GetData().ToString());
+		currentBet = float.Parse(cContext.GetMultiplayerRaceSettingsBetCashPanelMoney().GetData().ToString());
 		
 		cContext.GetMultiplayerLobbyHostBetCashPanelBet().SetText (currentBet.ToString());
 	}

@@ -34,7 +34,7 @@ namespace Fusion.Social {
 
 			GooglePlayGames.PlayGamesPlatform.Activate();
 
-			((PlayGamesPlatform)PlayGamesPlatform.Instance).Authenticate(delegate(bool success) {
+			PlayGamesPlatform.Instance.Authenticate(delegate(bool success) {
 				if(success) {
 					PlayerPrefs.SetInt(this.Name, 1);
 

@@ -97,31 +97,31 @@ public class Pause : MonoBehaviour {
 
 		float offset = 0.0f;
 
-		offset = (soundControls.GetHeightInPixels() - ((Label) soundControls.Get<Label>("MusicControlLabel")).GetHeightInPixels() * 2.0f) / 3.0f * REVERSE_SCALE_FACTOR_Y;
-		((Label) soundControls.Get<Label>("MusicControlLabel")).SetTopOffset(offset);
-		((Label) soundControls.Get<Label>("FXControlLabel")).SetBottomOffset(offset);
+		offset = (soundControls.GetHeightInPixels() - soundControls.Get<Label>("MusicControlLabel").GetHeightInPixels() * 2.0f) / 3.0f * REVERSE_SCALE_FACTOR_Y;
+		soundControls.Get<Label>("MusicControlLabel").SetTopOffset(offset);
+		soundControls.Get<Label>("FXControlLabel").SetBottomOffset(offset);
 		musicSlider.SetTopOffset(offset * 1.6f);
 		musicSliderFW.SetTopOffset(offset * 1.6f);
 		fxSlider.SetBottomOffset(offset * 1.52f);
 		fxSliderFW.SetBottomOffset(offset * 1.52f);
 
-		offset = (soundControls.GetWidthInPixels() - (((Label) soundControls.Get<Label>("MusicControlLabel")).GetWidthInPixels() + musicSlider.GetWidthInPixels())) / 2.6f * REVERSE_SCALE_FACTOR_Y;
-		((Label) soundControls.Get<Label>("MusicControlLabel")).SetLeftOffset(offset);
-		((Label) soundControls.Get<Label>("FXControlLabel")).SetLeftOffset(offset);
+		offset = (soundControls.GetWidthInPixels() - (soundControls.Get<Label>("MusicControlLabel").GetWidthInPixels() + musicSlider.GetWidthInPixels())) / 2.6f * REVERSE_SCALE_FACTOR_Y;
+		soundControls.Get<Label>("MusicControlLabel").SetLeftOffset(offset);
+		soundControls.Get<Label>("FXControlLabel").SetLeftOffset(offset);
 		musicSlider.SetLeftOffset(120.0f + offset);
 		musicSliderFW.SetLeftOffset(120.0f + offset);
 		fxSlider.SetLeftOffset(120.0f + offset);
 		fxSliderFW.SetLeftOffset(120.0f + offset);
 
-		offset = (speedControls.GetHeightInPixels() - ((Label) speedControls.Get<Label>("KMPHControlLabel")).GetHeightInPixels() * 2.0f) / 3.0f * REVERSE_SCALE_FACTOR_Y;
-		((Label) speedControls.Get<Label>("KMPHControlLabel")).SetTopOffset(offset);
-		((Label) speedControls.Get<Label>("MPHControlLabel")).SetBottomOffset(offset);
+		offset = (speedControls.GetHeightInPixels() - speedControls.Get<Label>("KMPHControlLabel").GetHeightInPixels() * 2.0f) / 3.0f * REVERSE_SCALE_FACTOR_Y;
+		speedControls.Get<Label>("KMPHControlLabel").SetTopOffset(offset);
+		speedControls.Get<Label>("MPHControlLabel").SetBottomOffset(offset);
 		kmphControlToggle.SetTopOffset(offset * 1.6f);
 		mphControlToggle.SetBottomOffset(offset * 1.52f);
 
-		offset = (speedControls.GetWidthInPixels() - (((Label) speedControls.Get<Label>("KMPHControlLabel")).GetWidthInPixels() + kmphControlToggle.GetWidthInPixels())) / 2.6f * REVERSE_SCALE_FACTOR_Y;
-		((Label) speedControls.Get<Label>("KMPHControlLabel")).SetLeftOffset(offset);
-		((Label) speedControls.Get<Label>("MPHControlLabel")).SetLeftOffset(offset);
+		offset = (speedControls.GetWidthInPixels() - (speedControls.Get<Label>("KMPHControlLabel").GetWidthInPixels() + kmphControlToggle.GetWidthInPixels())) / 2.6f * REVERSE_SCALE_FACTOR_Y;
+		speedControls.Get<Label>("KMPHControlLabel").SetLeftOffset(offset);
+		speedControls.Get<Label>("MPHControlLabel").SetLeftOffset(offset);
 		kmphControlToggle.SetLeftOffset(120.0f + offset);
 		mphControlToggle.SetLeftOffset(120.0f + offset);
 
@@ -401,7 +401,7 @@ public class Pause : MonoBehaviour {
 
 						Messagebox.EnableTitleBar(true);
 
-						Messagebox.Show("Gamepad connected", "A gamepad is connected, if you wish change the game mode, first disconnect the gamepad.", "Ok", (Messagebox.ButtonOkClicked) null);
+						Messagebox.Show("Gamepad connected", "A gamepad is connected, if you wish change the game mode, first disconnect the gamepad.", "Ok", null);
 					}
 
 					controlsControls.SetVisibility(Visibility.Visible);
@@ -554,7 +554,7 @@ public class Pause : MonoBehaviour {
 		IRusherVehiclePilot pilot = null;
 		IRusherVehiclePilot newPilot = null;
 
-		pilot = (IRusherVehiclePilot) vehicle.Get<IRusherVehiclePilot>(TapToSteerPilot.NAME);
+		pilot = vehicle.Get<IRusherVehiclePilot>(TapToSteerPilot.NAME);
 
 		if (pilot == null) {
 			return;

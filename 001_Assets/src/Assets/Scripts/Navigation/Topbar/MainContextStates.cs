@@ -173,7 +173,7 @@ public class TopbarMainState : IState
 						}
 					}
 					if(pendingChallenges) {
-						((Widget)tbContext.GetShareButton()).SetWidgetAnimation(new ColorBouncingAnimation(Color.white,Color.gray,0.5f));
+						tbContext.GetShareButton().SetWidgetAnimation(new ColorBouncingAnimation(Color.white,Color.gray,0.5f));
 					}
 				});
 			}

@@ -127,7 +127,7 @@ public class SocialPanel : Widget {
 	}
 	
 	public override void InternalInvalidate () {
-		width.Value = (float) (ICON_SIZE * socialPlatforms.Count + ICON_SPACE * (socialPlatforms.Count - 1) + 2 * ICON_MARGIN);
+		width.Value = ICON_SIZE * socialPlatforms.Count + ICON_SPACE * (socialPlatforms.Count - 1) + 2 * ICON_MARGIN;
 		height.Value = (shankVisible ? SHANK_HEIGHT * REVERSE_SCALE_FACTOR_Y : 0.0f) + ICON_SIZE + 2 * ICON_MARGIN;
 		base.InternalInvalidate ();
 	}

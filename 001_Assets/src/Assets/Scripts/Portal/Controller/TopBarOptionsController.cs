@@ -60,6 +60,6 @@ public class TopBarOptionsController : IStateController {
 
 	private void HandleShareButtonClick(Widget source) {
 		AudioManager.Instance.PlayBackButton ();
-		EventBus.Instance.Dispacth ((TopBarOptionsController) this, new ShareEvent ());
+		EventBus.Instance.Dispacth (this, new ShareEvent ());
 	}	
 }

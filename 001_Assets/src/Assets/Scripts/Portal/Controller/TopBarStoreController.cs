@@ -107,7 +107,7 @@ public class TopBarStoreController : IStateController {
 	private void HandleShareButtonClick(Widget source)
 	{
 		AudioManager.Instance.PlayMainButton ();
-		EventBus.Instance.Dispacth ((TopBarStoreController) this, new ShareEvent ());
+		EventBus.Instance.Dispacth (this, new ShareEvent ());
 	}	
 
 	private void HandleHelpButtonClick(Widget source) {

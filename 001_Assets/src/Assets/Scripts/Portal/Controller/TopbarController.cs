@@ -148,7 +148,7 @@ public class TopbarController : IStateController {
 
 	private void HandleScreenshotPublisherButtonClick(Widget source ) {
 		tbContext.GetBackButton ().SetEnabled (true);
-		EventBus.Instance.Dispacth ((TopbarController) this, new ScreenshotEvent ());
+		EventBus.Instance.Dispacth (this, new ScreenshotEvent ());
 	}
 
 	private void HandleCreditsButtonClick(Widget source)
@@ -166,7 +166,7 @@ public class TopbarController : IStateController {
 	private void HandleShareButtonClick(Widget source)
 	{
 		AudioManager.Instance.PlayMainButton ();
-		EventBus.Instance.Dispacth ((TopbarController) this, new ShareEvent ());
+		EventBus.Instance.Dispacth (this, new ShareEvent ());
 	}
 	
 	private void HandleOptionButtonClick(Widget source) {

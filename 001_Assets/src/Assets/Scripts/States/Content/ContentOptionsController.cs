@@ -475,7 +475,7 @@ public class ContentOptionsController : IStateController
         AudioManager.Instance.PlaySecondaryButton();
         if (source.IsToggled())
         {
-            systemInfo.Language = (SystemLanguage)System.Enum.Parse(typeof(SystemLanguage), ((Widget)source).GetName());
+            systemInfo.Language = (SystemLanguage)System.Enum.Parse(typeof(SystemLanguage), source.GetName());
             if (!Singleton<AchievementManager>.Instance.IsAchieved(28) && !Localize.Instance.CurrentLanguage.Equals(systemInfo.Language))
             {
                 Singleton<AchievementManager>.Instance.SetProgress(28, 100);

@@ -288,7 +288,7 @@ public class ContentShareController : IStateController
 		else
 		{
 			IEnumerator<Widget> enumerator = 
-				(context.GetShareFeaturesList().GetSelectedItem() as Container).GetChildren().
+				context.GetShareFeaturesList().GetSelectedItem().GetChildren().
 				GetEnumerator();
 			enumerator.MoveNext();
 			currentFeatureGroup = enumerator.Current as Group;

@@ -101,7 +101,7 @@ public class TopbarPaintshopController : IStateController
                             null);
                         
                     xpLabel.SetWidgetAnimation(
-                            new CountDownAnimation((int)xp, (int)player.Xp), null);
+                            new CountDownAnimation((int)xp, player.Xp), null);
                 }
                 else
                 {

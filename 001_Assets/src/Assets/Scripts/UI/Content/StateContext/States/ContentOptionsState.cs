@@ -27,8 +27,8 @@ public class ContentOptionsState : IState
         content.GetOptionsMiscPanels().SetWidgetAnimation(new FadeInAnimation(0.5f), null);
         content.GetOptionsControlsPanels().SetWidgetAnimation(new FadeInAnimation(0.5f), null);
         content.GetOptionsPageIndicator().SetWidgetAnimation(new FadeInAnimation(0.5f), null);
-        float width = ((Container)content.GetOptionsMiscPanels()).Get<Group>("LanguagePanel/Controls").GetWidthInPixels();
-        float height = ((Container)content.GetOptionsMiscPanels()).Get<Group>("LanguagePanel/Controls").GetHeightInPixels() - 9f;
+        float width = content.GetOptionsMiscPanels().Get<Group>("LanguagePanel/Controls").GetWidthInPixels();
+        float height = content.GetOptionsMiscPanels().Get<Group>("LanguagePanel/Controls").GetHeightInPixels() - 9f;
         float buttonSize = content.GetOptionsLanguageSpanish().GetWidthInPixels();
         float leftOffset = (width - buttonSize * 5) / 6;
         float topOffset = (height - buttonSize * 2) / 3;

@@ -25,7 +25,7 @@ public class ContentMultiplayerLobbyHostState : IState
             lobbyHostPanels.SetWidgetAnimation(new FadeInAnimation(0.15f, 0.5f), null);
         }
         int i = 1;
-        foreach (Group panel in ((Container)lobbyHostPanels).GetChildren())
+        foreach (Group panel in lobbyHostPanels.GetChildren())
         {
             float space = (((float)GUIManager.GetScreenWidth() - (float)panel.GetWidthInPixels() * 3f) * 0.25f);
             if (i == 1)
