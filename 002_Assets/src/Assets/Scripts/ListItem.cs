@@ -58,7 +58,7 @@ public class ListItem : Group
     protected virtual void Initialize()
     {
         this.SetAllAnchors(true);
-        this.SetHeight((int)(50 + this.CellSpacing));
+        this.SetHeight(50 + this.CellSpacing);
         this.SetStretchMode(StretchMode.Vertical);
     }
 

@@ -263,8 +263,8 @@ namespace RenreTo.GUI
                 return;
 
             Rect rect = this.GetRect();
-            this.textureWidth = rect.width * (float)this.columns;
-            this.textureHeight = rect.height * (float)this.rows;
+            this.textureWidth = rect.width * this.columns;
+            this.textureHeight = rect.height * this.rows;
             this.textureOffsetX = -rect.width * this.currentColumn;
             this.textureOffsetY = -rect.height * this.currentRow;
 

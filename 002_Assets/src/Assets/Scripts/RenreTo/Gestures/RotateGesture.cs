@@ -118,7 +118,7 @@ namespace RenreTo.Gestures
             {
                 center += touches[key].Position;
             }
-			return center/(float)touches.Count;
+			return center/touches.Count;
         }
 		
 		private void TouchBegan(TouchBeganEvent e)

@@ -168,10 +168,10 @@ namespace Fusion.Gui
 					break;
 			}
 
-			Vector3 widthCorrection		= Vector3.right * (float)style.padding.left * SingletonBehaviour<GuiManager3D>.Instance.WidthFactor;
-			Vector3 widthCorrection2	= Vector3.left * (float)style.padding.right * SingletonBehaviour<GuiManager3D>.Instance.WidthFactor;
-			Vector3 heightCorrection	= Vector3.down * (float)style.padding.top * SingletonBehaviour<GuiManager3D>.Instance.WidthFactor;
-			Vector3 heightCorrection2	= Vector3.up * (float)style.padding.bottom * SingletonBehaviour<GuiManager3D>.Instance.WidthFactor;
+			Vector3 widthCorrection		= Vector3.right * style.padding.left * SingletonBehaviour<GuiManager3D>.Instance.WidthFactor;
+			Vector3 widthCorrection2	= Vector3.left * style.padding.right * SingletonBehaviour<GuiManager3D>.Instance.WidthFactor;
+			Vector3 heightCorrection	= Vector3.down * style.padding.top * SingletonBehaviour<GuiManager3D>.Instance.WidthFactor;
+			Vector3 heightCorrection2	= Vector3.up * style.padding.bottom * SingletonBehaviour<GuiManager3D>.Instance.WidthFactor;
 
 			this.textMeshTransform.position						= shift + widthCorrection + widthCorrection2 + heightCorrection + heightCorrection2;
 		}
