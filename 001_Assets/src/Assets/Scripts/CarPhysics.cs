@@ -164,7 +164,7 @@ public class CarPhysics : MonoBehaviour
 		localVelocity.x *= stability;
 		rigidbody.velocity = transform.TransformDirection(localVelocity);
 
-		speed = Mathf.Sign(localVelocity.z) * speedVector.magnitude * 3.6f;
+		speed = Mathf.Sign(localVelocity.z) * speedVector.magnitude * Constants.MS_TO_KMS;
 
 		AdjustFriction(speedVector, speed);
 

@@ -423,7 +423,7 @@ public class RusherVehicleEngine : IRusherVehicleEngine
             this.ApplyWheelForce(ownerVehicle.RearLeftWheel, wheelForce);
             this.ApplyWheelForce(ownerVehicle.RearRightWheel, wheelForce);
 
-            var emitSmoke = handbrake || (throttle == 1 && ownerVehicle.SpeedVector.z > 1.3f && ownerVehicle.Speed < 60 / 3.6f && ownerVehicle.IsHuman);
+            var emitSmoke = handbrake || (throttle == 1 && ownerVehicle.SpeedVector.z > 1.3f && ownerVehicle.Speed < 60 / Constants.MS_TO_KMS && ownerVehicle.IsHuman);
 
             if(emittingSmoke != emitSmoke)
             {

@@ -122,7 +122,7 @@ public class RusherVehicleEngineSound : IRusherVehicleEngineSound
 	{
 			audioSourceEngine.pitch = ((OwnerVehicle.Speed / (engine.Throttle > 0 ? engine.CurrentGearTopSpeed : engine.MaxSpeed)) * (EngineState[engineSound].maxPitch - EngineState[engineSound].minPitch)) + EngineState[engineSound].minPitch;
 
-			if ((engine.Throttle != 0 && (Mathf.Sign(engine.Throttle) != Mathf.Sign(OwnerVehicle.SpeedVector.z))) || engine.Handbrake || (engine.Throttle > 0 && OwnerVehicle.Speed * 3.6f < 60))
+			if ((engine.Throttle != 0 && (Mathf.Sign(engine.Throttle) != Mathf.Sign(OwnerVehicle.SpeedVector.z))) || engine.Handbrake || (engine.Throttle > 0 && OwnerVehicle.Speed * Constants.MS_TO_KMS < 60))
 			{
 				audioSourceBreak.clip = (EngineState[skiddSound].audioClip);
 				if (!audioSourceBreak.isPlaying)

@@ -327,7 +327,7 @@ public sealed class VehicleInfo : MonoBehaviour {
         logo.SetHeight((texture.width > texture.height ? texture.height * 250 / texture.width : 116));
         logo.SetWidth((texture.width > texture.height ? 250 : texture.width * 116 / texture.height));
 
-        topSpeed.SetText(Localize.Instance.LocalizeKey("@{Vehicleinfo.Info.TopSpeed}")+" "+Mathf.RoundToInt(stats.TopSpeed * 3.6f) + " KM/H");
+        topSpeed.SetText(Localize.Instance.LocalizeKey("@{Vehicleinfo.Info.TopSpeed}")+" "+Mathf.RoundToInt(stats.TopSpeed * Constants.MS_TO_KMS) + " KM/H");
         acc.SetText(string.Format(Localize.Instance.LocalizeKey("@{Vehicleinfo.Info.Acceleration}")+" 0/100: {0:0.00} s", stats.AccTime));
 
         anyValueChanged = true;
@@ -341,7 +341,7 @@ public sealed class VehicleInfo : MonoBehaviour {
             stats = new VehicleImprovementHelper(vehicle);
         }
 
-        topSpeed.SetText(Localize.Instance.LocalizeKey("@{Vehicleinfo.Info.TopSpeed}")+" "+Mathf.RoundToInt(stats.TopSpeed * 3.6f) + " KM/H");
+        topSpeed.SetText(Localize.Instance.LocalizeKey("@{Vehicleinfo.Info.TopSpeed}")+" "+Mathf.RoundToInt(stats.TopSpeed * Constants.MS_TO_KMS) + " KM/H");
         acc.SetText(string.Format(Localize.Instance.LocalizeKey("@{Vehicleinfo.Info.Acceleration}")+" 0/100: {0:0.00} s", stats.AccTime));
         anyValueChanged = true;
     }
@@ -352,7 +352,7 @@ public sealed class VehicleInfo : MonoBehaviour {
         }
         stats = new VehicleImprovementHelper(vehicle);
 
-        topSpeed.SetText(Localize.Instance.LocalizeKey("@{Vehicleinfo.Info.TopSpeed}")+" "+Mathf.RoundToInt(stats.TopSpeed * 3.6f) + " KM/H");
+        topSpeed.SetText(Localize.Instance.LocalizeKey("@{Vehicleinfo.Info.TopSpeed}")+" "+Mathf.RoundToInt(stats.TopSpeed * Constants.MS_TO_KMS) + " KM/H");
         acc.SetText(string.Format(Localize.Instance.LocalizeKey("@{Vehicleinfo.Info.Acceleration}")+" 0/100: {0:0.00} s", stats.AccTime));
         anyValueChanged = true;
 

@@ -101,7 +101,7 @@ public class RusherVehicleSounds : IRusherVehiclePart, IRusherVehicleSounds {
 			// Sideways skid
 			if((engine.Throttle != 0 && (Mathf.Sign(engine.Throttle) != Mathf.Sign (OwnerVehicle.SpeedVector.z))) 
 				|| engine.Handbrake 
-				|| ((engine.Throttle == 1 && ownerVehicle.SpeedVector.z > 1.3f && OwnerVehicle.Speed * 3.6f < 60))){
+				|| ((engine.Throttle == 1 && ownerVehicle.SpeedVector.z > 1.3f && OwnerVehicle.Speed * Constants.MS_TO_KMS < 60))){
 				if(audioSourceSkid.clip == null){
 					audioSourceSkid.clip = AudioClipSkidSound;
 					audioSourceSkid.Play();

@@ -165,7 +165,7 @@ public class TapToSteerPilot : IRusherVehiclePart, IRusherVehiclePilot
 					new ChangeGearEvent(previousGear, engine.CurrentGear));
 		}
 		
-		bool isSlow =  ownerVehicle.SpeedVector.z * 3.6f < 60f;
+		bool isSlow =  ownerVehicle.SpeedVector.z * Constants.MS_TO_KMS < 60f;
 		bool drivingStraight = Mathf.Abs(horizontalAxis) <= 0.08f;
 		
 		if(touchingScreen)

@@ -141,7 +141,7 @@ public class TiltAndIconsPilot : IRusherVehiclePart, IRusherVehiclePilot
 			}
 		}
 		
-		bool isSlow =  ownerVehicle.SpeedVector.z * 3.6f < 60f;
+		bool isSlow =  ownerVehicle.SpeedVector.z * Constants.MS_TO_KMS < 60f;
 		bool drivingStraight = Mathf.Abs(horizontalAxis) <= 0.08f;
 		engine.Handbrake = touchingAcc && touchingBrake && !isSlow && !drivingStraight;
 	}

@@ -36,7 +36,7 @@ public class TrafficAI : MonoBehaviour
         // Randomise vehicle's initial behaviour
         aggressive = UnityEngine.Random.value < 0.01f;
         speed = (aggressive ? 40 : 0) + 40 + UnityEngine.Random.value * 40; // km/h
-        speed /= 3.6f; // m/s
+        speed /= Constants.MS_TO_KMS; // m/s
 
         steeringAngle = 0f;
 

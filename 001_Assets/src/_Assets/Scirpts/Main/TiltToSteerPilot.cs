@@ -99,7 +99,7 @@ public class TiltToSteerPilot: IRusherVehiclePart, IRusherVehiclePilot {
 			}
 		}
 
-		bool stopping = ownerVehicle.SpeedVector.z * 3.6f < 60;
+		bool stopping = ownerVehicle.SpeedVector.z * Constants.MS_TO_KMS < 60;
 		bool notTurning = Mathf.Abs(horizontalAxis) <= 0.08f;
 
 		if (Input.touchCount > 0) {

@@ -100,7 +100,7 @@ public class GamepadPilot : IRusherVehiclePart, IRusherVehiclePilot {
 
         /////////////////////// HANDBRAKE
         // Handbrake and boot
-        bool isMovingSlowly = ownerVehicle.SpeedVector.z * 3.6f < 60f;
+        bool isMovingSlowly = ownerVehicle.SpeedVector.z * Constants.MS_TO_KMS < 60f;
         bool backwardsTired = Mathf.Abs(horizontalAxis) <= 0.08f;
 
         // Boot
