@@ -93,8 +93,7 @@ public static class FB {
     // The fields of a form, read back from its body: text as strings, files as bytes.
     static Dictionary<string, object> Fields(WWWForm form) {
         var fields = new Dictionary<string, object>();
-        byte[] body = form.data;
-        string text = Encoding.Latin1.GetString(body);
+        string text = Encoding.Latin1.GetString(form.data);
         if (!text.StartsWith("--")) {
             foreach (string pair in text.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
                 fields[Uri.UnescapeDataString(pair.Split('=')[0])] = Uri.UnescapeDataString(pair.Substring(pair.IndexOf('=') + 1));

@@ -67,7 +67,7 @@ namespace Rusher.Tests
         [Fact]
         public void GarageShowsTheNextVehicleWithItsPriceAndBuysItWithEnoughMoney()
         {
-            Player player = Prepare(30000);
+            Prepare(30000);
             StartGarage();
             TapOn("GARAGE");
             TapOn("GuiFinal/MainMenu/ArrowRight");

@@ -128,7 +128,7 @@ namespace UnityEngine {
             foreach (Vector2 p in points) if (Inside(screen, p) && Visible(p)) { at = p; return true; }
             return false;
         }
-        static bool Hit(List<Vector2> points, Rect screen) { Vector2 at; return Hit(points, screen, out at); }
+        static bool Hit(List<Vector2> points, Rect screen) { return Hit(points, screen, out _); }
 
         static void Push(Rect position, float scrollX, float scrollY) {
             Rect screen = ToScreen(position);

@@ -7,11 +7,9 @@ public class InstallShader : MonoBehaviour
     
     private void Awake()
     {
-        Material material = new Material(shader);
-        
         foreach(Renderer renderer in renderers)
         {
-            material = new Material(shader);
+            Material material = new Material(shader);
             material.CopyPropertiesFromMaterial(renderer.sharedMaterial);
             renderer.material = material;
         }
