@@ -131,11 +131,11 @@ public class RusherVehicleFacade:MonoBehaviour
             case PilotType.AI:
             case PilotType.AITown:
                 vehicle.Add(gps);
-                var aiout = new RusherVehicleAIPilot();
-                aiout.Maneuverability = maneuverability;
-                aiout.Pilot = player;
-                aiout.Active = false;
-                vehicle.Add(aiout);
+                var aiPilot = new RusherVehicleAIPilot();
+                aiPilot.Maneuverability = maneuverability;
+                aiPilot.Pilot = player;
+                aiPilot.Active = false;
+                vehicle.Add(aiPilot);
                 vehicle.Add(new RusherVehicleRestorePositionAI());
                 var cinematicCamera = vehicle.transform.Find("CinematicCamera");
                 if(cinematicCamera != null){

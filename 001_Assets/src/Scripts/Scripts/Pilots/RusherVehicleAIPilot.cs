@@ -325,8 +325,8 @@ public class RusherVehicleAIPilot: IRusherVehiclePart, IRusherVehiclePilot
 			bool shouldBlock = (Random.value <= competitiveness);
 			if(shouldBlock)
 			{
-				Vector3 ppp = Vector3.Project(diff, currentWaypoint.right);
-				offset = ppp.magnitude * Mathf.Sign(Vector3.Dot(ppp, currentWaypoint.right));
+				Vector3 projected = Vector3.Project(diff, currentWaypoint.right);
+				offset = projected.magnitude * Mathf.Sign(Vector3.Dot(projected, currentWaypoint.right));
 			}
 			sqrMaxBlockDistance = SQR_BLOCK_MIN_DISTANCE;
 			return true;
