@@ -59,6 +59,24 @@ public class Spawner : MonoBehaviour
 
     }
 
+    // A skin of the list that no car of the field wears yet (any of them once all are worn, none if the list is empty);
+    // it is counted as worn.
+    protected Skin PickUnusedSkin(List<Skin> skins, List<int> usedSkins)
+    {
+        List<Skin> unusedSkins = skins.FindAll(s => !usedSkins.Contains(s.ID));
+        if (unusedSkins.Count == 0)
+        {
+            unusedSkins = skins;
+        }
+        if (unusedSkins.Count == 0)
+        {
+            return null;
+        }
+        Skin skin = unusedSkins[UnityEngine.Random.Range(0, unusedSkins.Count)];
+        usedSkins.Add(skin.ID);
+        return skin;
+    }
+
     protected Dictionary<string, GameObject> Spawning()
     {
         GameObject spawnedCam = Instantiate(camera, transform.position, transform.rotation) as GameObject;

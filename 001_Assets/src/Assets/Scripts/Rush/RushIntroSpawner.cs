@@ -88,18 +88,7 @@ public class RushIntroSpawner : Spawner
             if(spawnedObjects.ContainsKey(oponent.Name))
             {
                 List<Skin> skins = dao.GetVehicleSkins(oponent.Vehicle);
-                Skin oponentSkin = null;
-
-                List<Skin> unusedSkins = skins.FindAll(s => !usedSkins.Contains(s.ID));
-                if(unusedSkins.Count == 0)
-                {
-                    unusedSkins = skins;
-                }
-                if(unusedSkins.Count > 0)
-                {
-                    oponentSkin = unusedSkins[UnityEngine.Random.Range(0, unusedSkins.Count)];
-                    usedSkins.Add(oponentSkin.ID);
-                }
+                Skin oponentSkin = PickUnusedSkin(skins, usedSkins);
                 
                 SetupVehicle(oponent, spawnedObjects[oponent.Name], false, spawnPosition, oponentSkin, race, vehicleOrderHandicap);
                 reflections.AddRange(VehicleLoader.FindReflexionMaterials(spawnedObjects[oponent.Name]));

@@ -112,17 +112,7 @@ public class RushSpawner : Spawner
             if (spawnedObjects.ContainsKey(aiPlayer.Name))
             {
                 List<Skin> skins2 = vehicleDAO.GetVehicleSkins(aiPlayer.Vehicle);
-                Skin skin2 = null;
-                List<Skin> unusedSkins = skins2.FindAll(s => !skins.Contains(s.ID));
-                if (unusedSkins.Count == 0)
-                {
-                    unusedSkins = skins2;
-                }
-                if (unusedSkins.Count > 0)
-                {
-                    skin2 = unusedSkins[Random.Range(0, unusedSkins.Count)];
-                    skins.Add(skin2.ID);
-                }
+                Skin skin2 = PickUnusedSkin(skins2, skins);
                 SetupVehicle(aiPlayer, spawnedObjects[aiPlayer.Name], false, spawnPosition, skin2, race, handicap);
                 reflectionMaterials.AddRange(VehicleLoader.FindReflexionMaterials(spawnedObjects[aiPlayer.Name]));
                 spawnPosition++;
