@@ -100,14 +100,7 @@ public class StoryDialog
 		topBar.Add(topBarIcon);
 		
 		messageLabel = new Label("MessageLabel");
-		if (parameters == null)
-		{
-			messageLabel.SetText(message.pages[currentPage].message);
-		}
-		else
-		{
-			messageLabel.SetText(string.Format(Localize.Instance.LocalizeKey(message.pages[currentPage].message), parameters));
-		}
+		SetPageText();
 		messageLabel.SetAnchors(new Widget.Anchors(true, true, false, true));
 		messageLabel.SetStretchMode(Widget.StretchMode.BOTH);
 		messageLabel.SetWrapContentHeight(true);
@@ -352,6 +345,18 @@ public class StoryDialog
 		actionButton.SetStyle(GUIBinder.ParseStyle("GuiFinal/Skin:MessageBoxButtonPress"));
 	}
 	
+	private void SetPageText()
+	{
+		if (parameters == null)
+		{
+			messageLabel.SetText(message.pages[currentPage].message);
+		}
+		else
+		{
+			messageLabel.SetText(string.Format(Localize.Instance.LocalizeKey(message.pages[currentPage].message), parameters));
+		}
+	}
+	
 	private void OnActionButtonTouchEnded(TouchEndedEvent source)
 	{
 		int nextPage = currentPage + 1;
@@ -360,7 +365,7 @@ public class StoryDialog
 			currentPage = nextPage;
 			
 			rusherGirl.SetImage("GuiFinal/RusherGirl/" + message.pages[nextPage].girlpose);
-			messageLabel.SetText(parameters == null ? message.pages[nextPage].message : string.Format(Localize.Instance.LocalizeKey(message.pages[nextPage].message), parameters));
+			SetPageText();
 			actionButton.SetText(nextPage + 1 == message.pages.Length ? "@{Strings.Ok}" : "@{Strings.Next}");
 			
 			Highlight();

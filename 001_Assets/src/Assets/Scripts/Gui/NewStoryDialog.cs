@@ -68,10 +68,7 @@ public class NewStoryDialog {
         topBar.SetStretchMode(Widget.StretchMode.ALL);
         topBar.SetStyle(GUIBinder.ParseStyle("GuiFinal/Skin:Pinkgum"));
         messageLabel = new Label("MessageLabel");
-        if (parameters == null)
-            messageLabel.SetText(message.pages[currentPage].message);
-        else
-            messageLabel.SetText(string.Format(Localize.Instance.LocalizeKey(message.pages[currentPage].message), parameters));
+        SetPageText();
         messageLabel.SetAnchors(new Widget.Anchors(true, true, false, true));
         messageLabel.SetStretchMode(Widget.StretchMode.ALL);
         messageLabel.SetWrapContentHeight(true);
@@ -221,16 +218,20 @@ public class NewStoryDialog {
         actionButton.SetStyle(GUIBinder.ParseStyle("GuiFinal/Skin:MessageBoxButtonPress"));
     }
 
+    private void SetPageText() {
+        if (parameters == null)
+            messageLabel.SetText(message.pages[currentPage].message);
+        else
+            messageLabel.SetText(string.Format(Localize.Instance.LocalizeKey(message.pages[currentPage].message), parameters));
+    }
+
     private void OnActionButtonTouchEnded(TouchEndedEvent source) {
         int newPage = currentPage + 1;
         if (newPage <= message.pages.Length - 1) {
             currentPage = newPage;
             rusherGirl.Destroy();
             rusherGirl.SetImage("GuiFinal/RusherGirl/" + message.pages[newPage].girlpose);
-            if (parameters == null)
-                messageLabel.SetText(message.pages[newPage].message);
-            else
-                messageLabel.SetText(string.Format(Localize.Instance.LocalizeKey(message.pages[newPage].message), parameters));
+            SetPageText();
             actionButton.SetText(newPage + 1 == message.pages.Length ? "@{Strings.Ok}" : "@{Strings.Next}");
             if (OnPageChanged != null)
                 OnPageChanged(currentPage);
