@@ -117,10 +117,11 @@ public class Help {
 
 		float minWidth = 0f;
 		float maxWidth = 0f;
-		style.CalcMinMaxWidth(new GUIContent(Localize.Instance.LocalizeKey(info.text)), out minWidth, out maxWidth);
-		float height2 = style.CalcHeight(new GUIContent(Localize.Instance.LocalizeKey(info.text)), maxWidth);
+		string localizedText = Localize.Instance.LocalizeKey(info.text);
+		style.CalcMinMaxWidth(new GUIContent(localizedText), out minWidth, out maxWidth);
+		float height2 = style.CalcHeight(new GUIContent(localizedText), maxWidth);
 
-		Label text = new Label("Text" + container.GetChildCount(), Localize.Instance.LocalizeKey(info.text));
+		Label text = new Label("Text" + container.GetChildCount(), localizedText);
 		text.SetStretchMode(Widget.StretchMode.WRAP_CONTENT);
 		text.SetStyle(style);
 		text.GetOffsets().SetAllMeasuresAbsolute(true);
