@@ -125,6 +125,13 @@ namespace RenreTo.GUI
 			page.Add(widget);
 		}
 
+		// After a removal the current page is at most the last one.
+		private void KeepCurrentPageInRange()
+		{
+			if(this.currentPage >= this.pages.Count)
+				this.currentPage = Mathf.Max(this.pages.Count - 1, 0);
+		}
+
 		public Group Add()
 		{
 			Vector2 size = new Vector2(this.width.Value, this.height.Value);
@@ -155,8 +162,7 @@ namespace RenreTo.GUI
 				this.UninstallEvents(container.Get(name));
 				this.container.Remove(name);
 				this.pages.Remove(page);
-				if(this.currentPage >= this.pages.Count)
-					this.currentPage = Mathf.Max(this.pages.Count - 1, 0);
+				this.KeepCurrentPageInRange();
 				this.FirePageRemoved(page);
 				return true;
 			}
@@ -175,8 +181,7 @@ namespace RenreTo.GUI
 				this.UninstallEvents(widget);
 				this.container.Remove(widget.GetName());
 				this.pages.Remove(page);
-				if(this.currentPage >= this.pages.Count)
-					this.currentPage = Mathf.Max(this.pages.Count - 1, 0);
+				this.KeepCurrentPageInRange();
 
 				this.FirePageRemoved(page);
 
@@ -207,8 +212,7 @@ namespace RenreTo.GUI
 					this.pageLocked = false;
 				this.pages.Remove(page);
 				this.container.Remove(page);
-				if(this.currentPage >= this.pages.Count)
-					this.currentPage = Mathf.Max(this.pages.Count - 1, 0);
+				this.KeepCurrentPageInRange();
 				
 				this.FirePageRemoved(page);
 				
