@@ -266,5 +266,27 @@ namespace Rusher.Tests
 
             Assert.Equal(1, calls);
         }
+
+        [Fact]
+        public void ANewTwoFingerTouchAfterAllFingersLiftGivesNoPinch()
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            GestureSystem gestures = GestureSystem.SharedInstance;
+            int pinches = 0;
+            gestures.OnPinch += e => pinches++;
+
+            HostInput.Touch(0, 400, 300, TouchPhase.Began);
+            HostInput.Touch(1, 500, 300, TouchPhase.Began);
+            HostInput.Touch(0, 400, 300, TouchPhase.Ended);
+            HostInput.Touch(1, 500, 300, TouchPhase.Ended);
+            Engine.Run(0.5f);
+            HostInput.Touch(0, 100, 300, TouchPhase.Began);
+            HostInput.Touch(1, 800, 300, TouchPhase.Began);
+            HostInput.Touch(0, 100, 300, TouchPhase.Stationary);
+            HostInput.Touch(1, 800, 300, TouchPhase.Stationary);
+            Engine.Step(); Engine.Step(); Engine.Step();
+
+            Assert.Equal(0, pinches);
+        }
     }
 }

@@ -202,9 +202,9 @@ public class GestureSystem : MonoBehaviour
 			if(touches.Count > 0)
 			{
                 Recognize(ref touches);
-
-				lastTouches = touches;
 			}
+
+			lastTouches = touches;
             
         }
         catch (Exception e)
