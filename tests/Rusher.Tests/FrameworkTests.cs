@@ -288,5 +288,19 @@ namespace Rusher.Tests
 
             Assert.Equal(0, pinches);
         }
+
+        [Fact]
+        public void GetTouchGivesTheOnlyTouchWhateverItsFinger()
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            GestureSystem gestures = GestureSystem.SharedInstance;
+
+            HostInput.Touch(1, 200, 300, TouchPhase.Began);
+            HostInput.Touch(1, 200, 300, TouchPhase.Stationary);
+            Engine.Step(); Engine.Step();
+
+            Assert.Equal(1, gestures.GetTouch(0).FingerId);
+            Assert.Null(gestures.GetTouch(1));
+        }
     }
 }

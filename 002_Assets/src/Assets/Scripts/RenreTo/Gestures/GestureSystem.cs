@@ -348,7 +348,7 @@ public class GestureSystem : MonoBehaviour
 	{
 		if(lastTouches.Count > i)
 		{
-			return lastTouches[i];
+			return lastTouches.Get(i);
 		}
 		return null;
 	}
