@@ -302,5 +302,32 @@ namespace Rusher.Tests
             Assert.Equal(1, gestures.GetTouch(0).FingerId);
             Assert.Null(gestures.GetTouch(1));
         }
+
+        static readonly List<string> handled = new List<string>();
+        class GarageController : RenreTo.MVC.Controller
+        {
+            public void HandleRequest(System.Uri uri, Dictionary<string, string> parameters) { handled.Add("garage"); }
+        }
+        class BuyController : RenreTo.MVC.Controller
+        {
+            public void HandleRequest(System.Uri uri, Dictionary<string, string> parameters) { handled.Add("buy"); }
+        }
+
+        [Fact]
+        public void DispatcherSendsARequestToTheMappingOfItsWholePath()
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+            Dispatcher dispatcher = Dispatcher.Instance;
+            dispatcher.mappings = new[] {
+                new Dispatcher.Mapping { pattern = "localhost/garage", controller = typeof(GarageController).FullName },
+                new Dispatcher.Mapping { pattern = "localhost/garage/buy", controller = typeof(BuyController).FullName }
+            };
+            handled.Clear();
+
+            dispatcher.Dispatch(new System.Uri("http://localhost/garage/buy?car=3"));
+            dispatcher.Dispatch(new System.Uri("http://localhost/garage"));
+
+            Assert.Equal(new[] { "buy", "garage" }, handled);
+        }
     }
 }

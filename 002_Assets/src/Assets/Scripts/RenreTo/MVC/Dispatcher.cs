@@ -201,7 +201,7 @@ public class Dispatcher : MonoBehaviour {
 		foreach(FilterMapping filterMapping in filterMappings) {
 			string pattern = filterMapping.pattern.Replace("**","/?([0-9a-zA-Z\\.\\-_]+(/[0-9a-zA-Z\\.\\-_]+){0,})?");
 			pattern = pattern.Replace("*", "[0-9a-zA-Z\\.\\-_]+");
-			Regex regex = new Regex("([a-zA-Z][0-9a-zA-Z+\\-\\.]*:)?/{0,2}" + pattern);
+			Regex regex = new Regex("^([a-zA-Z][0-9a-zA-Z+\\-\\.]*:)?/{0,2}" + pattern + "(#.*)?$");
 			if(regex.IsMatch(url)) {
 				filters.AddRange(filterMapping.filters);
 			}
@@ -224,7 +224,7 @@ public class Dispatcher : MonoBehaviour {
 		foreach(Mapping mapping in mappings) {
 			string pattern = mapping.pattern.Replace("**","/?([0-9a-zA-Z\\.\\-_]+(/[0-9a-zA-Z\\.\\-_]+){0,})?");
 			pattern = pattern.Replace("*", "[0-9a-zA-Z\\.\\-_]+");
-			Regex regex = new Regex("([a-zA-Z][0-9a-zA-Z+\\-\\.]*:)?/{0,2}" + pattern);
+			Regex regex = new Regex("^([a-zA-Z][0-9a-zA-Z+\\-\\.]*:)?/{0,2}" + pattern + "(#.*)?$");
 			if(regex.IsMatch(url)) {
 				return mapping.controller;
 			}
