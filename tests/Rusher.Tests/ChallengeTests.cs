@@ -339,6 +339,48 @@ namespace Rusher.Tests
             Assert.Contains(GUI.Drawn, d => d.Text == "No" && d.Rect.y == bet.Rect.y);
         }
 
+        // The double's friend has unlocked the race of order 3 only: the one race both have, first in the challenger's list.
+        [Fact]
+        public void TheChallengersRaceIsStoredAsTheRaceItPicksAndIsTheOneLoaded()
+        {
+            ISocialPlatform platform = InGarage(15000);
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"), new byte[32]);
+            AsyncChallenge own = PendingChallenge(platform);
+            SessionManager.Instance.Set(Constants.CHALLENGE_DATA, own, true);
+            Menus.ContentContext.SetState(new ContentAsyncChallengeSettingsState());
+            Engine.Run(1);
+            Race picked = new RaceDAO().GetRaceByOrder(3);
+            Assert.Contains(GUI.Drawn, d => d.Text == picked.Name);
+            Assert.Equal(picked.Name, new RaceDAO().GetRaceByOrder(int.Parse(own.GetMetadata<string>(Constants.ASYNC_CHALLENGE_TRACK)) + 1).Name);
+
+            TapOn("NEXT");
+            Assert.Equal("TopbarController,ContentAsyncChallengeVehicleController,BottombarAsyncChallengeVehicleController", Controllers());
+            TapOn("PLAY");
+            Assert.Equal(picked.Name, SessionManager.Instance.Get<Race>(Constants.RACE).Name);
+        }
+
+        [Fact]
+        public void AReceivedChallengesSettingsShowTheChallengersRaceAndAcceptingLoadsIt()
+        {
+            ISocialPlatform platform = InGarage(15000);
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"), new byte[32]);
+            TapOn("GuiFinal/MainMenu/Share");
+            TapOn("Challenges");
+            AsyncChallenge received = FromAFriend(platform);
+            Race raced = new RaceDAO().GetRaceByOrder(3);
+            received.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, (raced.Order - 1).ToString());
+            ((ContentContext)Menus.ContentContext).GetShareChallengesList().AddItem(new ChallengesListItem("Score", 1, received, true, true));
+            Engine.Run(0.5f);
+            Assert.Contains(GUI.Drawn, d => d.Text != null && d.Text.Contains(raced.Name) && d.Text.Contains("# 2000"));
+
+            TapOn(d => d.Kind == "Button" && d.Text == "+");
+            Assert.Equal("TopbarController,ContentAsyncChallengeSettingsController,BottombarAsyncChallengeSettingsController", Controllers());
+            Assert.Contains(GUI.Drawn, d => d.Text == raced.Name);
+            TapOn("ACCEPT");
+            TapOn("PLAY");
+            Assert.Equal(raced.Name, SessionManager.Instance.Get<Race>(Constants.RACE).Name);
+        }
+
         class ModeListener
         {
             public MultiplayerConnectionModeSelectedEvent.ConnectionMode? Mode;

@@ -86,12 +86,13 @@ public class ContentAsyncChallengeSettingsController : IStateController {
 		
 		if (challenge.IsChallenger) {
 			challenge.SetMetadata(Constants.ASYNC_CHALLENGE_CHALLENGER_VEHICLE, vehicle.ID.ToString());
-			challenge.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, currentSelectedRace.ToString());
+			challenge.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, (race.Order - 1).ToString());
 			challenge.SetMetadata(Constants.ASYNC_CHALLENGE_PINKSLIPS, false.ToString());
 			challenge.Prize = currentBet;
 		}
 		else {
-			currentSelectedRace = int.Parse(challenge.GetMetadata<string>(Constants.ASYNC_CHALLENGE_TRACK, "0"));
+			int track = int.Parse(challenge.GetMetadata<string>(Constants.ASYNC_CHALLENGE_TRACK, "0"));
+			currentSelectedRace = Math.Max(0, races.FindIndex(r => r.Order == track + 1));
 			UpdateRace(challenge);
 			bool pinkSlip = "true".Equals(challenge.GetMetadata<string>(Constants.ASYNC_CHALLENGE_PINKSLIPS).ToLower());
 			cContext.GetAsyncChallengeSettingsPinkSlipsPanelYesButton ().SetStyle (GUIBinder.ParseStyle ("GuiFinal/Skin:MessageBoxButton" + (pinkSlip ? "Press" : string.Empty)));
@@ -226,7 +227,7 @@ public class ContentAsyncChallengeSettingsController : IStateController {
 		Race race = races[currentSelectedRace];
 		Vehicle vehicle = new VehicleDAO().GetPlayerVehicles(player).Where(v => v.Order <= race.Vehicle.Order).OrderByDescending(v => v.Order).FirstOrDefault();
 		challenge.SetMetadata(Constants.ASYNC_CHALLENGE_CHALLENGER_VEHICLE, vehicle.ID.ToString());
-		challenge.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, currentSelectedRace.ToString());
+		challenge.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, (race.Order - 1).ToString());
 		if (races != null && races.Count > 0) {
 			LoadPreview(cContext.GetAsyncChallengeSettingsTrackSelectorPanelIcon(), races[currentSelectedRace]);
 			cContext.GetAsyncChallengeSettingsTrackSelectorPanelTitle().SetText(races[currentSelectedRace].Name);
