@@ -258,5 +258,37 @@ namespace Rusher.Tests
             Steamworks.SteamInterface.Stats.GetAchievement("ACH_WIN_ONE_GAME", out achieved);
             Assert.False(achieved);
         }
+
+        // Selects the share screen's feature with that title, as the screen selects its first one (the layout gives the features
+        // list no width for a list that cannot collapse, so Game Center's leaderboards are not drawn to tap).
+        static void PickFeature(string title)
+        {
+            List features = ((ContentContext)Menus.ContentContext).GetShareFeaturesList();
+            ListItem item = features.Items.Cast<ListItem>().First(f => ((RenreTo.GUI.Group)f.GetChildren().First()).Get<RenreTo.GUI.Label>("Title").GetText() == title);
+            features.SetSelectedItem(features.GetItemIndex(item));
+            Engine.Run(1);
+        }
+
+        // Game Center lists each leaderboard on the share screen by name; each one picked shows its own scores.
+        [Fact]
+        public void EachLeaderboardPickedOnTheShareScreenShowsItsOwnScores()
+        {
+            ReturningPlayer(false);
+            GameCenterPlatform gameCenter = new GameCenterPlatform();
+            Singleton<SocialManager>.Instance.Register(gameCenter);
+            gameCenter.Login(null);
+            gameCenter.UpdateLeaderboard("rusher.leaderboard.01", 1234, null);
+            gameCenter.UpdateLeaderboard("rusher.leaderboard.03", 5678, null);
+            TapOn("GuiFinal/MainMenu/Share");
+            TapOn("GuiFinal/Social/gamecenter");
+
+            PickFeature("Harbour Score");
+            Assert.NotNull(Drawn("5678"));
+            Assert.Null(Drawn("1234"));
+
+            PickFeature("Rusher Score");
+            Assert.NotNull(Drawn("1234"));
+            Assert.Null(Drawn("5678"));
+        }
     }
 }

@@ -15,6 +15,7 @@ public class ContentShareController : IStateController
 	private Label currentFriendLabel;
 	private Button currentFriendButton;
 	private string currentLeaderboard = string.Empty;
+	private List<Leaderboard> leaderboards = new List<Leaderboard>();
 	
 	public ContentShareController(ISocialPlatform socialPlatform)
 	{
@@ -56,7 +57,7 @@ public class ContentShareController : IStateController
 		
 		this.context.GetShareFeaturesList().RemoveAll();
 		
-		List<Leaderboard> leaderboards = new List<Leaderboard>();
+		leaderboards = new List<Leaderboard>();
 		int leaderboardsCount = 0;
 		
 		if(socialPlatform.IsAvailable(SocialFeatures.Leaderboards))
@@ -171,6 +172,7 @@ public class ContentShareController : IStateController
 			currentFeatureGroup.Get<Label>("Title").SetStyle(GUIBinder.ParseStyle("GuiFinal/Skin:Feature"));
 		}
 		currentFeatureGroup = null;
+		currentLeaderboard = string.Empty;
 		
 		if(state == 0)
 		{
@@ -299,7 +301,7 @@ public class ContentShareController : IStateController
 		
 		string uIDFeature = currentFeatureGroup.GetName();
 
-		switch(uIDFeature)
+		switch(uIDFeature.TrimEnd("0123456789".ToCharArray()))
 		{
 		case "FriendsFeatureGroup":
 			LoadFriends();
@@ -308,7 +310,9 @@ public class ContentShareController : IStateController
 			LoadAchievements();
 			break;
 		case "LeaderboardFeatureGroup":
-			LoadScores(uIDFeature);
+			// El identificador del leaderboard elegido en la plataforma (su propiedad del mismo nombre)
+			Leaderboard leaderboard = leaderboards[int.Parse("0" + uIDFeature.Substring("LeaderboardFeatureGroup".Length))];
+			LoadScores(typeof(Leaderboard).GetProperty(socialPlatform.Name).GetValue(leaderboard, null) as string);
 			break;
 		case "ChallengesFeatureGroup":
 			LoadChallenges();
@@ -442,10 +446,17 @@ public class ContentShareController : IStateController
 			context.GetShareChallengesList().SetVisibility(Visibility.Invisible);
 			context.GetShareScoresList().SetVisibility(Visibility.Visible);
 			
-			if(context.GetShareScoresList().GetChildCount() == 0)
+			if(context.GetShareScoresList().GetChildCount() == 0 || !currentLeaderboard.Equals(leaderboardName))
 			{
 				if(!currentLeaderboard.Equals(leaderboardName))
 				{
+					currentLeaderboard = leaderboardName;
+					context.GetShareScoresList().RemoveAll();
+					if(context.GetShareScoresList().GetAnchors().Equals(new Widget.Anchors(true, true, true, false)))
+					{
+						context.GetShareScoresList().SetAllAnchors(true);
+						context.GetShareScoresList().SetWidth((context.GetShareScoresList().GetWidthInPixels() - 8) * SCALE_FACTOR_Y);
+					}
 					socialPlatform.GetLeaderboard(leaderboardName, (Score[] scores) => 
 					{
 						context.GetShareScoresList().SetWidth(context.GetShareScoresList().GetWidthInPixels() * SCALE_FACTOR_Y);
