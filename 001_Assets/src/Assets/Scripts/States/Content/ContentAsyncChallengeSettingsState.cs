@@ -29,19 +29,19 @@ public class ContentAsyncChallengeSettingsState : IState {
 
 		if (panels != null) {
 			panels.SetWidgetAnimation (new FadeInAnimation (0.15f, 0.5f));
-		}
 
-		int index = 1;
-		foreach (Group panel in panels.GetChildren()) {
-			float increase = (GUIManager.GetScreenWidth () - panel.GetWidthInPixels () * 3f) * 0.25f;
+			int index = 1;
+			foreach (Group panel in panels.GetChildren()) {
+				float increase = (GUIManager.GetScreenWidth () - panel.GetWidthInPixels () * 3f) * 0.25f;
 
-			if (index == 1) {
-				panel.SetLeftOffset (increase * REVERSE_SCALE_FACTOR_Y);
-			} else if (index == 3) {
-				panel.SetRightOffset (increase * REVERSE_SCALE_FACTOR_Y);
+				if (index == 1) {
+					panel.SetLeftOffset (increase * REVERSE_SCALE_FACTOR_Y);
+				} else if (index == 3) {
+					panel.SetRightOffset (increase * REVERSE_SCALE_FACTOR_Y);
+				}
+
+				index ++;
 			}
-
-			index ++;
 		}
 
 		ctContext.GetAsyncChallengeSettingsBetCashPanelMoney ().GetStyle().fontSize = Mathf.CeilToInt(70 * SCALE_FACTOR_Y);
