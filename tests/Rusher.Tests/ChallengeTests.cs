@@ -381,6 +381,24 @@ namespace Rusher.Tests
             Assert.Equal(raced.Name, SessionManager.Instance.Get<Race>(Constants.RACE).Name);
         }
 
+        [Fact]
+        public void OpeningAReceivedChallengesSettingsKeepsTheCarTheChallengerRaced()
+        {
+            ISocialPlatform platform = InGarage(15000);
+            new PlayerDAO().Persist(new PlayerItem(new SystemInfoDAO().GetPlayer(), new VehicleDAO().GetVehicleByName("Bulldog RT Turbo")));
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"), new byte[32]);
+            TapOn("GuiFinal/MainMenu/Share");
+            TapOn("Challenges");
+            AsyncChallenge received = FromAFriend(platform);
+            received.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, (new RaceDAO().GetRaceByOrder(3).Order - 1).ToString());
+            ((ContentContext)Menus.ContentContext).GetShareChallengesList().AddItem(new ChallengesListItem("Score", 1, received, true, true));
+            Engine.Run(0.5f);
+
+            TapOn(d => d.Kind == "Button" && d.Text == "+");
+            Assert.Equal("TopbarController,ContentAsyncChallengeSettingsController,BottombarAsyncChallengeSettingsController", Controllers());
+            Assert.Equal(new VehicleDAO().GetFirstVehicle().ID.ToString(), received.GetMetadata<string>(Constants.ASYNC_CHALLENGE_CHALLENGER_VEHICLE));
+        }
+
         class ModeListener
         {
             public MultiplayerConnectionModeSelectedEvent.ConnectionMode? Mode;

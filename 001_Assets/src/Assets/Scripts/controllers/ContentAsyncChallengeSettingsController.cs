@@ -226,8 +226,10 @@ public class ContentAsyncChallengeSettingsController : IStateController {
 		cContext.GetAsyncChallengeSettingsTrackSelectorPanelIcon().SetData(currentSelectedRace);
 		Race race = races[currentSelectedRace];
 		Vehicle vehicle = new VehicleDAO().GetPlayerVehicles(player).Where(v => v.Order <= race.Vehicle.Order).OrderByDescending(v => v.Order).FirstOrDefault();
-		challenge.SetMetadata(Constants.ASYNC_CHALLENGE_CHALLENGER_VEHICLE, vehicle.ID.ToString());
-		challenge.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, (race.Order - 1).ToString());
+		if (challenge.IsChallenger) {
+			challenge.SetMetadata(Constants.ASYNC_CHALLENGE_CHALLENGER_VEHICLE, vehicle.ID.ToString());
+			challenge.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, (race.Order - 1).ToString());
+		}
 		if (races != null && races.Count > 0) {
 			LoadPreview(cContext.GetAsyncChallengeSettingsTrackSelectorPanelIcon(), races[currentSelectedRace]);
 			cContext.GetAsyncChallengeSettingsTrackSelectorPanelTitle().SetText(races[currentSelectedRace].Name);
