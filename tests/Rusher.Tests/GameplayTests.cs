@@ -778,5 +778,29 @@ namespace Rusher.Tests
             Assert.DoesNotContain(Engine.Logged.ToList(), l => l.StartsWith("Error"));
             Assert.Equal(32 * Engine.Logged.ToList().Count(l => l.StartsWith("RaceHistory UPDATE")), new FileInfo(file).Length);
         }
+
+        [Fact]
+        public void AnAIPilotEasesOffTheThrottleWhenItSlidesIntoASharpTurn()
+        {
+            StartedRace(Race.RaceType.Simple);
+            RusherVehicle ai = Vehicles().First(v => v.IsIA);
+            // as RaceStart lets the car go when its intro ends
+            ai.Rigidbody.constraints = RigidbodyConstraints.None;
+            ai.Get<RusherVehicleAIPilot>(RusherVehicleAIPilot.NAME).Active = true;
+            for (int step = 1; step <= 10; step++)
+            {
+                Drive(ai, step);
+                Engine.Step();
+            }
+
+            // at the corner where the route turns right, in first gear, still heading straight on and sliding outwards at speed
+            IRusherVehicleEngine engine = ai.Get<IRusherVehicleEngine>(RusherVehicleEngine.NAME);
+            engine.CurrentGear = 1;
+            ai.transform.rotation = Quaternion.identity;
+            ai.Rigidbody.velocity = new Vector3(5, 0, 20);
+            Engine.Step();
+
+            Assert.True(engine.Throttle < 0.5f);
+        }
     }
 }

@@ -179,7 +179,7 @@ public class RusherVehicleAIPilot: IRusherVehiclePart, IRusherVehiclePilot
 		if(engine.CurrentGear > 0)
 		{
 			float steering = Mathf.Clamp01(Mathf.Abs(ownerVehicle.SpeedVector.x) / 3f) * 
-				Mathf.Abs(steerAngle * 0.75f / steeringSystem.MaxSteerAngle);
+				Mathf.Abs(steerAngle / steeringSystem.MaxSteerAngle);
 			if(state != State.Overtake && steering > 0.8f)
 			{
 				throttle = 1f - steering * steering;
