@@ -183,5 +183,30 @@ namespace Rusher.Tests
             Assert.True(resumed);
             Assert.Null(Drawn(Localize.Instance.LocalizeKey("@{ControlsHelp.Steer}")));
         }
+
+        // The skins folder cannot be written (a file stands where it goes): saving a custom skin reports the failure as an error.
+        [Fact]
+        public void ACustomSkinThatCannotBeWrittenIsReportedAsAnError()
+        {
+            Player player = Prepare(15000);
+            // the paintshop's base skin, as the first start imports it into the data folder
+            string png = Path.Combine(data, new VehicleDAO().GetDefaultSkin(player.Vehicle).ItemPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(png));
+            File.WriteAllBytes(png, new Texture2D(8, 8).EncodeToPNG());
+            File.WriteAllText(Path.Combine(data, "Vehicles", new CategoryDAO().GetSkinCategory().Name), string.Empty);
+            StartGarage();
+            TapOn("GARAGE");
+            TapOn(Localize.Instance.LocalizeKey("@{Garage.Paintshop}"));
+            TapOn("GuiFinal/MainMenu/LayersButton");
+            TapOn("GuiFinal/Paint/CarLayer");
+            GUIRecord first = GUI.Drawn.First(r => r.Texture == "GuiFinal/Paint/ColorSlotReflect");
+            Tap(first.Rect.center.x, first.Rect.center.y);
+            int logged = Engine.Logged.Count;
+
+            TapOn("GuiFinal/MainMenu/SkinsButton");
+            TapOn(Localize.Instance.LocalizeKey("@{Strings.Accept}").ToUpper());
+
+            Assert.Contains(Engine.Logged.Skip(logged), l => l.StartsWith("Error"));
+        }
     }
 }

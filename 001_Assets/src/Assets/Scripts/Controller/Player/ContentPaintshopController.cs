@@ -376,8 +376,8 @@ public class ContentPaintshopController : IStateController {
                     context.GoBack();
                 }
             });
-        } catch {
-
+        } catch (Exception e) {
+            Debug.LogError(e.Message);
         }
     }
 
