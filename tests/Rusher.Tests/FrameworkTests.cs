@@ -329,5 +329,17 @@ namespace Rusher.Tests
 
             Assert.Equal(new[] { "buy", "garage" }, handled);
         }
+
+        [Fact]
+        public void AWidgetBuiltWithAnOffsetIsPlacedAtIt()
+        {
+            TestWorld.Start(TestWorld.GameAssets);
+
+            Widget placed = new Widget("Placed", new Vector2(30, 20), Alignment.MiddleCenter, new Vector2(100, 50));
+            Widget plain = new Widget("Plain", Alignment.MiddleCenter, new Vector2(100, 50));
+
+            Assert.Equal(new Rect(30, 20, 100, 50), placed.GetRect());
+            Assert.Equal(new Rect(0, 0, 100, 50), plain.GetRect());
+        }
     }
 }

@@ -506,7 +506,7 @@ namespace RenreTo.GUI {
       this.id = nextId++;
       this.name = string.IsNullOrEmpty (name) ? "Widget" + id : name.Trim ();
       this.anchors = new Anchors ();
-      this.offsets = new Offsets ();
+      this.offsets = new Offsets (offset.y, offset.x, 0, 0);
       this.enabled = true;
       this.depth = -1;
       this.width = width;
