@@ -176,6 +176,18 @@ namespace Rusher.Tests
         }
 
         // The garage scene for a returning player past the tutorial (as MenuTests prepares it), signed in to Facebook.
+        // The settings screen of the player's own pending challenge, in the garage with that money.
+        static AsyncChallenge OwnChallengeSettings(int money)
+        {
+            ISocialPlatform platform = InGarage(money);
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"), new byte[32]);
+            AsyncChallenge own = PendingChallenge(platform);
+            SessionManager.Instance.Set(Constants.CHALLENGE_DATA, own, true);
+            Menus.ContentContext.SetState(new ContentAsyncChallengeSettingsState());
+            Engine.Run(1);
+            return own;
+        }
+
         static ISocialPlatform InGarage(int money)
         {
             Player player = PastTheTutorial(FreshPlayer(money));
@@ -234,12 +246,7 @@ namespace Rusher.Tests
         [Fact]
         public void TheChallengersBetStepsBy1000AndStopsAtThePlayersMoney()
         {
-            ISocialPlatform platform = InGarage(2500);
-            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"), new byte[32]);
-            AsyncChallenge own = PendingChallenge(platform);
-            SessionManager.Instance.Set(Constants.CHALLENGE_DATA, own, true);
-            Menus.ContentContext.SetState(new ContentAsyncChallengeSettingsState());
-            Engine.Run(1);
+            AsyncChallenge own = OwnChallengeSettings(2500);
             GUIRecord money = GUI.Drawn.First(d => d.Text == "0" && d.Rect.y > 150);
             Func<GUIRecord, bool> more = d => d.Texture == "GuiFinal/MainMenu/ArrowRight" && d.Rect.y == money.Rect.y;
             Func<GUIRecord, bool> less = d => d.Texture == "GuiFinal/MainMenu/ArrowLeft" && d.Rect.y == money.Rect.y;
@@ -343,12 +350,7 @@ namespace Rusher.Tests
         [Fact]
         public void TheChallengersRaceIsStoredAsTheRaceItPicksAndIsTheOneLoaded()
         {
-            ISocialPlatform platform = InGarage(15000);
-            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"), new byte[32]);
-            AsyncChallenge own = PendingChallenge(platform);
-            SessionManager.Instance.Set(Constants.CHALLENGE_DATA, own, true);
-            Menus.ContentContext.SetState(new ContentAsyncChallengeSettingsState());
-            Engine.Run(1);
+            AsyncChallenge own = OwnChallengeSettings(15000);
             Race picked = new RaceDAO().GetRaceByOrder(3);
             Assert.Contains(GUI.Drawn, d => d.Text == picked.Name);
             Assert.Equal(picked.Name, new RaceDAO().GetRaceByOrder(int.Parse(own.GetMetadata<string>(Constants.ASYNC_CHALLENGE_TRACK)) + 1).Name);

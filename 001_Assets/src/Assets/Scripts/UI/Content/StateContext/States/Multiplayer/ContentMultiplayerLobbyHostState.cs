@@ -23,20 +23,20 @@ public class ContentMultiplayerLobbyHostState : IState
         if (lobbyHostPanels != null)
         {
             lobbyHostPanels.SetWidgetAnimation(new FadeInAnimation(0.15f, 0.5f), null);
-        }
-        int i = 1;
-        foreach (Group panel in lobbyHostPanels.GetChildren())
-        {
-            float space = (((float)GUIManager.GetScreenWidth() - (float)panel.GetWidthInPixels() * 3f) * 0.25f);
-            if (i == 1)
+            int i = 1;
+            foreach (Group panel in lobbyHostPanels.GetChildren())
             {
-                panel.SetLeftOffset(space * REVERSE_SCALE_FACTOR_Y);
+                float space = (((float)GUIManager.GetScreenWidth() - (float)panel.GetWidthInPixels() * 3f) * 0.25f);
+                if (i == 1)
+                {
+                    panel.SetLeftOffset(space * REVERSE_SCALE_FACTOR_Y);
+                }
+                else if (i == 3)
+                {
+                    panel.SetRightOffset(space * REVERSE_SCALE_FACTOR_Y);
+                }
+                ++i;
             }
-            else if (i == 3)
-            {
-                panel.SetRightOffset(space * REVERSE_SCALE_FACTOR_Y);
-            }
-            ++i;
         }
 
     }
