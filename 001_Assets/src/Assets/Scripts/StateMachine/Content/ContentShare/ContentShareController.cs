@@ -201,16 +201,22 @@ public class ContentShareController : IStateController
 			context.GetShareAchievementsList().SetWidth((context.GetShareAchievementsList().GetWidthInPixels() - 8) * SCALE_FACTOR_Y);
 		}
 		
-		if(context.GetShareScoresList().GetAnchors().Equals(new Widget.Anchors(true, true, true, false)))
-		{
-			context.GetShareScoresList().SetAllAnchors(true);
-			context.GetShareScoresList().SetWidth((context.GetShareScoresList().GetWidthInPixels() - 8) * SCALE_FACTOR_Y);
-		}
+		RestoreScoresListWidth();
 		
 		if(context.GetShareChallengesList().GetAnchors().Equals(new Widget.Anchors(true, true, true, false)))
 		{
 			context.GetShareChallengesList().SetAllAnchors(true);
 			context.GetShareChallengesList().SetWidth((context.GetShareChallengesList().GetWidthInPixels() - 8) * SCALE_FACTOR_Y);
+		}
+	}
+	
+	// Deshace el ensanchado de la lista de puntuaciones al cargarla
+	private void RestoreScoresListWidth()
+	{
+		if(context.GetShareScoresList().GetAnchors().Equals(new Widget.Anchors(true, true, true, false)))
+		{
+			context.GetShareScoresList().SetAllAnchors(true);
+			context.GetShareScoresList().SetWidth((context.GetShareScoresList().GetWidthInPixels() - 8) * SCALE_FACTOR_Y);
 		}
 	}
 	
@@ -452,11 +458,7 @@ public class ContentShareController : IStateController
 				{
 					currentLeaderboard = leaderboardName;
 					context.GetShareScoresList().RemoveAll();
-					if(context.GetShareScoresList().GetAnchors().Equals(new Widget.Anchors(true, true, true, false)))
-					{
-						context.GetShareScoresList().SetAllAnchors(true);
-						context.GetShareScoresList().SetWidth((context.GetShareScoresList().GetWidthInPixels() - 8) * SCALE_FACTOR_Y);
-					}
+					RestoreScoresListWidth();
 					socialPlatform.GetLeaderboard(leaderboardName, (Score[] scores) => 
 					{
 						context.GetShareScoresList().SetWidth(context.GetShareScoresList().GetWidthInPixels() * SCALE_FACTOR_Y);
