@@ -211,13 +211,14 @@ namespace Rusher.Tests
             return received;
         }
 
-        // Share, Challenges: the list the double gives, with a friend's challenge beside it (the double only holds the player's own).
-        static AsyncChallenge OpenChallenges(ISocialPlatform platform)
+        // Share, Challenges: the list the double gives, with a friend's challenge beside it, on the race of that order (the double only holds the player's own).
+        static AsyncChallenge OpenChallenges(ISocialPlatform platform, int raceOrder = 1)
         {
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"), new byte[32]);
             TapOn("GuiFinal/MainMenu/Share");
             TapOn("Challenges");
             AsyncChallenge received = FromAFriend(platform);
+            received.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, (raceOrder - 1).ToString());
             ((ContentContext)Menus.ContentContext).GetShareChallengesList().AddItem(new ChallengesListItem("Score", 1, received, true, true));
             Engine.Run(0.5f);
             return received;
@@ -365,14 +366,8 @@ namespace Rusher.Tests
         public void AReceivedChallengesSettingsShowTheChallengersRaceAndAcceptingLoadsIt()
         {
             ISocialPlatform platform = InGarage(15000);
-            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"), new byte[32]);
-            TapOn("GuiFinal/MainMenu/Share");
-            TapOn("Challenges");
-            AsyncChallenge received = FromAFriend(platform);
+            AsyncChallenge received = OpenChallenges(platform, 3);
             Race raced = new RaceDAO().GetRaceByOrder(3);
-            received.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, (raced.Order - 1).ToString());
-            ((ContentContext)Menus.ContentContext).GetShareChallengesList().AddItem(new ChallengesListItem("Score", 1, received, true, true));
-            Engine.Run(0.5f);
             Assert.Contains(GUI.Drawn, d => d.Text != null && d.Text.Contains(raced.Name) && d.Text.Contains("# 2000"));
 
             TapOn(d => d.Kind == "Button" && d.Text == "+");
@@ -388,13 +383,7 @@ namespace Rusher.Tests
         {
             ISocialPlatform platform = InGarage(15000);
             new PlayerDAO().Persist(new PlayerItem(new SystemInfoDAO().GetPlayer(), new VehicleDAO().GetVehicleByName("Bulldog RT Turbo")));
-            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "GH01UNK07.bin"), new byte[32]);
-            TapOn("GuiFinal/MainMenu/Share");
-            TapOn("Challenges");
-            AsyncChallenge received = FromAFriend(platform);
-            received.SetMetadata(Constants.ASYNC_CHALLENGE_TRACK, (new RaceDAO().GetRaceByOrder(3).Order - 1).ToString());
-            ((ContentContext)Menus.ContentContext).GetShareChallengesList().AddItem(new ChallengesListItem("Score", 1, received, true, true));
-            Engine.Run(0.5f);
+            AsyncChallenge received = OpenChallenges(platform, 3);
 
             TapOn(d => d.Kind == "Button" && d.Text == "+");
             Assert.Equal("TopbarController,ContentAsyncChallengeSettingsController,BottombarAsyncChallengeSettingsController", Controllers());
